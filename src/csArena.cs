@@ -156,7 +156,7 @@ public class csArena : csMobileHelper
                 myServerKey = (int)(DateTime.UtcNow - tRealtimeSinceLoadStart).TotalMilliseconds
                                 + (int)csNetEventHelper.net.miliAvgPing * 10;
                 csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.IamReady, csGame.my.RID, myServerKey);
-                csMsgLogDialog log = csMsgLogDialog.Create();
+                csMsgLogDialog log = csMsgLogDialog.Create(null);
                 break;
 
             case StageEnum.TestDrive:
@@ -239,7 +239,7 @@ public class csArena : csMobileHelper
                 }
                 else if (Stage == StageEnum.Combat && infoDialog == null)
                 {
-                    infoDialog = csKADDialog.Create();
+                    infoDialog = csKADDialog.Create(null);
                 }
                 break;
 
@@ -351,7 +351,7 @@ public class csArena : csMobileHelper
             tEnd = DateTime.UtcNow.AddSeconds(fTimeLeft);
 			if (infoDialog == null)
 			{
-				infoDialog = csKADDialog.Create();
+				infoDialog = csKADDialog.Create(null);
 				infoDialog.gameObject.SetActive(false);
 			}
         }
@@ -704,7 +704,7 @@ public class csArena : csMobileHelper
         int nRow = 0;
         for (int i = 0; i < myUnit.effects.Count; i++)
         {
-            GUI.DrawTexture(rcEffect, csControl.texSkills[(int)((csEffect)myUnit.effects[i]).type], ScaleMode.ScaleToFit);
+            GUI.DrawTexture(rcEffect, (Texture)csControl.texSkills[(int)((csEffect)myUnit.effects[i]).type], ScaleMode.ScaleToFit);
             rcEffect.y += 36;
             // Effect icons are laid out in columns of four, and each new column steps left.
             if (++nRow >= 4)
@@ -806,7 +806,7 @@ public class csArena : csMobileHelper
         var scrPos = new Rect(x, y, fSize, fSize);
         for (int i = 0; i < u.effects.Count; i++)
         {
-            GUI.DrawTexture(scrPos, csControl.texSkills[(int)((csEffect)u.effects[i]).type]);
+            GUI.DrawTexture(scrPos, (Texture)csControl.texSkills[(int)((csEffect)u.effects[i]).type]);
             scrPos.x += fSize;
             if (++nColumn == 2)
             {
@@ -1354,7 +1354,7 @@ public class csArena : csMobileHelper
                 AddMessage(string.Format(csText.get(csText.Type.ARENA_DESTROY_BY), GetUnitName(byRID), unitDead.ToString() + csText.get(csText.Type.ARENA_NIM)), color, 10f, false, true);
                 if (bAmIServer)
                     csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.Score, unitDead.bRedTeam ? 0 : 1, 1);
-                if (unitDead == myUnit && myControl.connection == csControl.Connection.Violet)
+                if (unitDead == myUnit && myControl.connection == csControl.From.Local)
                 {
                     goCountDown = (GameObject)Instantiate(Resources.Load("Arena/pfCountdown"));
                     goCountDown.GetComponent<csCountDown>().tExact = DateTime.UtcNow.AddSeconds(fDelay);
@@ -1453,7 +1453,7 @@ public class csArena : csMobileHelper
 						if (typeMission >= 0)
 						{
 							nMissionBonus = asp.getIntArg(4);
-                            csNetEventHelper.SyncMission(typeMission, nMissionBonus);
+                            csNetEventHelper.SyncMission(typeMission, nMissionBonus, 0);
 						}
                     });
                 }

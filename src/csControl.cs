@@ -586,7 +586,7 @@ public class csControl : csSyncBase, interfaceControl {
 
 	void OnPressAutoFire() {
 		autoFireReact.on = !autoFireReact.on;
-		csNetEventHelper.ShootEvent(autoFireReact.on ? csNetEventHelper.NetEvent.MWOn : csNetEventHelper.NetEvent.MWOff, myUnit.RID);
+		csNetEventHelper.ShootEvent(autoFireReact.on ? csNetEventHelper.NetEvent.AutoFireOn : csNetEventHelper.NetEvent.AutoFireOff, myUnit.RID);
 	}
 
 	public csUnitBase unitNewTarget { get; set; }

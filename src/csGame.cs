@@ -704,7 +704,7 @@ public class csGame : csGameHelper {
 	public void MakeSNSConnect(bool bLogIn, OnError cb)
 	{
 		resultConnection = cb;
-		DoSNS(bLogIn ? SNS_ACTION.LOGIN : SNS_ACTION.LOGOUT);
+		DoSNS(bLogIn ? SNS_ACTION.SnsLogin : SNS_ACTION.SnsLogout);
 	}
 	
 	public void SNSLoginResult(string strParam)
@@ -1564,4 +1564,7 @@ public class csGame : csGameHelper {
 	};
 	public enum Location {Off_Line, On_Line, Waiting, Playing, Blocked, Log_Out};
 	public enum SNS {none, FaceBook, Kakao, Band, ForKakao, GooglePlus};
+	public enum Protocol {BS_MAILLIST = 11};								// scene of a list reply, as every other list page reads
+	public enum MailType {Bonus_Golds = 1, Bonus_Medalstar, Bonus_Exps};	// csMailLine: 1 G, 2 MS, 3 Exp
+	public enum Wcbal {ClaimedXtra, UseBooster};						// codes of csNetwork.Report
 }

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using MMT;
-using csEngine;
 /// <summary>
 /// Garage scene controller. Owns the rotating mech wheel, the focused mech, the six skill slots and
 /// the buttons. Button ids reach DoAction through OnClick.
@@ -100,7 +99,7 @@ public class csGarage : csMobileHelper
         nAvailableSlots = Mathf.Clamp(nAvailableSlots, 2, 6);
 
         // typeAux[2] is the third packed skill field, and it picks the texture for the Xtra panel.
-        Xtra.renderer.material.mainTexture = csControl.texSkills[(int)unit.typeAux[2]];
+        Xtra.renderer.material.mainTexture = (Texture)csControl.texSkills[(int)unit.typeAux[2]];
         for(int n = 0; n < 6; n++) {
             // Two columns 1.5 apart, centred on rootSkill. Row n/2 steps down by 1.5, so slots
             // 0..5 form a 2x3 grid.
@@ -140,14 +139,14 @@ public class csGarage : csMobileHelper
                     trigger[n].gameObject.SetActive(true);
                     research[n].gameObject.SetActive(false);
                     trigger[n].bEnable = true;
-                    trigger[n].renderer.material.mainTexture = csControl.texSkills[idSkill];
+                    trigger[n].renderer.material.mainTexture = (Texture)csControl.texSkills[idSkill];
                 }
             } else {
                 // A locked slot is shown as a disabled toggle with texture 0.
                 trigger[n].gameObject.SetActive(true);
                 research[n].gameObject.SetActive(false);
                 trigger[n].bEnable = false;
-                trigger[n].renderer.material.mainTexture = csControl.texSkills[0];
+                trigger[n].renderer.material.mainTexture = (Texture)csControl.texSkills[0];
             }
             // The toggle shows as on when the skill sits in either equipped slot, typeAux[0] or
             // typeAux[1].
@@ -447,7 +446,7 @@ public class csGarage : csMobileHelper
                 mmtSkill[n].Pause = true;
                 mmtSkill[n].gameObject.SetActive(false);
             }
-            Xtra.renderer.material.mainTexture = csControl.texSkills[0];
+            Xtra.renderer.material.mainTexture = (Texture)csControl.texSkills[0];
             return;
         }
 

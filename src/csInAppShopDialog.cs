@@ -94,7 +94,7 @@ public class csInAppShopDialog : csDialog
 		case csItemHelper.Group.XtraSkill:
 			// XtraSkill ids map to skill indices by offset, so 7103 uses texSkills[3]; the id must
 			// stay inside the texture array.
-			return csControl.texSkills[id - 7100];
+			return (Texture)csControl.texSkills[id - 7100];
 		case csItemHelper.Group.SkinTexture:
 			// The first five skin ids reuse unit icons: 7203 gives (3 % 5) + 3 = icon 6.
 			if (id < 7205)

@@ -76,7 +76,7 @@ public class csIntro : csMobileHelper {
 		case 3:
 			// The rating screen is shown only in the Korean locale or when the market's last two
 			// digits are 01; otherwise step 3 leaves the intro.
-			if (csLocale.getLocale() != csLocale.Locale.korea && (csGameHelper.MARKET % 100) != 1)
+			if (csLocale.getLocale() != csLocale.language.ko && (csGameHelper.MARKET % 100) != 1)
 			{
 				LoadNext ();
 				return;
@@ -178,7 +178,7 @@ public class csIntro : csMobileHelper {
 				bServerSelect 	= true;
 			}
 			// A user with no UUID must pass the terms screen, picked by locale.
-			Application.LoadLevel (csLocale.getLocale() == csLocale.Locale.korea ? "TOU KO" : "TOU");
+			Application.LoadLevel (csLocale.getLocale() == csLocale.language.ko ? "TOU KO" : "TOU");
 		}
 	}
 }

@@ -34,7 +34,7 @@ public class csLinkBonusDialog : csDialog
 	{
         // Must run before base.Awake, so the SNS rows and icon are set up before the base dialog
         // initialises.
-        if(csGame.mySNStype != csGame.SNS.None)
+        if(csGame.mySNStype != csGame.SNS.none)
 		{
 			txtPost.transform.parent.gameObject.SetActive(true);
 

@@ -22,7 +22,7 @@ public class csLogIn : csMobileHelper {
 
 		// Same rule as the intro: the rating mark stays only for the Korean locale or market
 		// ending in 01.
-		if (csLocale.getLocale() != csLocale.Locale.korea && (csGameHelper.MARKET % 100) != 1)
+		if (csLocale.getLocale() != csLocale.language.ko && (csGameHelper.MARKET % 100) != 1)
 		{
 			Destroy (goRating);
 		}

@@ -122,7 +122,7 @@ public class csMemberLine : MonoBehaviour
         if (unit.acc_moved <= 100 || unit.acc_hit <= 50)
             nGold = nExp = 0;
 
-        if ((unit.info.flagBooster & (int)csMyInfo.Booster.Gold) != 0)
+        if ((unit.info.flagBooster & (int)player.Booster.GoldDouble) != 0)
         {
             nGold *= 2.0f;
             boosterGold.gameObject.SetActive(true);
@@ -144,7 +144,7 @@ public class csMemberLine : MonoBehaviour
         UpdateBar(6, (int)nGold, nWait);
         nGold += nWait; 
 
-        if ((unit.info.flagBooster & (int)csMyInfo.Booster.Exp) != 0)
+        if ((unit.info.flagBooster & (int)player.Booster.ExpDouble) != 0)
         {
             nExp *= 2.0f;
             boosterExp.gameObject.SetActive(true);

@@ -96,7 +96,7 @@ public class csNetEventHelper {
         if (u == null) return;
         switch ((NetEvent)sync.idSub) {
           case NetEvent.NetStream:
-            u.SyncFrom(ref sync);
+            u.SyncRead(ref sync);
             break;
           case NetEvent.NetControl:
             u.netInput.SyncFrom(ref sync);

@@ -538,7 +538,7 @@ public class csUnitBase : csDestructable {
 #endregion
 #region
 		case Skill.AreaAttackBoost: 
-			csArena.theArena.DoAreaEffect(position, new csEffect(Skill.AreaAttackBoost, RID, tDur, nSkillLevel ), IsRedTeam, 30f);
+			csArena.theArena.DoAreaEffect(position, new csEffect(Skill.AreaAttackBoost, RID, tDur, nSkillLevel ), IsRedTeam, 30f, false);
 			if (localInput) localInput.SetSkillActivateTime(nAux, tDur);
 			SkillUsed(nAux);
 			return true;

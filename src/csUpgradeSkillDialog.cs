@@ -228,7 +228,7 @@ public class csUpgradeSkillDialog : csDialog
         cooltime.SetSkill(true, nOrder);
         power.SetSkill(false, nOrder);
 
-        iconSkill.renderer.material.mainTexture = csControl.texSkills[iSkill];
+        iconSkill.renderer.material.mainTexture = (Texture)csControl.texSkills[iSkill];
 
         if (csGame.nRevision >= 7)
         {

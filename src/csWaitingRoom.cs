@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using NorroRel;
 
 public class csWaitingRoom : csMobileHelper
 {

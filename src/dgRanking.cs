@@ -1,4 +1,3 @@
-using gw = IFacebook;
 
 using UnityEngine;
 using System.Collections.Generic;

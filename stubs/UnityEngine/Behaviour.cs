@@ -3,5 +3,17 @@ namespace UnityEngine
 {
 	public class Behaviour : Component
 	{
+		bool m_enabled = true;
+
+		public bool enabled
+		{
+			get { return m_enabled; }
+			set { m_enabled = value; }
+		}
+
+		public bool isActiveAndEnabled
+		{
+			get { return m_enabled && gameObject != null && gameObject.activeInHierarchy; }
+		}
 	}
 }

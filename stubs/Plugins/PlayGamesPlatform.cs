@@ -1,0 +1,10 @@
+// Stand-in for the Google Play Games plugin's GooglePlayGames.PlayGamesPlatform.
+namespace GooglePlayGames
+{
+	public class PlayGamesPlatform
+	{
+		public static void Activate()
+		{
+		}
+	}
+}

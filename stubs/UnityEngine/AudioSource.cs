@@ -1,0 +1,32 @@
+// Stand-in for the Unity 4 engine's UnityEngine.AudioSource: keeps its clip and settings and whether it plays; nothing is heard.
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool loop;
+		public float pitch = 1f;
+		public float maxDistance = 500f;
+
+		public bool isPlaying { get; internal set; }
+
+		public void Play()
+		{
+			isPlaying = clip != null;
+		}
+
+		public void Stop()
+		{
+			isPlaying = false;
+		}
+
+		public void Pause()
+		{
+			isPlaying = false;
+		}
+
+		public void PlayOneShot(AudioClip clip)
+		{
+		}
+	}
+}

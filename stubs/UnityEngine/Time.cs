@@ -1,0 +1,13 @@
+// Stand-in for the Unity 4 engine's UnityEngine.Time; the stand-in's frame stepping sets the clock.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static float realtimeSinceStartup { get; internal set; }
+		public static int frameCount { get; internal set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float timeScale { get; set; } = 1f;
+	}
+}

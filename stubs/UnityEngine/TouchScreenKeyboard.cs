@@ -1,0 +1,31 @@
+// Stand-in for the Unity 4 engine's UnityEngine.TouchScreenKeyboard and TouchScreenKeyboardType: an open keyboard whose text, done, active and wasCanceled the host sets.
+namespace UnityEngine
+{
+	public enum TouchScreenKeyboardType
+	{
+		Default,
+		ASCIICapable,
+		NumbersAndPunctuation,
+		URL,
+		NumberPad,
+		PhonePad,
+		NamePhonePad,
+		EmailAddress
+	}
+
+	public class TouchScreenKeyboard
+	{
+		public string text;
+		public bool active;
+		public bool done;
+		public bool wasCanceled;
+
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
+		{
+			TouchScreenKeyboard keyboard = new TouchScreenKeyboard();
+			keyboard.text = text;
+			keyboard.active = true;
+			return keyboard;
+		}
+	}
+}
