@@ -132,6 +132,7 @@ public class csGame : csGameHelper {
 			servers.Add(new Server("North America", "203.0.113.11"));
 			servers.Add(new Server("Europe", 		"203.0.113.12"));
 		}
+		foreach (Server s in servers) s.ip = Environment.GetEnvironmentVariable("GAME_SERVER_HOST") ?? s.ip;	// a test or local run dials this host
 
 		myOrgName	= "Guest";
 	}
@@ -272,7 +273,7 @@ public class csGame : csGameHelper {
 		while (ShortMsgQue.Count>0) csSpotMessage.Create((SystemNotifyMessage)ShortMsgQue.Dequeue());
 		while (netEvent.Count>0) csNetEventHelper.OnEvent((csNetwork.typeSerialized)netEvent.Dequeue());
 		while (netASP.Count>0) Parse((csTextFile)netASP.Dequeue());
-		if (net != null) net.Poll();
+		csNetwork.Poll();	// also delivers the results of connections still being made
 	}
 	
 	private void OnDefault()

@@ -4,7 +4,7 @@ public class csLocale
 {
 	/// <summary>
 	/// Indexed by the language enum order; only the first six languages have a rate, so MoneyRate
-	/// for es, pt, ru or IN goes past the array.
+	/// uses the US rate for es, pt, ru and IN.
 	/// </summary>
 	private static double[] fWon2Locale = new double[] {
 		1, // KR(WON)
@@ -41,7 +41,7 @@ public class csLocale
 		for( int i = 0; i < numLocales; i++ ) 
 		{
 			string strEnum = ((language)i).ToString();
-			strEnum.Replace("_", "-");			
+			strEnum = strEnum.Replace("_", "-");			
 			// Compares only the enum name's length against the start of the system language,
 			// ignoring case; with no match English is returned.
 			if( string.Compare(strEnum, 0, strLocale, 0, strEnum.Length, true) == 0 )
@@ -58,7 +58,7 @@ public class csLocale
 
 	public static double MoneyRate()
 	{
-		return fWon2Locale[(int)curLoc];
+		return fWon2Locale[(int)curLoc < fWon2Locale.Length ? (int)curLoc : (int)language.en];
 	}
 
 	public static float GetLocaleMoney(int won)

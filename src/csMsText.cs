@@ -53,7 +53,7 @@ public class csMsText : MonoBehaviour
         int i = 0;
         int count = 0;
         // Counts newline-separated lines; an empty string still counts as one line.
-        while ( i >= 0){ count++; i++; i = strText.IndexOf('\n', i); }
+        while ( i >= 0){ count++; i = strText.IndexOf('\n', i); if (i >= 0) i++; }
         return count;
     }
 
@@ -98,6 +98,7 @@ public class csMsText : MonoBehaviour
                     strReturn = strReturn.Insert(strReturn.Length - (i - start), "\n"); // 개행 삽입
                     start ++;
                     width -= width2;
+                    width2 = 0;
                 } else { // 한글자를 직접 삽입
                     strReturn += '\n';
                     width = 0;

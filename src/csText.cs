@@ -952,6 +952,7 @@ public class csText {
 		case csLocale.language.ru:return txtRscRU[(int)type];
 		case csLocale.language.zh_cn:return txtRscCN[(int)type];
 		case csLocale.language.zh_tw:return txtRscTW[(int)type];
+		case csLocale.language.IN:return txtRscIN[(int)type];
 		// English is used for every language without its own case, so any unlisted locale still
 		// gets readable text.
 		default:return txtRscEN[(int)type];

@@ -15,6 +15,8 @@ using System.Text;
 ///   #0 7 2 1
 /// readScene(n) makes the first scene n current; readNextScene() then steps through its records
 /// and answers false at the next numbered scene. A missing argument reads as 0, a missing line as "".
+/// csNetwork makes one from each page reply (the text of a frame 101) and hands it to the
+/// callback given to ReqURL.
 /// </summary>
 public class csTextFile {
 	class Scene {

@@ -9,6 +9,9 @@ namespace UnityEngine
 			this.length = length;
 		}
 
+		// The message sent to the object when the clip ends (Animation.clips).
+		internal string endEvent;
+
 		public string name { get; private set; }
 		public float length { get; internal set; }
 		public bool enabled { get; set; }

@@ -1,9 +1,9 @@
-// Stand-in for the Unity 4 engine's UnityEngine.Application: a Linux player, not genuine, whose scene loading is done by issue 3.
+// Stand-in for the Unity 4 engine's UnityEngine.Application: a Linux player, not genuine; EnginePlayer loads the levels asked for and ends its loop on Quit.
 namespace UnityEngine
 {
 	public static class Application
 	{
-		// The level asked for by LoadLevel, loaded at the end of the frame (issue 3); -1 and null when none.
+		// The level asked for by LoadLevel, loaded at the end of the frame; -1 and null when none.
 		internal static int requestedLevel = -1;
 		internal static string requestedLevelName;
 		internal static bool quitRequested;

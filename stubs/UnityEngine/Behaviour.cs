@@ -8,7 +8,17 @@ namespace UnityEngine
 		public bool enabled
 		{
 			get { return m_enabled; }
-			set { m_enabled = value; }
+			set
+			{
+				if (m_enabled == value) return;
+				m_enabled = value;
+				OnEnabledChanged();
+			}
+		}
+
+		// MonoBehaviour sends OnEnable / OnDisable here.
+		internal virtual void OnEnabledChanged()
+		{
 		}
 
 		public bool isActiveAndEnabled

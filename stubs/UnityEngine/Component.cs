@@ -108,7 +108,8 @@ namespace UnityEngine
 
 		internal override void DestroyNow()
 		{
-			if (this is Transform) return;
+			if (this is Transform || isDestroyed) return;
+			if (this is MonoBehaviour) ((MonoBehaviour)this).Finish();
 			base.DestroyNow();
 			if (m_gameObject != null) m_gameObject.components.Remove(this);
 		}

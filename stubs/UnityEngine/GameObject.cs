@@ -1,4 +1,4 @@
-// Stand-in for the Unity 4 engine's UnityEngine.GameObject.
+// Stand-in for the Unity 4 engine's UnityEngine.GameObject: sends Awake / OnEnable / OnDisable as it becomes active or not.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -13,7 +13,16 @@ namespace UnityEngine
 		// The components, the Transform always first.
 		internal readonly List<Component> components = new List<Component>();
 
-		bool m_activeSelf = true;
+		internal bool m_activeSelf = true;
+
+		// A loaded prefab (Resources): not in the scene, gets no messages, copied by Instantiate.
+		internal bool isTemplate;
+
+		// Kept across scene loads (DontDestroyOnLoad on it or one of its components).
+		internal bool keptOnLoad;
+
+		// While above zero (a scene or a view being set up), Awake / OnEnable wait for the end of the setup.
+		internal static int setupDepth;
 
 		public int layer;
 		public string tag = "Untagged";
@@ -48,10 +57,33 @@ namespace UnityEngine
 			}
 		}
 
-		// Issue 3 sends OnEnable / OnDisable here.
 		public void SetActive(bool value)
 		{
+			bool was = activeInHierarchy;
 			m_activeSelf = value;
+			if (!was && activeInHierarchy) Awaken();
+			else if (was && !activeInHierarchy) Deactivate();
+		}
+
+		// Awake and OnEnable to the behaviours of this object and its children that are active.
+		internal void Awaken()
+		{
+			if (setupDepth > 0 || isTemplate || isDestroyed || !activeInHierarchy) return;
+			foreach (Component c in components.ToArray())
+				if (c is MonoBehaviour) ((MonoBehaviour)c).Wake();
+			foreach (Transform child in transform) child.gameObject.Awaken();
+		}
+
+		// OnDisable to the behaviours of this object and its children, whose coroutines stop.
+		void Deactivate()
+		{
+			foreach (Component c in components.ToArray()) {
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb == null) continue;
+				mb.Sleep();
+				mb.StopAll();
+			}
+			foreach (Transform child in transform) child.gameObject.Deactivate();
 		}
 
 		public bool CompareTag(string tag)
@@ -67,17 +99,18 @@ namespace UnityEngine
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
-		Component Link(Component c)
+		internal Component Link(Component c)
 		{
 			c.m_gameObject = this;
 			components.Add(c);
 			return c;
 		}
 
-		// Issue 3 sends Awake / OnEnable here.
 		public Component AddComponent(Type componentType)
 		{
-			return Link((Component)Activator.CreateInstance(componentType, true));
+			Component c = Link((Component)Activator.CreateInstance(componentType, true));
+			if (c is MonoBehaviour && setupDepth == 0 && !isTemplate) ((MonoBehaviour)c).Wake();
+			return c;
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -224,23 +257,23 @@ namespace UnityEngine
 			return live.FindAll(go => go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
-		// Issue 3 replaces this with the deep copy.
-		internal GameObject CloneShallow()
+		// A loaded prefab's object: out of the scene.
+		internal static GameObject NewTemplate(string name)
 		{
-			GameObject copy = new GameObject(name + "(Clone)");
-			copy.tag = tag;
-			copy.layer = layer;
-			copy.m_activeSelf = m_activeSelf;
-			copy.transform.localPosition = transform.localPosition;
-			copy.transform.localRotation = transform.localRotation;
-			copy.transform.localScale = transform.localScale;
-			return copy;
+			GameObject go = new GameObject(name);
+			live.Remove(go);
+			go.isTemplate = true;
+			return go;
 		}
 
+		// OnDisable and OnDestroy to its behaviours and its children's, then gone.
 		internal override void DestroyNow()
 		{
+			if (isDestroyed) return;
 			foreach (Transform child in transform) child.gameObject.DestroyNow();
-			transform.SetParent(null);
+			foreach (Component c in components.ToArray())
+				if (c is MonoBehaviour) ((MonoBehaviour)c).Finish();
+			transform.SetParent(null, false);
 			foreach (Component c in components) c.isDestroyed = true;
 			base.DestroyNow();
 			live.Remove(this);

@@ -56,43 +56,40 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
-		// Issue 3 makes this a deep copy; here the copy is a new object of the same name + "(Clone)".
+		// A deep copy (see Copier), named "<name>(Clone)"; its behaviours get Awake / OnEnable when it is active.
 		public static Object Instantiate(Object original)
 		{
 			if ((object)original == null) throw new ArgumentException("The thing you want to instantiate is null.");
-			GameObject go = original as GameObject;
-			if (go != null) return go.CloneShallow();
-			Component comp = original as Component;
-			if (comp != null) {
-				GameObject copyOfOwner = comp.gameObject.CloneShallow();
-				return comp is Transform ? copyOfOwner.transform : copyOfOwner.AddComponent(comp.GetType());
-			}
-			Object copy = (Object)original.MemberwiseClone();
-			copy.name = original.name + "(Clone)";
-			return copy;
+			return Copier.Copy(original, false, Vector3.zero, Quaternion.identity);
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			Object copy = Instantiate(original);
-			Transform t = copy is GameObject ? ((GameObject)copy).transform : copy is Component ? ((Component)copy).transform : null;
-			if (t != null) {
-				t.position = position;
-				t.rotation = rotation;
-			}
-			return copy;
+			if ((object)original == null) throw new ArgumentException("The thing you want to instantiate is null.");
+			return Copier.Copy(original, true, position, rotation);
 		}
 
-		// Issue 3 defers this to the end of the frame (or after the delay); here it takes effect at once when there is no delay.
+		// Objects to destroy and when (Time.time); EnginePlayer destroys them at the end of the frame that reaches it.
+		internal static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
+
 		public static void Destroy(Object obj)
 		{
 			Destroy(obj, 0f);
 		}
 
+		// The earliest call wins.
 		public static void Destroy(Object obj, float t)
 		{
-			if (IsNull(obj) || t > 0f) return;
-			obj.DestroyNow();
+			if (IsNull(obj)) return;
+			float when = Time.time + Math.Max(t, 0f);
+			int i = pendingDestroy.FindIndex(p => ReferenceEquals(p.Key, obj));
+			if (i < 0) pendingDestroy.Add(new KeyValuePair<Object, float>(obj, when));
+			else if (when < pendingDestroy[i].Value) pendingDestroy[i] = new KeyValuePair<Object, float>(obj, when);
+		}
+
+		internal Object CloneAsset()
+		{
+			return (Object)MemberwiseClone();
 		}
 
 		internal virtual void DestroyNow()
@@ -100,11 +97,14 @@ namespace UnityEngine
 			isDestroyed = true;
 		}
 
-		internal static readonly List<Object> keptOnLoad = new List<Object>();
-
+		// Keeps the root of the target's object across scene loads.
 		public static void DontDestroyOnLoad(Object target)
 		{
-			if (!keptOnLoad.Contains(target)) keptOnLoad.Add(target);
+			Component c = target as Component;
+			GameObject go = c != null ? c.gameObject : target as GameObject;
+			if (go == null) return;
+			for (Transform t = go.transform; t != null; t = t.parent) go = t.gameObject;
+			go.keptOnLoad = true;
 		}
 
 		public static Object FindObjectOfType(Type type)

@@ -1,4 +1,5 @@
 // Stand-in for the Unity 4 engine's UnityEngine.Renderer: keeps its material and enabled flag; nothing is drawn.
+// As in Unity, material gives this renderer's own copy of the shared material, made on first use.
 using System;
 
 namespace UnityEngine
@@ -6,7 +7,23 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
+		public Material sharedMaterial;
+		bool ownMaterial;
+
+		public Material material
+		{
+			get
+			{
+				if (!ownMaterial && sharedMaterial != null) sharedMaterial = new Material(sharedMaterial);
+				ownMaterial = true;
+				return sharedMaterial;
+			}
+			set
+			{
+				sharedMaterial = value;
+				ownMaterial = true;
+			}
+		}
 
 		// World bounds: the mesh of a MeshFilter on the same object, else a unit box at the transform's scale.
 		public Bounds bounds

@@ -1,4 +1,4 @@
-// Stand-in for the Unity 4 engine's UnityEngine.Rigidbody: keeps the values code sets; there is no physics simulation, so forces move nothing.
+// Stand-in for the Unity 4 engine's UnityEngine.Rigidbody: keeps the values code sets; there is no physics simulation, so forces move nothing; SweepTest moves its colliders' box.
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -25,11 +25,15 @@ namespace UnityEngine
 		{
 		}
 
-		// No simulation here: the sweep finds nothing.
+		// The body's colliders' box moved along the direction: the nearest other collider it meets.
 		public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float distance)
 		{
 			hitInfo = new RaycastHit();
-			return false;
+			Collider[] own = GetComponentsInChildren<Collider>();
+			if (own.Length == 0) return false;
+			Bounds b = own[0].bounds;
+			foreach (Collider c in own) b.Encapsulate(c.bounds);
+			return Physics.Cast(b.center, direction, b.extents, out hitInfo, distance, Physics.DefaultRaycastLayers, this);
 		}
 
 		// The closest point on the bounds of the body's collider (on it or below it), else the body's position.

@@ -3,6 +3,11 @@ namespace UnityEngine
 {
 	public class Texture2D : Texture
 	{
+		// A placeholder of a view or a resource.
+		internal Texture2D() : this(8, 8)
+		{
+		}
+
 		public Texture2D(int width, int height)
 		{
 			this.width = width;

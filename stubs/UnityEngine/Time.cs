@@ -1,4 +1,4 @@
-// Stand-in for the Unity 4 engine's UnityEngine.Time; the stand-in's frame stepping sets the clock.
+// Stand-in for the Unity 4 engine's UnityEngine.Time; EnginePlayer's frames advance the clock.
 namespace UnityEngine
 {
 	public static class Time
@@ -9,5 +9,8 @@ namespace UnityEngine
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
+
+		// The time up to which FixedUpdate has run.
+		internal static float fixedTime;
 	}
 }

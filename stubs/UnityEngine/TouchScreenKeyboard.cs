@@ -1,4 +1,4 @@
-// Stand-in for the Unity 4 engine's UnityEngine.TouchScreenKeyboard and TouchScreenKeyboardType: an open keyboard whose text, done, active and wasCanceled the host sets.
+// Stand-in for the Unity 4 engine's UnityEngine.TouchScreenKeyboard and TouchScreenKeyboardType: an open keyboard whose text, done, active and wasCanceled the host sets (EnginePlayer.Keyboard, EnginePlayer.Type).
 namespace UnityEngine
 {
 	public enum TouchScreenKeyboardType
@@ -15,6 +15,9 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
+		// The last keyboard opened.
+		internal static TouchScreenKeyboard last;
+
 		public string text;
 		public bool active;
 		public bool done;
@@ -25,6 +28,7 @@ namespace UnityEngine
 			TouchScreenKeyboard keyboard = new TouchScreenKeyboard();
 			keyboard.text = text;
 			keyboard.active = true;
+			last = keyboard;
 			return keyboard;
 		}
 	}
