@@ -1,8 +1,8 @@
 // Stand-in only (Unity does this inside Object.Instantiate): the deep copy of a GameObject and what its components serialize.
 //
 // The copy has the original's children and components. A component's public fields are copied as Unity serializes them:
-// numbers, text, enums, engine structs (vectors, colours, rects), engine objects, arrays and lists of these, and
-// [Serializable] classes field by field; other fields (delegates, dictionaries, readonly ones) keep the new component's
+// numbers, text, enums, engine structs (vectors, colours, rects), engine objects, arrays and lists of these, and the
+// project's [Serializable] classes field by field; other fields (delegates, dictionaries, readonly ones) keep the new component's
 // defaults. A reference to a GameObject, Transform or component inside the original points to the matching one in the
 // copy; other references stay. A Behaviour's enabled flag and each object's name, tag, layer, active flag and local
 // position, rotation and scale are copied too.
@@ -72,7 +72,7 @@ namespace UnityEngine
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && Serialized(t.GetElementType());
 			if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serialized(t.GetGenericArguments()[0]);
-			if (t.Namespace == "UnityEngine") return true;
+			if (t.Namespace == "UnityEngine") return t.IsValueType;
 			return t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 		}
 

@@ -11,8 +11,8 @@
 // Application.Quit was called (HasQuit). A frame: Time advances (deltaTime = dt x timeScale), the next queued input applies, Start
 // goes to new behaviours, FixedUpdate runs once per fixedDeltaTime of game time, then Update, the coroutines and invokes that are
 // due, animations, LateUpdate, OnGUI (its controls written to GuiText), the coroutines waiting for the end of the frame, the
-// Destroy calls that are due, a requested scene load and, after Quit, OnApplicationQuit. A script's exception is logged and kept
-// in Errors, and the frame goes on, as in Unity.
+// Destroy calls that are due, a requested scene load and, after Quit, OnApplicationQuit and PlayerPrefs.Save (Unity saves on
+// quit). A script's exception is logged and kept in Errors, and the frame goes on, as in Unity.
 //
 // Input: Touch(point) queues a frame with a finger down at a screen point (pixels from the bottom left) and one with it lifted;
 // TouchBegin / TouchMove / TouchEnd queue one frame each; Tap(gameObject) touches the centre of its collider as Camera.main sees
@@ -135,8 +135,9 @@ namespace UnityEngine
 				if (index >= 0 && index < Scenes.Length) Load(index);
 				else Debug.LogError("Level '" + (name ?? index.ToString()) + "' couldn't be loaded because it has not been added to the build settings.");
 			}
-			if (HasQuit)
-				foreach (MonoBehaviour mb in Behaviours()) mb.Send("OnApplicationQuit");
+			if (!HasQuit) return;
+			foreach (MonoBehaviour mb in Behaviours()) mb.Send("OnApplicationQuit");
+			PlayerPrefs.Save();
 		}
 
 		// The enabled behaviours of the active objects.

@@ -13,7 +13,7 @@
 //   scale), tag, layer or active.
 // - A line starting with '+' after its tabs continues the words of the object above. Blank lines and "//" lines are skipped.
 // - Values: numbers; true / false; enum names (A|B for flags); text, in "quotes" when it has spaces (\" \n \\ inside);
-//   (x,y[,z[,w]]) for vectors, rotations (Euler angles), colours (r,g,b[,a]) and rects (x,y,w,h); a comma list for an array or a
+//   (x,y[,z]) for vectors, rotations (Euler angles), colours (r,g,b[,a]) and rects (x,y,w,h); a comma list for an array or a
 //   List; {field=value ...} for an object of a [Serializable] class; #name or #name/child/path for an object of this view (the
 //   GameObject, its Transform or its component of the field's type); @path for another resource; null; an empty value for an
 //   empty list or text. A bare word in an art field (texture, material, sound, font, skin, clip...) is a blank of the field's
@@ -137,14 +137,14 @@ namespace UnityEngine
 			Type found;
 			if (types.TryGetValue(name, out found) && found != null) return found;
 			found = Type.GetType("UnityEngine." + name);
-			if (found == null)
-				foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-					if ((found = asm.GetType(name)) != null) break;
 			if (found == null) {
+				// The game's assembly and the plugins it uses may not be loaded yet.
 				try {
-					found = Assembly.Load("Assembly-CSharp").GetType(name);
+					foreach (AssemblyName a in Assembly.Load("Assembly-CSharp").GetReferencedAssemblies()) Assembly.Load(a);
 				} catch (Exception) {
 				}
+				foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+					if ((found = asm.GetType(name)) != null) break;
 			}
 			if (found != null && !baseType.IsAssignableFrom(found)) found = null;
 			types[name] = found;

@@ -72,6 +72,7 @@ public class NetworkTests : IDisposable
 		Assert.Equal("Guest" + a.RID, csGame.my.Name);
 		Assert.Equal(1000, csGame.my.Gold);
 		Assert.Equal(7, csGame.nRevision);
+		Assert.Equal(1, csGame.my.nRank);
 		Assert.Equal(500, csItemHelper.GetInfo(0).nGold);
 	}
 
