@@ -150,9 +150,8 @@ public class csAccountPage : csMobileHelper
 			csGame.StoreUserData();
 
 			csGame.theGame.ShowWait(true);
-			// strName is left untouched here, so OnDestroy may send the previously typed name
-			// again.
-			csGame.my.Name = "Guest";
+			// strName is also set so OnDestroy does not push the old name back over "Guest".
+			csGame.my.Name = strName = "Guest";
 			
 			csGame.theGame.UpdateName(
 				(int error)=>

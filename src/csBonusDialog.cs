@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The bonus (star) dialog of the garage. The server reports the stars and the seconds to the next
-/// bonus turn through SetBonusTime.
+/// The bonus (star) dialog of the garage: the stars and the time to the next bonus turn, which the
+/// server reports through SetBonusTime (login and every info reply) and which counts down here.
 /// </summary>
 public class csBonusDialog : csDialog
 {
@@ -11,6 +11,10 @@ public class csBonusDialog : csDialog
 
 	public static int nStar = 0;
 	public static float fLeftTimeNextTurn = 0;
+	static float tReported = 0;
+
+	public csMsText txtStar;
+	public csMsText txtTime;
 
 	public static csDialog Create(MonoBehaviour root)
 	{
@@ -24,10 +28,31 @@ public class csBonusDialog : csDialog
 	{
 		csBonusDialog.nStar = nStar;
 		csBonusDialog.fLeftTimeNextTurn = fLeftTimeNextTurn;
+		tReported = Time.realtimeSinceStartup;
 	}
 
+	/// <summary>Seconds left to the next bonus turn, counted from the last report.</summary>
+	public static float LeftTime()
+	{
+		return Mathf.Max(0f, fLeftTimeNextTurn - (Time.realtimeSinceStartup - tReported));
+	}
+
+	/// <summary>The next bonus turn has come: the wait the server reported has run out.</summary>
 	public static bool IsCompleted()
 	{
-		throw new NotImplementedException("issue 5: csBonusDialog.IsCompleted: when the bonus counts as completed is not in the code");
+		return LeftTime() <= 0f;
+	}
+
+	public override void Start()
+	{
+		base.Start();
+		msMsg.UpdateText(csText.get(csText.Type.FB_FEED_INFO));
+	}
+
+	public void Update()
+	{
+		int nLeft = Mathf.CeilToInt(LeftTime());
+		txtStar.UpdateText("x " + nStar);
+		txtTime.UpdateText(string.Format(csText.get(csText.Type.FB_BONUSTIME), nLeft / 3600, nLeft / 60 % 60, nLeft % 60));
 	}
 }

@@ -189,7 +189,7 @@ public class csDealer : csUnitBase
 			// Time left times 5 gives the number of missile slots still due, so one missile fires
 			// each time 0.2 s passes. Example: 0.39 s left gives 1.95, so with 3 missiles waiting,
 			// one fires now.
-			float tLeft = (napalm.tDuration-Time.realtimeSinceStartup)*5.0f;
+			float tLeft = napalm.tDuration*5.0f;
 			while (tLeft<nNapalmLeft && nNapalmLeft>0)
 			{
 				ExhaleNapalm(--nNapalmLeft);

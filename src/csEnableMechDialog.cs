@@ -1,8 +1,10 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// Shown in the garage in place of the skill slots when the focused mech is not yet enabled.
+/// Shown in the garage in place of the skill slots when the focused mech is not yet enabled: what
+/// the mech is and what enabling it costs. Enabling buys the mech with gold, as the garage buys
+/// the first one, and equips its default skills; a short balance gets csGame's "not enough gold"
+/// dialog.
 /// </summary>
 public class csEnableMechDialog : csDialog
 {
@@ -18,8 +20,20 @@ public class csEnableMechDialog : csDialog
 		return dlg;
 	}
 
+	public override void Start()
+	{
+		base.Start();
+		msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITINFO).Split('/')[idMech]);
+		msMsg.UpdateText(string.Format(csText.get(csText.Type.GARAGE_UNAVAILABLE), csItemHelper.GetInfo(idMech).nGold));
+	}
+
 	public override bool OnClick(int idButton, object param)
 	{
-		throw new NotImplementedException("issue 5: csEnableMechDialog.OnClick: how a mech is enabled (price, request) is not in the code");
+		csGame.theGame.ShowWait(true);
+		csGame.theGame.RequestItemPurchaseWithGold(idMech, delegate(int idItem) {
+			if (idItem >= 0) csGarage.theGarage.ResetSkillDefault();
+			else csGame.theGame.ShowWait(false);
+		});
+		return true;
 	}
 }

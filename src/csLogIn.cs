@@ -186,10 +186,7 @@ public class csLogIn : csMobileHelper {
 			{
 				csIntro.bServerSelect	= true;
 			}
-			else
-			{
-				SetButton(true);
-			}
+			SetButton(true);	// also with a server choice pending: Update opens the list only for the store's own sign-in
 		}
 		else {
 			bAutoLogin		= true;

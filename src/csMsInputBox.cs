@@ -119,11 +119,13 @@ public class csMsInputBox : csMobileHelper
 			{
 				// Cancel restores the last committed text, discarding the edit.
 				strMaking = msText.strText;
+				editing = null;		// handled here, so CloseKeyboard does not commit (and report) the text again
 				CloseKeyboard();
 			}
 			else if( keyboard.done )
 			{
 				UpdateText();
+				editing = null;
 				CloseKeyboard();
 			}
 		}

@@ -139,6 +139,7 @@ public class csNuker : csUnitBase
         GameObject go = Instantiate(csArena.ResourceLoad("Units/Projectile/", "pfNuclearMissile") as GameObject) as GameObject;
         // Layers 13 and 14 separate the two teams' projectiles.
         go.layer = IsRedTeam? 13: 14;
+        go.transform.parent = tMissilePod;
         go.transform.position = tMissilePod.position;
         go.transform.localRotation = Quaternion.identity;
         csNuclearMissile cnm = go.GetComponent<csNuclearMissile>();

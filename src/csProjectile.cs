@@ -1,15 +1,16 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// A pooled bullet (pfBullet, tag "Reusable"): flies from the muzzle, hits a unit through
-/// csDestructable.OnHit and goes back to csArena's pool. Base of csGuidedMissile. The flight, the
-/// hit and the pooling are issue 13.
+/// A pooled bullet (pfBullet, tag "Reusable"): flies straight from the muzzle at velocity for
+/// tLife seconds, hits what its team's bullets hit (the other team's units and buildings, the
+/// ground) within the frame's travel plus radius, hands a unit the hit through
+/// csDestructable.OnHit and goes back to csArena's pool (inactive). Base of csGuidedMissile.
 /// </summary>
 public class csProjectile : csMobileHelper {
 	public float velocity;
-	public float tAlive;
+	public float tAlive;					// seconds since Resume
+	public float tLife = 2;					// seconds it flies before going back to the pool
 	public float radius;
 	public float dmg_width;
 	public float dmg_height;
@@ -20,35 +21,71 @@ public class csProjectile : csMobileHelper {
 	public bool bReflected;
 	public Vector3 posContact;
 
+	bool bBounced;							// reflected by the unit it has just hit
+
 	public virtual void SetMaxSpeed(float fNewSpeed) {
-		throw new NotImplementedException("issue 13: projectile flight (maximum speed)");
+		velocity = fNewSpeed;
 	}
 
 	public virtual void Pause() {
-		throw new NotImplementedException("issue 13: projectile back to the pool");
+		gameObject.SetActive(false);
 	}
 
 	public virtual void Resume() {
-		throw new NotImplementedException("issue 13: projectile out of the pool");
+		tAlive = 0;
+		bReflected = false;
+		gameObject.SetActive(true);
 	}
 
 	public virtual void Update() {
-		throw new NotImplementedException("issue 13: projectile flight");
+		tAlive += Time.deltaTime;
+		if (tAlive > tLife) {
+			Pause();
+			return;
+		}
+		float mv = velocity * Time.deltaTime;
+		// Red bullets (13) hit blue units (12) and buildings (17), blue bullets (14) red ones (11, 16); both hit the ground (15).
+		int layerMask = gameObject.layer == (int)csUnitBase.Layer.RedBullet ? (1 << 12 | 1 << 17 | 1 << 15) : (1 << 11 | 1 << 16 | 1 << 15);
+		RaycastHit hit;
+		if (Physics.Raycast(transform.position, transform.forward, out hit, mv + radius, layerMask)) {
+			posContact = transform.position = hit.point;
+			OnCollide(hit.collider.gameObject);
+		} else transform.Translate(Vector3.forward * mv, Space.Self);
 	}
 
+	/// <summary>Flies back the way it came, now the reflecter's bullet.</summary>
 	public virtual void reflected(csUnitBase reflecter) {
-		throw new NotImplementedException("issue 13: projectile reflected back to its launcher");
+		bReflected = bBounced = true;
+		ridFrom = reflecter.RID;
+		gameObject.layer = reflecter.IsRedTeam ? (int)csUnitBase.Layer.RedBullet : (int)csUnitBase.Layer.BlueBullet;
+		transform.rotation = Quaternion.LookRotation(-transform.forward);
 	}
 
 	protected virtual void OnCollide(GameObject go) {
-		throw new NotImplementedException("issue 13: projectile hit");
+		ShowHitEffect();
+		bBounced = false;
+		for (Transform t = go.transform; t != null; t = t.parent) {
+			csDestructable target = t.GetComponent<csDestructable>();
+			if (target == null) continue;
+			target.OnHit(this);
+			break;
+		}
+		if (bBounced) return;
+		if (detachChildOnCollide) RemoveTrailSmooth();
+		Pause();
 	}
 
+	/// <summary>Leaves the children (the trail) behind to fade out.</summary>
 	protected virtual void RemoveTrailSmooth() {
-		throw new NotImplementedException("issue 13: detach the trail on a hit");
+		Transform[] children = new Transform[transform.childCount];
+		for (int i = 0; i < children.Length; i++) children[i] = transform.GetChild(i);
+		foreach (Transform t in children) {
+			t.parent = null;
+			Destroy(t.gameObject, 1f);
+		}
 	}
 
 	protected void ShowHitEffect() {
-		throw new NotImplementedException("issue 13: hit effect (pfHit)");
+		if (pfHit != null) Destroy(Instantiate(pfHit, transform.position, transform.rotation), 2f);
 	}
 }

@@ -1,11 +1,11 @@
-using System;
 using System.IO;
 using UnityEngine;
 
 /// <summary>
 /// A component that owns a sync stream in a match: the unit state (csSyncObject) or the local
-/// player's control (csControl, syncType 4). The sender commits its state through SyncWrite; the
-/// peers read it back. The roles are plain and work now; the commit itself is issue 12.
+/// player's control (csControl, syncType 4). The sender commits its state through SyncWrite every
+/// constSyncDuration seconds when IsSyncRequired (at once after ExpireSync, always when forced);
+/// the room gets it through csNetEventHelper.SyncObject and the peers read it back.
 /// </summary>
 public class csSyncBase : csMobileHelper {
 	public int RID;
@@ -13,8 +13,9 @@ public class csSyncBase : csMobileHelper {
 
 	protected int syncType = (int)csNetEventHelper.NetEvent.NetStream;
 	protected csSyncBase syncRoot;		// set by EnableSync (units) or csControl.InstallUnit
-	protected float constSyncDuration;	// seconds between commits
+	protected float constSyncDuration = 0.25f;	// seconds between commits
 	protected bool isSyncPaused;
+	float tNextCommit;					// Time.time of the next commit allowed
 
 	public bool isSyncObject { get { return syncRoot != null; } }
 	public bool isSyncSender { get { return isSyncObject && !isClient; } }
@@ -30,23 +31,32 @@ public class csSyncBase : csMobileHelper {
 
 	/// <summary>Lets the next _CommitSync go out without waiting for constSyncDuration.</summary>
 	public void ExpireSync() {
-		throw new NotImplementedException("issue 12: expire the commit timer of the sync stream");
+		tNextCommit = 0;
 	}
 
 	/// <summary>Sends the state through SyncWrite when IsSyncRequired (or always when bForce), then OnCommitted.</summary>
 	public void _CommitSync(bool bForce) {
-		throw new NotImplementedException("issue 12: commit the sync stream (csNetEventHelper.SyncObject with syncType)");
+		if (!isSyncSender || isSyncPaused) return;
+		if (!bForce && (Time.time < tNextCommit || !IsSyncRequired())) return;
+		MemoryStream ms = new MemoryStream();
+		BinaryWriter bw = new BinaryWriter(ms);
+		SyncWrite(ref bw);
+		csNetEventHelper.SyncObject(RID, (byte)syncType, ms.ToArray());
+		OnCommitted();
+		tNextCommit = Time.time + constSyncDuration;
+	}
+
+	public virtual void FixedUpdate() {
+		_CommitSync(false);
 	}
 
 	public virtual bool IsSyncRequired() {
-		throw new NotImplementedException("issue 12: tell whether the synced state changed since the last commit");
+		return false;
 	}
 
 	public virtual void OnCommitted() {
-		throw new NotImplementedException("issue 12: remember the committed state");
 	}
 
 	public virtual void SyncWrite(ref BinaryWriter bw) {
-		throw new NotImplementedException("issue 12: write the synced state");
 	}
 }

@@ -507,8 +507,7 @@ public class csUnitBase : csDestructable {
 	}
 	
 	public virtual bool DoAction(int nAux, Vector3 position) {
-		// Returns true even when nothing was used. Only CoolReset and unhandled skills return
-		// false.
+		// Returns true even when nothing was used. Only unhandled skills return false.
 		if (!IsAlive || nLeftAux[nAux] <= 0) return true;
 		float rPower= fAuxModifier[nAux];
 		float tDur = tmAuxEngage[nAux];
@@ -534,7 +533,7 @@ public class csUnitBase : csDestructable {
 			if (CoolReset(nAux, nSkillLevel)) {
 				SkillUsed(nAux);
 			} else PlayOneShot(sndIllegal);
-			return false;
+			return true;
 #endregion
 #region
 		case Skill.AreaAttackBoost: 

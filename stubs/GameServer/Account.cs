@@ -19,6 +19,7 @@ public class Account
 	public uint SRDHK;
 	public int LastRank;						// the rank the previous rank query gave
 	public List<OwnedItem> Items = new List<OwnedItem>();
+	public int Researched = 0x030C30C3;		// bit mech * 6 + order: the skills researched, the first two of each mech from the start
 
 	public OwnedItem Item(int id)
 	{

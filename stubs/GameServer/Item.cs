@@ -7,12 +7,13 @@ namespace LocalServer;
 public class Item
 {
 	public int Id, Gold, MS, RequiredLevel;
+	public int Amount = 1;			// what one purchase adds: uses of a consumable, gold of a gold pack
 	public bool Consumable;
 	public string Title, Info;
 
 	/// <summary>
 	/// One item a line, tab separated: id, gold, MS, consumable (0/1), required level, title, info
-	/// ("\n" in the info is a line break). Blank lines and lines starting with '#' are skipped.
+	/// ("\n" in the info is a line break), amount (default 1). Blank lines and lines starting with '#' are skipped.
 	/// </summary>
 	public static List<Item> Load(string path)
 	{
@@ -28,6 +29,7 @@ public class Item
 			it.RequiredLevel = int.Parse(f[4]);
 			it.Title = f[5];
 			it.Info = f.Length > 6 ? f[6].Replace("\\n", "\n") : "";
+			if (f.Length > 7) it.Amount = int.Parse(f[7]);
 			items.Add(it);
 		}
 		return items;

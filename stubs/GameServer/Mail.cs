@@ -10,4 +10,5 @@ public class Mail
 	public string Text = "";
 	public DateTime Sent = DateTime.UtcNow;
 	public bool Read;
+	public bool InboxDeleted, SentDeleted;	// taken off the recipient's inbox / the sender's sent list
 }

@@ -11,6 +11,7 @@ public static class PagesAccount
 	/// <summary>
 	/// ACC_LogIn.asp?FB,UDID,FID,SV,MFID,GCM,Name,URL,TM,VN,BL → ASP 1. An unknown or empty UDID makes
 	/// a new account (an empty one also gets a new UUID, sent back). Older VN than MinVersion: ASP 117.
+	/// Arg 8 of scene 2 is the rewarded level, or for a market (TM) of 200 and up the researched skills.
 	/// </summary>
 	[Page("ACC_LogIn")]
 	static void LogIn(PageRequest p)
@@ -36,10 +37,10 @@ public static class PagesAccount
 		p.Session.Account = a;
 
 		int nOld = 0, nNew = 0;
-		foreach (Mail m in server.Mails) if (m.ToRID == a.RID) { if (m.Read) nOld++; else nNew++; }
+		foreach (Mail m in server.Mails) if (m.ToRID == a.RID && !m.InboxDeleted) { if (m.Read) nOld++; else nNew++; }
 		int secs = a.SecsNextStar();
 		p.Scene(1, 1, 0, REVISION, nOld, nNew);
-		p.Scene(2, a.RID, a.RP, a.Avatar, a.Exp, a.Win, a.Lose, a.Star, a.MS, a.RewardedLevel, secs, 0, a.UsedStar, a.Gold);
+		p.Scene(2, a.RID, a.RP, a.Avatar, a.Exp, a.Win, a.Lose, a.Star, a.MS, p.Int("TM") >= 200 ? a.Researched : a.RewardedLevel, secs, 0, a.UsedStar, a.Gold);
 		p.Line(a.Name);
 		p.Line(a.LOC);
 		p.Line(a.FID);
@@ -113,8 +114,8 @@ public static class PagesAccount
 	/// <summary>
 	/// The item reply csGame.parseItem reads: scene 1 result (negative: not enough, then scene 8
 	/// means MS and 9 gold), 8 MS, 9 gold, 100 the owned items (id, count, used; a mech's body is
-	/// its spec), and with the catalogue 101 (id, gold, MS, consumable, level; title line; info).
-	/// For the shop pages too.
+	/// its spec), 103 the owned consumables (id, count), and with the catalogue 101 (id, gold, MS,
+	/// consumable, level; title line; info). For the shop pages too.
 	/// </summary>
 	public static void ItemReply(PageRequest p, int nResult, bool bCatalogue)
 	{
@@ -123,10 +124,14 @@ public static class PagesAccount
 		p.Scene(8, a.MS);
 		p.Scene(9, a.Gold);
 		p.Scene(100);
+		List<OwnedItem> consumables = new List<OwnedItem>();
 		foreach (OwnedItem it in a.Items) {
+			if (p.Server.Catalogue.Exists(delegate(Item c) { return c.Id == it.Id && c.Consumable; })) { consumables.Add(it); continue; }
 			p.Record(it.Id, it.Count, it.Used);
 			if (it.Id < 5) p.Line(it.Info);
 		}
+		p.Scene(103);
+		foreach (OwnedItem it in consumables) p.Record(it.Id, it.Count);
 		if (!bCatalogue) return;
 		p.Scene(101);
 		foreach (Item it in p.Server.Catalogue) {
@@ -177,7 +182,8 @@ public static class PagesAccount
 	/// <summary>
 	/// INFO_Update.asp?Type&amp;Param... → ASP 3. Scene 1: 3, Type, 0, MS, stars, seconds to the next
 	/// star, used stars; scene 2: the value (arg 0) and the lines of the type; scene 9: gold, exp.
-	/// Types: 1 name, 4 purchased MS (no receipt: nothing credited), 8 avatar (body: its spec),
+	/// Types: 1 name, 4 purchased MS (no receipt: nothing credited), 8 avatar (body: its spec; the
+	/// mech keeps its skills in its count),
 	/// 9 bonus (Price gold, Param exp, MS), 10 training done, 11 use Param stars, 12 test for Param
 	/// stars, 13 level-up reward (level × 200 gold), 14 recommend count and bonus texts, 15 server
 	/// and invitation block.
@@ -197,7 +203,7 @@ public static class PagesAccount
 			lines.Add(a.Name);
 			break;
 		}
-		case 8:		a.Avatar = nParam; nValue = nParam; lines.Add(a.Spec);	break;
+		case 8:		a.Avatar = nParam; nValue = nParam; lines.Add(a.Spec); if (a.Item(nParam >> 24) != null) a.Item(nParam >> 24).Count = nParam & 0xffffff;	break;
 		case 9:		a.Exp += nParam; a.Gold += p.Int("Price"); a.MS += p.Int("MS"); nValue = a.Gold;	break;
 		case 11:	a.SecsNextStar(); if (a.Star >= nParam) { a.Star -= nParam; a.UsedStar += nParam; nValue = nParam; }	break;
 		case 12:	a.SecsNextStar(); nValue = a.Star >= nParam ? 1 : 0;	break;

@@ -1,4 +1,6 @@
 // Stand-in for the Unity 4 engine's UnityEngine.AudioSource: keeps its clip and settings and whether it plays; nothing is heard.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class AudioSource : Behaviour
@@ -9,6 +11,9 @@ namespace UnityEngine
 		public float maxDistance = 500f;
 
 		public bool isPlaying { get; internal set; }
+
+		// Stand-in only: the clips given to PlayOneShot, in order.
+		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
 		public void Play()
 		{
@@ -27,6 +32,7 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip)
 		{
+			oneShots.Add(clip);
 		}
 	}
 }

@@ -17,7 +17,9 @@
 // Input: Touch(point) queues a frame with a finger down at a screen point (pixels from the bottom left) and one with it lifted;
 // TouchBegin / TouchMove / TouchEnd queue one frame each; Tap(gameObject) touches the centre of its collider as Camera.main sees
 // it; TapGui(caption) touches the OnGUI control last written with that caption. Keyboard is the open on-screen keyboard (null
-// when none); Type(text) types into it and presses done. Reset() ends every object and starts the player over (for tests).
+// when none); Type(text) types into it and presses done. Collide(gameObject, other, point) does the engine's part of a contact.
+// Reset() ends every object and starts the player over (for tests);
+// ReloadPrefs() makes PlayerPrefs read their file again, as after a restart.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -251,6 +253,16 @@ namespace UnityEngine
 			return false;
 		}
 
+		// The engine's part of a contact (there is no physics here): OnCollisionEnter, with the other collider and the point, to
+		// the behaviours of the object.
+		public static void Collide(GameObject gameObject, Collider other, Vector3 point)
+		{
+			Collision c = new Collision();
+			c.collider = other;
+			c.contacts = new ContactPoint[] { new ContactPoint { point = point } };
+			gameObject.SendMessage("OnCollisionEnter", c, SendMessageOptions.DontRequireReceiver);
+		}
+
 		public static bool Type(string text)
 		{
 			TouchScreenKeyboard k = Keyboard;
@@ -259,6 +271,12 @@ namespace UnityEngine
 			k.done = true;
 			k.active = false;
 			return true;
+		}
+
+		// Forgets the PlayerPrefs read so far: the next read takes them from the file, as a program started again does.
+		public static void ReloadPrefs()
+		{
+			PlayerPrefs.Reload();
 		}
 
 		public static void Reset()

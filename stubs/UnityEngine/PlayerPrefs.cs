@@ -43,6 +43,12 @@ namespace UnityEngine
 			}
 		}
 
+		// Drops what was read, so the next read takes the file again (EnginePlayer.ReloadPrefs).
+		internal static void Reload()
+		{
+			values = null;
+		}
+
 		public static int GetInt(string key, int defaultValue)
 		{
 			object v;

@@ -11,6 +11,7 @@
 //   UnityEngine first for plain names like BoxCollider) and name=value words. A word with '=' sets a public field (or a property)
 //   of the component before it; before any component it sets the object's own pos, rot, scale (local position, Euler angles,
 //   scale), tag, layer or active.
+// - In a scene, "name: @path ..." is an instance of the prefab at Resources/path, named name; the words after it go on as above.
 // - A line starting with '+' after its tabs continues the words of the object above. Blank lines and "//" lines are skipped.
 // - Values: numbers; true / false; enum names (A|B for flags); text, in "quotes" when it has spaces (\" \n \\ inside);
 //   (x,y[,z]) for vectors, rotations (Euler angles), colours (r,g,b[,a]) and rects (x,y,w,h); a comma list for an array or a
@@ -77,7 +78,13 @@ namespace UnityEngine
 			List<GameObject> roots = new List<GameObject>();
 			List<Line> parents = new List<Line>();
 			foreach (Line l in lines) {
-				l.go = template ? GameObject.NewTemplate(l.name) : new GameObject(l.name);
+				if (!template && l.words.Count > 0 && l.words[0].StartsWith("@")) {
+					GameObject pf = Resources.Load(l.words[0].Substring(1)) as GameObject;
+					if (pf == null) throw Error(l.words[0], "no prefab at that path");
+					l.go = (GameObject)Object.Instantiate(pf);
+					l.go.name = l.name;
+					l.words.RemoveAt(0);
+				} else l.go = template ? GameObject.NewTemplate(l.name) : new GameObject(l.name);
 				while (parents.Count > 0 && parents[parents.Count - 1].depth >= l.depth) parents.RemoveAt(parents.Count - 1);
 				if (parents.Count > 0) l.go.transform.SetParent(parents[parents.Count - 1].go.transform, false);
 				else roots.Add(l.go);
