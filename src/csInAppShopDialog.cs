@@ -246,7 +246,7 @@ public class csInAppShopDialog : csDialog
 		csUnitBase unitFocused = csGarage.theGarage.unitFocused;
 		if (!csItemHelper.IsValid((int) unitFocused.unitTag)) return false;
 		// From revision 7 on, skins carry a level requirement checked against the unit's level.
-		if (csGame.nRevision >= 7 && csItemHelper.GetInfo(idItem).nRequiredLevel > unitFocused.info.Level())
+		if (csGame.nRevision >= 7 && csItemHelper.GetInfo(idItem).nRequiredLevel > csItemHelper.GetLevel(unitFocused.unitTag))
 			return false;
 
 		unitFocused.spec.SetSkinType(idItem, null);

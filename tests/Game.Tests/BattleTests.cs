@@ -100,15 +100,21 @@ Ground: pos=(0,-0.5,0) layer=15 BoxCollider size=(400,1,400)
 	public void Try()
 	{
 		Load();
-		csUnitBase mz = Unit(0, true, 1001, new Vector3(0, 0, -10));
+		csUnitBase dd = Unit(3, true, 1001, new Vector3(0, 0, -10));
 		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 10));
-		mz.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.LockDownShot, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
+		csUnitBase tk = Unit(2, false, 1003, new Vector3(10, 0, 10));
+		dd.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Scorch, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
 		EnginePlayer.Run(0.1f);
+		Console.WriteLine("DoAction " + dd.DoAction(0, dd.transform.position) + " left " + dd.nLeftAux[0]);
+		Stopwatch w = Stopwatch.StartNew();
+		int n = -1;
+		while (w.Elapsed.TotalSeconds < 3) {
+			EnginePlayer.Step(1f / 30f);
+			Thread.Sleep(10);
+			UnityEngine.Object[] ms = UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile));
+			if (ms.Length != n) { n = ms.Length; Console.WriteLine(w.ElapsedMilliseconds + " ms: missiles " + n + " left " + dd.nLeftAux[0]); }
+		}
+		Console.WriteLine("hl " + hl.health_point + " tk " + tk.health_point);
 		Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
-		Console.WriteLine("mz " + mz.health_point + " hl " + hl.health_point + " " + mz.nLeftAux[0]);
-		Console.WriteLine("DoAction " + mz.DoAction(0, mz.transform.position));
-		Until(delegate() { return hl.IsSuffering(csUnitBase.Skill.LockDownShot); }, 5);
-		Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
-		Console.WriteLine("mz " + mz.health_point + " hl " + hl.health_point + "/" + hl.armor_durability + " kin " + hl.rigidbody.isKinematic + " t " + Time.time + " target " + mz.unitTarget);
 	}
 }
