@@ -225,15 +225,16 @@ public static class PagesMail
 
 	/// <summary>
 	/// SEND_Invite.asp?tid&amp;r&amp;s&amp;title&amp;msg → ASP 7, scene 1: 7, the invited RID (0: nobody), line
-	/// its name. tid 0 picks a connected player who is in no room and does not block invitations.
-	/// The invitation itself goes out as a phone notification, which has no stand-in.
+	/// its name. Only a player in no room (connected or not) who does not block invitations is
+	/// invited; tid 0 picks a connected one. The invitation itself goes out as a phone notification,
+	/// which has no stand-in.
 	/// </summary>
 	[Page("SEND_Invite")]
 	static void Invite(PageRequest p)
 	{
 		int tid = p.Int("tid");
 		Account o = p.Server.FindAccount(delegate(Account x) {
-			return x != p.Account && (tid == 0 ? Where(p.Server, x) == 1 : x.RID == tid) && Where(p.Server, x) > 0 && x.Server < 100;
+			return x != p.Account && (tid == 0 ? Where(p.Server, x) == 1 : x.RID == tid && Where(p.Server, x) <= 1) && x.Server < 100;
 		});
 		p.Scene(1, INVITE, o == null ? 0 : o.RID);
 		if (o != null) p.Line(o.Name);
