@@ -23,8 +23,8 @@ public class csEnableMechDialog : csDialog
 	public override void Start()
 	{
 		base.Start();
-		msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITINFO).Split('/')[idMech]);
-		msMsg.UpdateText(string.Format(csText.get(csText.Type.GARAGE_UNAVAILABLE), csItemHelper.GetInfo(idMech).nGold));
+		msTitle.UpdateText(csText.get(csText.Type.GARAGE_UNITNAME).Split('/')[idMech]);
+		msMsg.UpdateText(csText.get(csText.Type.GARAGE_UNITINFO).Split('/')[idMech] + "\n" + string.Format(csText.get(csText.Type.GARAGE_UNAVAILABLE), csItemHelper.GetInfo(idMech).nGold));
 	}
 
 	public override bool OnClick(int idButton, object param)

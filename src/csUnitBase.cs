@@ -847,6 +847,7 @@ public class csUnitBase : csDestructable {
 		if (effects.Count > 0) for (int i=effects.Count-1; i>=0; --i) {
 			csEffect effect = (csEffect)effects[i];
 			OnRepeatedEffect(effect);
+			if (i >= effects.Count) break;	// it destroyed the unit, whose OnDestroyed ended every effect
 			if (effect.isExpired) {
 				effects.RemoveAt(i);
 				OnEndEffect (effect);

@@ -28,10 +28,12 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		P2: pos=(0,0,44)
 	Track1:
 		P0: pos=(-30,0,-40)
-		P1: pos=(-30,0,44)
+		P1: pos=(-30,0,20)
+		P2: pos=(0,0,44)
 	Track2:
 		P0: pos=(30,0,-40)
-		P1: pos=(30,0,44)
+		P1: pos=(30,0,20)
+		P2: pos=(0,0,44)
 Ground: pos=(0,-0.5,0) layer=15 BoxCollider size=(400,1,400)
 ";
 	csArena arena;
@@ -96,25 +98,52 @@ Ground: pos=(0,-0.5,0) layer=15 BoxCollider size=(400,1,400)
 		return true;
 	}
 
+	const string Homes = @"
+RedHome: pos=(0,8,-50) BoxCollider size=(6,6,6) csHome unitTag=Home bRedTeam=true RID=-1 GunPower=0 armor=5 matDefault=Home
++ typeAux=AreaDotRepair,Spawn,None pfMinion=@Units/Unit_MinionH Seal=#RedHome/Seal warfGate=#RedHome/Gate healEffect=#RedHome/Heal AudioSource
+	Seal:
+	Heal:
+	Gate: active=false pos=(0,-8,0) csRepeatEffect type=Score fRange=12 fHeight=15
+BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Home RID=-2 GunPower=0 armor=5 matDefault=Home
++ typeAux=AreaDotRepair,Spawn,None pfMinion=@Units/Unit_MinionH Seal=#BlueHome/Seal warfGate=#BlueHome/Gate healEffect=#BlueHome/Heal AudioSource
+	Seal:
+	Heal:
+	Gate: active=false pos=(0,-8,0) csRepeatEffect type=Score fRange=12 fHeight=15
+";
+
 	[Fact]
 	public void Try()
 	{
-		Load();
-		csUnitBase dd = Unit(3, true, 1001, new Vector3(0, 0, -10));
-		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 10));
-		csUnitBase tk = Unit(2, false, 1003, new Vector3(10, 0, 10));
-		dd.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Scorch, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
-		EnginePlayer.Run(0.1f);
-		Console.WriteLine("DoAction " + dd.DoAction(0, dd.transform.position) + " left " + dd.nLeftAux[0]);
-		Stopwatch w = Stopwatch.StartNew();
-		int n = -1;
-		while (w.Elapsed.TotalSeconds < 3) {
-			EnginePlayer.Step(1f / 30f);
-			Thread.Sleep(10);
-			UnityEngine.Object[] ms = UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile));
-			if (ms.Length != n) { n = ms.Length; Console.WriteLine(w.ElapsedMilliseconds + " ms: missiles " + n + " left " + dd.nLeftAux[0]); }
+		GameServer server = new GameServer();
+		server.Start(0);
+		try {
+			Load();
+			csNetwork netA = new csNetwork(), netB = new csNetwork();
+			netA.Connect(0, "127.0.0.1", server.Port, csGame.theGame.OnConnected, null);
+			List<csNetwork.typeSerialized> got = new List<csNetwork.typeSerialized>();
+			netB.Connect(0, "127.0.0.1", server.Port, delegate(csNetwork c, bool ok) {}, null);
+			netB.cbTalk = delegate(int idFrom, byte type, byte[] data) { got.Add(new csNetwork.typeSerialized(idFrom, type, data)); };
+			Console.WriteLine("connected " + Until(delegate() { return csGame.net == netA && netB.isConnected(); }));
+			csNetEventHelper.net = netA;
+			csUnitBase mine = Unit(0, true, 1001, new Vector3(0, 0, -10), true);
+			csUnitBase other = Unit(4, false, 1002, new Vector3(0, 0, 10), true);
+			mine.bAutoFire = other.bAutoFire = false;
+			EnginePlayer.Run(0.1f);
+			mine.OnDamage(1002, 30, 1);
+			mine.transform.position = new Vector3(5, 0, -20);
+			mine.rigidbody.velocity = new Vector3(0, 0, 4);
+			EnginePlayer.Run(0.5f);
+			Console.WriteLine("until " + Until(delegate() { return got.Exists(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == 3 && x.Length > 20; }); }));
+			foreach (csNetwork.typeSerialized x in got) Console.WriteLine("  got " + x.idFrom + " " + x.idSub + " " + x.Length);
+			csNetwork.typeSerialized last = got.FindLast(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == 3; });
+			netB.Sync(1002, 3, last.szStream);
+			Console.WriteLine("until " + Until(delegate() { return other.health_point == mine.health_point; }));
+			EnginePlayer.Run(0.5f);
+			Console.WriteLine("mine " + mine.transform.position + " hp " + mine.health_point + " other " + other.transform.position + " hp " + other.health_point + " v " + other._velocity);
+			Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
+			netA.Disconnect(); netB.Disconnect();
+		} finally {
+			server.Stop();
 		}
-		Console.WriteLine("hl " + hl.health_point + " tk " + tk.health_point);
-		Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
 	}
 }

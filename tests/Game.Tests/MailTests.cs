@@ -6,7 +6,7 @@ using Xunit;
 
 // Jobs 17 to 20: the mailbox, writing a mail, the rankings and the friend list, from the Garage's
 // buttons (7 mail, 12 ranking) behind the check; two accounts of one server log in one after the
-// other.
+// other (Behind with the server of the first).
 [Collection("Game")]
 public class MailTests
 {
@@ -15,32 +15,37 @@ public class MailTests
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 	}
 
-	// Taps the object at that path under root (or root itself) and plays the frames of the touch.
+	// Taps the object at that path under root (or root itself) and plays the frames of the touch,
+	// then those of a reply it asked for.
 	static void Tap(Component root, string path = null)
 	{
 		Transform t = path == null ? root.transform : root.transform.Find(path);
-		Assert.True(t != null && t.gameObject.activeInHierarchy, "no shown " + path);
+		Assert.True(t != null && t.gameObject.activeInHierarchy, "not shown: " + path);
 		Assert.True(EnginePlayer.Tap(t.gameObject));
 		EnginePlayer.Run(3f / 30f);
-	}
-
-	// Taps a field of the write page and types into the keyboard it opens.
-	static void Type(csWriteMail write, string path, string text)
-	{
-		Tap(write, path);
-		Assert.True(EnginePlayer.Type(text));
+		Assert.True(Behind.Until(delegate() { return !csGame.theGame.IsWaiting(); }));
 		EnginePlayer.Run(2f / 30f);
 	}
 
-	// Taps the first button of the shown message box (OK).
+	// Taps the first button (OK) of the message box shown.
 	static void Ok()
 	{
-		Assert.True(Behind.Until(delegate() { return Shown<csTopmostDialog>() != null; }));
 		foreach (csSimpleButton b in Shown<csTopmostDialog>().GetComponentsInChildren<csSimpleButton>())
 			if (b.id == 0) Tap(b);
-		Assert.True(Behind.Until(delegate() { return Shown<csTopmostDialog>() == null && !csGame.theGame.IsWaiting(); }));
+		Assert.Null(Shown<csTopmostDialog>());
 	}
 
+	// Types the recipient and the body on the write page, then taps Send.
+	static void Send(csWriteMail write, string to, string body)
+	{
+		Tap(write, "To");
+		Assert.True(EnginePlayer.Type(to));
+		Tap(write, "Body");
+		Assert.True(EnginePlayer.Type(body));
+		Tap(write, "Send");
+	}
+
+	// Each row of the list shown: "name: text".
 	static List<string> Rows(csMailList list)
 	{
 		List<string> rows = new List<string>();
@@ -49,37 +54,126 @@ public class MailTests
 		return rows;
 	}
 
+	static csMailLine Row(csMailList list, int n)
+	{
+		return list.viewMail.document.GetChild(n).GetComponent<csMailLine>();
+	}
+
 	static csMailDialog OpenMailBox()
 	{
 		Tap(GameObject.Find("Mail").transform);
-		csMailDialog box = Shown<csMailDialog>();
-		Assert.NotNull(box);
-		Assert.True(Behind.Until(delegate() { return !csGame.theGame.IsWaiting(); }));
-		EnginePlayer.Run(2f / 30f);
-		return box;
+		return Shown<csMailDialog>();
 	}
 
 	[Fact]
-	public void WrittenMailReachesTheOtherInbox()		// job 18
+	public void MailBoxCollectsDeletesAnswersProposalsAndReplies()		// job 17
+	{
+		GameServer server = new GameServer();
+		Account ann = server.NewAccount("udid-ann");
+		ann.Name = "Ann";
+		using (Behind bob = new Behind(delegate(Account b) {
+			b.Name = "Bob";
+			server.NewMail(ann.RID, b.RID, 0, 0, "Hi Bob");
+			server.NewMail(ann.RID, b.RID, 200, 0 << 16 | 2, "");		// research proposals
+			server.NewMail(ann.RID, b.RID, 200, 1 << 16 | 2, "");
+			server.NewMail(0, b.RID, 1, 500, "Gift");					// 500 gold from the game
+		}, "udid-bob", server)) {
+			csMailDialog box = OpenMailBox();
+			csMailList inbox = box.tabsRoot[0].GetComponent<csMailList>();
+			string ask = csText.get(csText.Type.MAIL_REQUEST_HELP).Split('{')[0];
+			Assert.Equal(4, Rows(inbox).Count);
+			Assert.Equal("…: Gift", Rows(inbox)[0]);
+			Assert.StartsWith("Ann: " + ask, Rows(inbox)[1]);
+			Assert.Equal("Ann: Hi Bob", Rows(inbox)[3]);
+
+			Tap(Row(inbox, 0), "Proceed");		// collect, after the confirm box
+			Assert.Contains("500 G", Shown<csTopmostDialog>().msMsg.strText);
+			Ok();
+			Assert.Equal(1500, csGame.my.Gold);
+			Assert.Equal(1500, bob.Account.Gold);
+			Assert.False(Row(inbox, 0).goProceed.activeSelf);
+			Tap(Row(inbox, 0), "Delete");
+			Ok();
+			Tap(Row(inbox, 0), "Proceed");		// accept the proposal
+			Ok();
+			Tap(Row(inbox, 0), "Delete");		// reject the other
+			Ok();
+			Assert.Equal(new string[] { "Ann: Hi Bob" }, Rows(inbox).ToArray());
+			Assert.Equal(new int[] { 201, 202 }, server.Mails.FindAll(delegate(Mail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(Mail m) { return m.Type; }).ToArray());
+			Assert.Equal(new int[] { 1 << 16 | 2, 0 << 16 | 2 }, server.Mails.FindAll(delegate(Mail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(Mail m) { return m.Param; }).ToArray());
+
+			Tap(Row(inbox, 0), "Reply");
+			csWriteMail write = box.tabsRoot[1].GetComponent<csWriteMail>();
+			Assert.Equal("Ann", write.inputs[0].msText.strText);
+			Tap(write, "Body");
+			Assert.True(EnginePlayer.Type("Thanks Ann"));
+			Tap(write, "Send");
+			Ok();
+			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
+			Assert.True(sent.gameObject.activeSelf);
+			Assert.Equal(new string[] { "To : Ann: Thanks Ann" }, Rows(sent).ToArray());
+			Assert.Equal("Thanks Ann", server.Mails.FindLast(delegate(Mail m) { return m.ToRID == ann.RID; }).Text);
+
+			Tap(box, "Back");				// to the inbox the reply started from
+			Assert.True(inbox.gameObject.activeSelf);
+			Tap(box, "Back");
+			Assert.Null(Shown<csMailDialog>());
+			Assert.Empty(EnginePlayer.Errors);
+		}
+	}
+
+	[Fact]
+	public void WrittenMailCostsGoldAndReachesTheOtherInbox()		// job 18
+	{
+		GameServer server = new GameServer();
+		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; }, "udid-ann", server)) {
+			server.NewAccount("udid-bob").Name = "Bob";
+			csMailDialog box = OpenMailBox();
+			Tap(box, "SentList");
+			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
+			Assert.True(sent.strNotify.gameObject.activeSelf);		// nothing sent yet
+			Tap(box, "WriteMail");
+			Send(box.tabsRoot[1].GetComponent<csWriteMail>(), "Bob", "Hello Bob");
+			Assert.Equal(string.Format(csText.get(csText.Type.MAIL_SEND_OK), "Bob"), Shown<csTopmostDialog>().msMsg.strText);
+			Ok();
+			Assert.Equal(900, csGame.my.Gold);
+			Assert.Equal(900, ann.Account.Gold);
+			Assert.True(sent.gameObject.activeSelf);
+			Assert.Equal(new string[] { "To : Bob: Hello Bob" }, Rows(sent).ToArray());
+			Assert.False(sent.strNotify.gameObject.activeSelf);
+		}
+		using (Behind bob = new Behind(null, "udid-bob", server)) {
+			Assert.Equal(1, csGame.nNewMail);
+			csMailList inbox = OpenMailBox().tabsRoot[0].GetComponent<csMailList>();
+			Assert.Equal(new string[] { "Ann: Hello Bob" }, Rows(inbox).ToArray());
+		}
+	}
+
+	[Fact]
+	public void WriteMailRefusesShortEmptyOwnAndUnknownNamesAndLowGold()
 	{
 		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; }, "udid-ann")) {
-			Account bob = ann.Server.NewAccount("udid-bob");
-			bob.Name = "Bob";
+			ann.Server.NewAccount("udid-bob").Name = "Bob";
 			csMailDialog box = OpenMailBox();
 			Tap(box, "WriteMail");
 			csWriteMail write = box.tabsRoot[1].GetComponent<csWriteMail>();
-			Assert.True(write.gameObject.activeSelf);
-			Type(write, "To", "Bob");
-			Type(write, "Body", "Hello Bob");
-			Tap(write, "Send");
-			Assert.True(Behind.Until(delegate() { return Shown<csTopmostDialog>() != null; }));
-			Console.WriteLine(Shown<csTopmostDialog>().msTitle.strText + " / " + Shown<csTopmostDialog>().msMsg.strText);
+			Send(write, "Bo", "Hi");		// checked here: nothing goes out
+			Send(write, "Bob", "");
+			Send(write, "aNN", "Hi");
+			Assert.Null(Shown<csTopmostDialog>());
+
+			Send(write, "Zed", "Hi");		// nobody of that name on the server
+			Assert.Equal(csText.get(csText.Type.MAIL_SEND_FAILED), Shown<csTopmostDialog>().msMsg.strText);
 			Ok();
-			Assert.Equal(900, csGame.my.Gold);
-			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
-			Assert.True(sent.gameObject.activeSelf);
-			Console.WriteLine(string.Join("\n", Rows(sent)));
-			Console.WriteLine(string.Join("\n", EnginePlayer.Errors));
+			Assert.Equal("", write.inputs[0].msText.strText);		// the recipient to type again
+			Assert.Equal("Hi", write.inputs[1].msText.strText);
+
+			csGame.my.Gold = 99;
+			Send(write, "Bob", "Hi");
+			Assert.EndsWith("< 100 Gold", Shown<csTopmostDialog>().msMsg.strText);
+			Ok();
+			Assert.Empty(ann.Server.Mails);
+			Assert.Equal(1000, ann.Account.Gold);
 		}
 	}
 }

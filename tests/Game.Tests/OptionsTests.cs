@@ -148,8 +148,8 @@ public class OptionsTests : IDisposable
 	[Fact]
 	public void NameChangeReachesTheServer()		// job 23
 	{
-		csGameHelper.MARKET = 100;		// Band: the account page has the name field
 		using (Behind b = new Behind()) {
+			csGameHelper.MARKET = 100;		// Band: the account page has the name field
 			csOptionsDialog dlg = Open(2);
 			TypeInField(csGame.my.Name, "Pilot");
 			Close(dlg);
@@ -160,8 +160,8 @@ public class OptionsTests : IDisposable
 	[Fact]
 	public void TooLongNameIsCutToTenCharactersAndFifteenBytes()
 	{
-		csGameHelper.MARKET = 100;
 		using (Behind b = new Behind()) {
+			csGameHelper.MARKET = 100;
 			csOptionsDialog dlg = Open(2);
 			TypeInField(csGame.my.Name, "ABCDEFGHIJKLM");
 			Assert.Contains("[TextField] ABCDEFGHIJ", EnginePlayer.GuiText);
@@ -174,8 +174,8 @@ public class OptionsTests : IDisposable
 	[Fact]
 	public void GuestModeKeepsTheGuestName()
 	{
-		csGameHelper.MARKET = 100;
 		using (Behind b = new Behind()) {
+			csGameHelper.MARKET = 100;
 			csOptionsDialog dlg = Open(2);
 			TypeInField(csGame.my.Name, "Pilot");
 			Tap(dlg, "Account/Band/Guest");

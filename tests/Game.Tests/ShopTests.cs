@@ -20,7 +20,7 @@ public class ShopTests
 
 	static csItemPick Row(int id)
 	{
-		foreach (csItemPick p in csItemShopDialog.theInstance.GetComponentsInChildren<csItemPick>())
+		foreach (csItemPick p in csItemShopDialog.theInstance.GetComponentsInChildren<csItemPick>(true))
 			if (p.info.id == id) return p;
 		return null;
 	}
