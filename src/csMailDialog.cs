@@ -22,7 +22,8 @@ public class csMailDialog : csDialog {
 		base.Start();
 		csGameHelper.ShowBanner(true);
 
-		// Always opens on the inbox tab, whatever the shared history still holds.
+		// Always opens on the inbox tab, with no page to go back to.
+		history.Clear();
 		Tab2Group(Page.MailBox);
 	}
 	public override void OnDestroy() {

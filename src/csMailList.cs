@@ -64,9 +64,7 @@ public class csMailList : csMobileHelper {
 	private bool bDirty = true;
 	public void Update() {
 		if( bDirty ) {
-			// The empty notice is switched on here and never switched off.
-			if( mails.Count == 0 )
-				strNotify.gameObject.SetActive(true);
+			strNotify.gameObject.SetActive(mails.Count == 0);
 			RedrawMails(viewMail);
 			bDirty = false;
 		}

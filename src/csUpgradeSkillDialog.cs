@@ -72,7 +72,7 @@ public class csUpgradeSkillDialog : csDialog
 
         for (int y = 0; y < 5; y++)
         {
-            for (int x = 0; x < 5; x++)
+            for (int x = 0; x < 6; x++)
             {
                 // -1 marks the status as unknown, which forces a request the first time a skill is
                 // shown. The array is static, so this resets every cached value each time the
@@ -263,13 +263,13 @@ public class csUpgradeSkillDialog : csDialog
             return false;
         }
 
-        // The number of open skill slots rises by one every 5 levels, clamped to 1..5. For
-        // example, level 12 gives (int)4.4 - 1 = 3.
+        // The largest open skill order (as OnClick walks them) rises by one every 5 levels,
+        // clamped to 1..5. For example, level 12 gives (int)4.4 - 1 = 3: orders 0..3.
         int nSkillCount = Mathf.Clamp((int)(csItemHelper.GetLevel(idMech) / 5f + 2) - 1, 1, 5);
 
         if (Spec != null)
         {
-            for (int i = 0; i < nSkillCount; i++)
+            for (int i = 0; i <= nSkillCount; i++)
             {
                 if (csUpgradeMechDialog.IsUpgradeAvailable(idMech, Spec, (UnitSpec.Spec)(i + (int)UnitSpec.Spec.Cooldown_0), false)) return true;
                 if (csUpgradeMechDialog.IsUpgradeAvailable(idMech, Spec, (UnitSpec.Spec)(i + (int)UnitSpec.Spec.Power_0), false)) return true;
@@ -384,6 +384,7 @@ public class csUpgradeSkillDialog : csDialog
                 if (nResearchProgress[idMech, nOrder] < 3)
                 {
                     csTechWorks.Create(this, idMech, nOrder);
+                    return true;
                 }
                 else
                 {
@@ -391,10 +392,9 @@ public class csUpgradeSkillDialog : csDialog
                     // reported as not handled.
                     return false;
                 }
-                break;
             case 888:
                 OnComplete();
-                break;
+                return true;
             case 100:
                 if (nOrder > 0)
                 {

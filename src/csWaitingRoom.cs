@@ -793,7 +793,7 @@ public class csWaitingRoom : csMobileHelper
 	
 	private void RoomControl()
 	{
-		csGame.net.ReportTeamAction(bRoomLocked ? csNetwork.TeamPlay.LockRoom : csNetwork.TeamPlay.OpenRoom);
+		csGame.net.ReportTeamAction(bRoomLocked ? csNetwork.TeamPlay.OpenRoom : csNetwork.TeamPlay.LockRoom);
 		csGame.net.Talk(0, bRoomLocked ? -3 : -2, 0, Encoding.UTF8.GetBytes(mySlot.info.Name.ToCharArray()));
 	}
 	

@@ -112,7 +112,7 @@ public class csWriteMail : csMobileHelper {
 						break;
 					case -2:
 					case -1:
-						inputs[0].msText.UpdateText(string.Empty); // Receiver. Retry
+						inputs[0].strMaking = string.Empty; // Receiver. Retry
 						strMsg = csText.get(csText.Type.MAIL_SEND_FAILED);
 						break;
 					case -3:

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using LocalServer;
@@ -34,7 +33,6 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		P0: pos=(30,0,-40)
 		P1: pos=(30,0,20)
 		P2: pos=(0,0,44)
-Ground: pos=(0,-0.5,0) layer=15 BoxCollider size=(400,1,400)
 ";
 	csArena arena;
 	readonly List<string> files = new List<string>();
@@ -87,15 +85,131 @@ Ground: pos=(0,-0.5,0) layer=15 BoxCollider size=(400,1,400)
 		return u;
 	}
 
-	static bool Until(Func<bool> done, float seconds = 10)
+	[Fact]
+	public void LockDownShotRidesTheNextBulletAndFreezesTheUnitItHits()
 	{
-		Stopwatch w = Stopwatch.StartNew();
-		while (!done()) {
-			if (w.Elapsed.TotalSeconds > seconds) return false;
-			EnginePlayer.Step(1f / 30f);
-			Thread.Sleep(1);
-		}
-		return true;
+		Load();
+		csUnitBase mz = Unit(0, true, 1001, new Vector3(0, 0, -10));
+		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 10));
+		mz.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.LockDownShot, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
+		EnginePlayer.Run(0.1f);
+		Assert.True(mz.DoAction(0, mz.transform.position));
+		Assert.Equal(0, mz.nLeftAux[0]);
+		Assert.True(Behind.Until(delegate() { return hl.IsSuffering(csUnitBase.Skill.LockDownShot); }));
+		Assert.True(hl.rigidbody.isKinematic);
+		Assert.Equal(90f, hl.health_point);				// one bullet: GunPower 10 x piercing 1, no armour
+		Assert.Same(hl, mz.unitTarget);
+		Assert.Empty(EnginePlayer.Errors);
+	}
+
+	[Fact]
+	public void CoolResetRechargesTheOtherSkillWithTheOperationSoundOnly()
+	{
+		Load();
+		csUnitBase mz = Unit(0, true, 1001, Vector3.zero);
+		mz.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.LockDownShot, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
+		EnginePlayer.Run(0.1f);
+		mz.DoAction(0, mz.transform.position);
+		Assert.True(mz.GetCoolTime(0) > 0);
+		mz.audio.oneShots.Clear();
+		Assert.True(mz.DoAction(1, mz.transform.position));
+		Assert.Equal(1, mz.nLeftAux[0]);
+		Assert.Equal(0f, mz.GetCoolTime(0));
+		Assert.Equal(new string[] { "Operation" }, mz.audio.oneShots.ConvertAll(delegate(AudioClip c) { return c.name; }).ToArray());
+	}
+
+	// DD's scorch: one homing napalm missile per enemy in sight, one every 0.2 s.
+	[Fact]
+	public void ScorchSendsOneNapalmMissileAtATime()
+	{
+		Load();
+		csUnitBase dd = Unit(3, true, 1001, new Vector3(0, 0, -10));
+		Unit(4, false, 1002, new Vector3(0, 0, 10));
+		Unit(2, false, 1003, new Vector3(10, 0, 10));
+		dd.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Scorch, csUnitBase.Skill.None, csUnitBase.Skill.None };
+		dd.bAutoFire = false;
+		EnginePlayer.Run(1f);
+		Assert.True(dd.DoAction(0, dd.transform.position));
+		EnginePlayer.Step(1f / 30f);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile)));
+		Thread.Sleep(250);
+		EnginePlayer.Step(1f / 30f);
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile)).Length);
+		Assert.Equal(10, dd.nLeftAux[0]);
+	}
+
+	[Fact]
+	public void ArmourWearsBeforeHealthThenBreaksAndTheHitsAreCredited()
+	{
+		Load();
+		csUnitBase mz = Unit(0, true, 1001, Vector3.zero);		// revision 7: armour 5, AP 50, HP 100
+		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 30));
+		mz.bAutoFire = hl.bAutoFire = false;
+		EnginePlayer.Run(0.1f);
+		mz.OnDamage(1002, 10, 2);				// under the armour: wear 2/5 x 10 x pi, no harm
+		Assert.Equal(50 - 4 * Mathf.PI, mz.armor_durability, 3);
+		Assert.Equal(100f, mz.health_point);
+		mz.OnDamage(1002, 10, 8);				// through it: wear 10 pi, harm 10 x (8 - 5)
+		Assert.Equal(50 - 14 * Mathf.PI, mz.armor_durability, 3);
+		Assert.Equal(70f, mz.health_point, 3);
+		mz.OnDamage(1002, 10, 8);				// it breaks: the part of the hit past the AP left, 10 x 8 x (10 pi - AP) / 10 pi, is harm
+		Assert.Equal(0f, mz.armor_durability);
+		Assert.Equal(70 - 8 * (24 * Mathf.PI - 50) / Mathf.PI, mz.health_point, 3);
+		mz.AddEffect(new csEffect(csUnitBase.Skill.ArmorBoost, 1001, 5, 1));
+		float hp = mz.health_point;
+		mz.OnDamage(1002, 4, 1);				// halved by the boost
+		Assert.Equal(hp - 2, mz.health_point, 3);
+		Assert.Equal(20 + 80 + 80 + 2, hl.acc_hit, 3);		// credited before armour
+	}
+
+	[Fact]
+	public void EffectsStackThenExpireAndUndoWhatTheyDid()
+	{
+		Load();
+		Unit(2, true, 1001, new Vector3(150, 0, -150));
+		csUnitBase hl = Unit(4, false, 1002, Vector3.zero);
+		hl.bAutoFire = false;
+		EnginePlayer.Run(0.1f);
+		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.2f, 1));
+		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.2f, 1));
+		Assert.Single(hl.effects);
+		Assert.Equal(0.4f, ((csEffect)hl.effects[0]).tDuration);
+		Assert.True(hl.rigidbody.isKinematic);
+		Thread.Sleep(250);
+		EnginePlayer.Step(1f / 30f);
+		Assert.True(hl.IsSuffering(csUnitBase.Skill.LockDownShot));
+		Thread.Sleep(250);
+		EnginePlayer.Step(1f / 30f);
+		Assert.Empty(hl.effects);
+		Assert.False(hl.rigidbody.isKinematic);
+
+		hl.health_point = 1;					// a melt-down that destroys the unit ends its effects
+		hl.AddEffect(new csEffect(csUnitBase.Skill.MeltDown, 1001, 5, 1));
+		Thread.Sleep(300);
+		EnginePlayer.Step(1f / 30f);
+		Assert.False(hl.IsAlive);
+		Assert.Empty(hl.effects);
+		Assert.Empty(EnginePlayer.Errors);
+	}
+
+	[Fact]
+	public void KillGoesToTheKillerAndTheAssistToTheLargestOtherDamage()
+	{
+		Load();
+		Unit(2, true, 1001, new Vector3(150, 0, -150));
+		csUnitBase a = Unit(0, true, 1003, new Vector3(-10, 0, 0)), b = Unit(3, true, 1004, new Vector3(10, 0, 0));
+		csUnitBase killer = Unit(2, true, 1005, new Vector3(20, 0, 0));
+		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 30));
+		a.bAutoFire = b.bAutoFire = killer.bAutoFire = hl.bAutoFire = false;
+		EnginePlayer.Run(0.1f);
+		hl.OnDamage(1004, 10, 1);
+		hl.OnDamage(1003, 30, 1);
+		hl.OnDamage(1005, 100, 1);
+		Assert.False(hl.IsAlive);
+		Assert.Equal(1, hl.nDeath);
+		Assert.Equal(1, killer.nKill);
+		Assert.Equal(1, a.nAssist);
+		Assert.Equal(0, b.nAssist);
 	}
 
 	const string Homes = @"
@@ -111,38 +225,72 @@ BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Hom
 	Gate: active=false pos=(0,-8,0) csRepeatEffect type=Score fRange=12 fHeight=15
 ";
 
+	// Job 28: the red base sends its squad down lane 1 to the blue base, destroyed, whose open warp
+	// gate scores each minion by its armour (the leader 5, the others 1). The blue base is shut down
+	// (Start only), so no blue squad meets it.
 	[Fact]
-	public void Try()
+	public void SquadFromTheBaseScoresThroughTheGateOfTheDestroyedBase()
+	{
+		Load(Homes);
+		csHome red = GameObject.Find("RedHome").GetComponent<csHome>(), blue = GameObject.Find("BlueHome").GetComponent<csHome>();
+		arena.RegisterOnMap(red);
+		arena.RegisterOnMap(blue);
+		blue.Start();
+		csArena.bAmIServer = true;
+		Unit(2, true, 1001, new Vector3(150, 0, -150));
+		EnginePlayer.Run(0.1f);
+		blue.OnDamage(1001, 1000, 100);
+		Assert.True(blue.warfGate.activeSelf);
+		Assert.False(blue.Seal.activeSelf);
+		EnginePlayer.Run(3f);
+		List<csUnitBase> squad = arena.UnitList.FindAll(delegate(csUnitBase u) { return u is csMinionHeli; });
+		Assert.Equal(new int[] { -101, -102, -103 }, squad.ConvertAll(delegate(csUnitBase u) { return u.RID; }).ToArray());
+		Assert.Equal(5f, squad[0].armor);
+		EnginePlayer.Run(20f);
+		Assert.Equal(7, arena.nRedScore);
+		Assert.DoesNotContain(arena.UnitList, delegate(csUnitBase u) { return u is csMinionHeli; });
+		Assert.Empty(EnginePlayer.Errors);
+	}
+
+	// Job 29: my unit's state goes out through the server stand-in to another connection, which
+	// sends it back as its own unit's; my game moves that unit to where the stream says it will be.
+	[Fact]
+	public void UnitStateCommittedHereIsReadBackThroughTheServerAndTheOtherWay()
 	{
 		GameServer server = new GameServer();
 		server.Start(0);
+		csNetwork netA = new csNetwork(), netB = new csNetwork();
 		try {
 			Load();
-			csNetwork netA = new csNetwork(), netB = new csNetwork();
-			netA.Connect(0, "127.0.0.1", server.Port, csGame.theGame.OnConnected, null);
 			List<csNetwork.typeSerialized> got = new List<csNetwork.typeSerialized>();
-			netB.Connect(0, "127.0.0.1", server.Port, delegate(csNetwork c, bool ok) {}, null);
+			netA.Connect(0, "127.0.0.1", server.Port, csGame.theGame.OnConnected, null);
+			netB.Connect(0, "127.0.0.1", server.Port, null, null);
 			netB.cbTalk = delegate(int idFrom, byte type, byte[] data) { got.Add(new csNetwork.typeSerialized(idFrom, type, data)); };
-			Console.WriteLine("connected " + Until(delegate() { return csGame.net == netA && netB.isConnected(); }));
+			Assert.True(Behind.Until(delegate() { return csGame.net == netA && netB.isConnected(); }));
 			csNetEventHelper.net = netA;
 			csUnitBase mine = Unit(0, true, 1001, new Vector3(0, 0, -10), true);
 			csUnitBase other = Unit(4, false, 1002, new Vector3(0, 0, 10), true);
 			mine.bAutoFire = other.bAutoFire = false;
 			EnginePlayer.Run(0.1f);
-			mine.OnDamage(1002, 30, 1);
-			mine.transform.position = new Vector3(5, 0, -20);
+
+			mine.OnDamage(1002, 10, 8);
+			mine.transform.position = new Vector3(5, 0, -20);	// the engine's part: the body moved and moves on
 			mine.rigidbody.velocity = new Vector3(0, 0, 4);
 			EnginePlayer.Run(0.5f);
-			Console.WriteLine("until " + Until(delegate() { return got.Exists(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == 3 && x.Length > 20; }); }));
-			foreach (csNetwork.typeSerialized x in got) Console.WriteLine("  got " + x.idFrom + " " + x.idSub + " " + x.Length);
-			csNetwork.typeSerialized last = got.FindLast(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == 3; });
-			netB.Sync(1002, 3, last.szStream);
-			Console.WriteLine("until " + Until(delegate() { return other.health_point == mine.health_point; }));
+			Assert.True(Behind.Until(delegate() { return got.Exists(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == 3 && x.GetVector3().z == -20; }); }));
+			csNetwork.typeSerialized mystate = got.FindLast(delegate(csNetwork.typeSerialized x) { return x.idFrom == 1001 && x.idSub == (byte)csNetEventHelper.NetEvent.NetStream; });
+
+			netB.Sync(1002, mystate.idSub, mystate.szStream);
+			Assert.True(Behind.Until(delegate() { return other.health_point == 70f; }));
 			EnginePlayer.Run(0.5f);
-			Console.WriteLine("mine " + mine.transform.position + " hp " + mine.health_point + " other " + other.transform.position + " hp " + other.health_point + " v " + other._velocity);
-			Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
-			netA.Disconnect(); netB.Disconnect();
+			Assert.Equal(new Vector3(5, 0, -19), other.transform.position);		// a quarter second on at 4
+			Assert.Equal(4f, other._velocity);
+			Assert.Equal(mine.armor_durability, other.armor_durability, 1);
+			Assert.Equal(new Vector3(5, 0, -20), mine.transform.position);		// its own stream, echoed, is not read
 		} finally {
+			netA.cbConnect = null;				// no relogin for the close
+			netA.Disconnect();
+			netB.Disconnect();
 			server.Stop();
 		}
 	}

@@ -16,12 +16,20 @@ public class Behind : IDisposable
 	public readonly Account Account;		// the player's account on the server
 	public readonly csNetwork Net = new csNetwork();
 
-	/// <summary>Logs in as a new account (setup may fill it first) and steps frames until the Garage is ready.</summary>
-	public Behind(Action<Account> setup = null, string udid = "udid-behind")
+	/// <summary>
+	/// Logs in as a new account (setup may fill it first) and steps frames until the Garage is ready.
+	/// With the server of an earlier one (a second player of the same server), as its account of that
+	/// udid when it has one.
+	/// </summary>
+	public Behind(Action<Account> setup = null, string udid = "udid-behind", GameServer server = null)
 	{
+		if (server != null) Server = server;
 		Server.Start(0);
-		Account = Server.NewAccount(udid);
-		Account.Name = "Guest" + Account.RID;		// as the login names a new guest
+		Account = Server.FindAccount(delegate(Account x) { return x.UUID == udid; });
+		if (Account == null) {
+			Account = Server.NewAccount(udid);
+			Account.Name = "Guest" + Account.RID;		// as the login names a new guest
+		}
 		if (setup != null) setup(Account);
 
 		EnginePlayer.Reset();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using LocalServer;
+using ServerMail = LocalServer.Mail;
 using UnityEngine;
 using Xunit;
 
@@ -86,11 +87,12 @@ public class MailTests
 			Assert.StartsWith("Ann: " + ask, Rows(inbox)[1]);
 			Assert.Equal("Ann: Hi Bob", Rows(inbox)[3]);
 
+			int gold = csGame.my.Gold;
 			Tap(Row(inbox, 0), "Proceed");		// collect, after the confirm box
 			Assert.Contains("500 G", Shown<csTopmostDialog>().msMsg.strText);
 			Ok();
-			Assert.Equal(1500, csGame.my.Gold);
-			Assert.Equal(1500, bob.Account.Gold);
+			Assert.Equal(gold + 500, csGame.my.Gold);
+			Assert.Equal(gold + 500, bob.Account.Gold);
 			Assert.False(Row(inbox, 0).goProceed.activeSelf);
 			Tap(Row(inbox, 0), "Delete");
 			Ok();
@@ -99,8 +101,8 @@ public class MailTests
 			Tap(Row(inbox, 0), "Delete");		// reject the other
 			Ok();
 			Assert.Equal(new string[] { "Ann: Hi Bob" }, Rows(inbox).ToArray());
-			Assert.Equal(new int[] { 201, 202 }, server.Mails.FindAll(delegate(Mail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(Mail m) { return m.Type; }).ToArray());
-			Assert.Equal(new int[] { 1 << 16 | 2, 0 << 16 | 2 }, server.Mails.FindAll(delegate(Mail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(Mail m) { return m.Param; }).ToArray());
+			Assert.Equal(new int[] { 201, 202 }, server.Mails.FindAll(delegate(ServerMail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(ServerMail m) { return m.Type; }).ToArray());
+			Assert.Equal(new int[] { 1 << 16 | 2, 0 << 16 | 2 }, server.Mails.FindAll(delegate(ServerMail m) { return m.ToRID == ann.RID; }).ConvertAll(delegate(ServerMail m) { return m.Param; }).ToArray());
 
 			Tap(Row(inbox, 0), "Reply");
 			csWriteMail write = box.tabsRoot[1].GetComponent<csWriteMail>();
@@ -111,8 +113,9 @@ public class MailTests
 			Ok();
 			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
 			Assert.True(sent.gameObject.activeSelf);
-			Assert.Equal(new string[] { "To : Ann: Thanks Ann" }, Rows(sent).ToArray());
-			Assert.Equal("Thanks Ann", server.Mails.FindLast(delegate(Mail m) { return m.ToRID == ann.RID; }).Text);
+			Assert.Equal(3, Rows(sent).Count);		// with the answers to the proposals
+			Assert.Equal("To : Ann: Thanks Ann", Rows(sent)[0]);
+			Assert.Equal("Thanks Ann", server.Mails.FindLast(delegate(ServerMail m) { return m.ToRID == ann.RID; }).Text);
 
 			Tap(box, "Back");				// to the inbox the reply started from
 			Assert.True(inbox.gameObject.activeSelf);
@@ -133,11 +136,12 @@ public class MailTests
 			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
 			Assert.True(sent.strNotify.gameObject.activeSelf);		// nothing sent yet
 			Tap(box, "WriteMail");
+			int gold = csGame.my.Gold;
 			Send(box.tabsRoot[1].GetComponent<csWriteMail>(), "Bob", "Hello Bob");
 			Assert.Equal(string.Format(csText.get(csText.Type.MAIL_SEND_OK), "Bob"), Shown<csTopmostDialog>().msMsg.strText);
 			Ok();
-			Assert.Equal(900, csGame.my.Gold);
-			Assert.Equal(900, ann.Account.Gold);
+			Assert.Equal(gold - 100, csGame.my.Gold);
+			Assert.Equal(gold - 100, ann.Account.Gold);
 			Assert.True(sent.gameObject.activeSelf);
 			Assert.Equal(new string[] { "To : Bob: Hello Bob" }, Rows(sent).ToArray());
 			Assert.False(sent.strNotify.gameObject.activeSelf);
@@ -168,12 +172,126 @@ public class MailTests
 			Assert.Equal("", write.inputs[0].msText.strText);		// the recipient to type again
 			Assert.Equal("Hi", write.inputs[1].msText.strText);
 
+			int gold = ann.Account.Gold;
 			csGame.my.Gold = 99;
 			Send(write, "Bob", "Hi");
 			Assert.EndsWith("< 100 Gold", Shown<csTopmostDialog>().msMsg.strText);
 			Ok();
 			Assert.Empty(ann.Server.Mails);
-			Assert.Equal(1000, ann.Account.Gold);
+			Assert.Equal(gold, ann.Account.Gold);
+		}
+	}
+
+	// Each ranker row of the list shown: "rank name".
+	static List<string> Ranks(csScrollView view)
+	{
+		List<string> rows = new List<string>();
+		foreach (csRankLine l in view.document.GetComponentsInChildren<csRankLine>())
+			rows.Add(l.txtRank.strText + " " + l.txtName.strText);
+		return rows;
+	}
+
+	// Ann (us, the player, 1000 RP), then Bob (kr, a record and SRDHK of his own) and Cid (us).
+	static void Rankers(GameServer server)
+	{
+		Account bob = server.NewAccount("udid-bob"), cid = server.NewAccount("udid-cid");
+		bob.Name = "Bob";
+		bob.LOC = "kr";
+		bob.RP = 950;
+		bob.Exp = 20000;
+		bob.Win = 12;
+		bob.Lose = 3;
+		bob.LastRank = 2;
+		bob.SRDHK = 9u << 26 | 1u << 24 | 2u << 18 | 3u << 12 | 4u << 6 | 5u;
+		cid.Name = "Cid";
+		cid.RP = 900;
+	}
+
+	[Fact]
+	public void RankingShowsWorldRankerDetailNationsAndOwnNation()		// job 19
+	{
+		GameServer server = new GameServer();
+		Rankers(server);
+		csRankingDialog.mode = csRankingDialog.DisplayType.World;
+		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; }, "udid-ann", server)) {
+			Tap(GameObject.Find("Ranking").transform);
+			csRankingDialog dlg = Shown<csRankingDialog>();
+			Assert.Equal(new string[] { "1(1) Ann", "2(2) Bob", "3 Cid" }, Ranks(dlg.viewWorld).ToArray());
+			Assert.Equal("Ann", dlg.my.txtName.strText);
+			Assert.Equal(1, csGame.my.nRank);
+
+			Tap(dlg.viewWorld.document.GetChild(1));
+			Assert.Equal("Bob", dlg.selected.txtName.strText);
+			Assert.Equal(string.Format(csText.get(csText.Type.RANK_RP_FORMAT), 2, 950), dlg.selected.txtRank.strText);
+			Assert.Equal("Lv.11 (" + string.Format(csText.get(csText.Type.RANK_WL_FORMAT), 15, 12, 3) + ")", dlg.selected.txtRecord.strText);
+			Assert.Equal(player.Grade(9u << 26 | 1u << 24 | 2u << 18 | 3u << 12 | 4u << 6 | 5u), dlg.selected.txtGrade.text);
+			Assert.Equal(new bool[] { false, true, false, false, false }, Array.ConvertAll(dlg.selected.MOH, delegate(GameObject m) { return m.activeSelf; }));
+			Assert.Equal("KOR", dlg.selected.txtNation.strText);
+
+			Tap(dlg, "NationListTab");
+			List<string> nations = new List<string>();
+			foreach (csNationLine l in dlg.viewNation.document.GetComponentsInChildren<csNationLine>())
+				nations.Add(l.txtRank.strText + " " + l.txtName.strText + " " + l.txtTop100.strText + " " + l.txtMember.strText);
+			Assert.Equal(new string[] { "1 USA 2 2", "2 KOR 1 1" }, nations.ToArray());
+
+			Tap(dlg, "NationTab");
+			Assert.Equal(new string[] { "1 Ann", "2 Cid" }, Ranks(dlg.viewFriend).ToArray());
+			Assert.Empty(EnginePlayer.Errors);
+		}
+	}
+
+	[Fact]
+	public void KakaoRankingOpensOnFriendsWithoutNationTabs()
+	{
+		GameServer server = new GameServer();
+		Rankers(server);
+		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; }, "udid-ann", server)) {
+			csGame.mySNStype = csGame.SNS.ForKakao;
+			try {
+				Tap(GameObject.Find("Ranking").transform);
+				csRankingDialog dlg = Shown<csRankingDialog>();
+				Assert.Equal(csRankingDialog.DisplayType.Friends, csRankingDialog.mode);
+				Assert.Equal(new bool[] { true, true, false, false }, Array.ConvertAll(dlg.tTabs, delegate(Transform t) { return t.gameObject.activeSelf; }));
+				Assert.Equal(new string[] { "1 Ann", "2 Bob", "3 Cid" }, Ranks(dlg.viewFriend).ToArray());	// everyone is a friend here
+			} finally {
+				csGame.mySNStype = csGame.SNS.none;
+				csRankingDialog.mode = csRankingDialog.DisplayType.World;
+			}
+		}
+	}
+
+	[Fact]
+	public void FriendListInvitesTheChosenFriendToTheRoom()		// job 20
+	{
+		GameServer server = new GameServer();
+		Account bob = server.NewAccount("udid-bob"), cid = server.NewAccount("udid-cid");
+		bob.Name = "Bob";
+		bob.Exp = 5000;
+		cid.Name = "Cid";
+		cid.Server = 101;		// blocks invitations
+		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; a.Avatar = 0x401; }, "udid-ann", server)) {
+			Assert.True(EnginePlayer.Tap(GameObject.Find("QuickStart")));
+			Assert.True(Behind.Until(delegate() { return GameObject.Find("Invite") != null; }));
+			csGame.mySNStype = csGame.SNS.ForKakao;		// a Kakao player's invite button opens the friend list
+			try {
+				Tap(GameObject.Find("Invite").transform);
+				csFriendsDialog dlg = Shown<csFriendsDialog>();
+				csFriendLine[] rows = dlg.viewFriend.document.GetComponentsInChildren<csFriendLine>();
+				string[] where = csText.get(csText.Type.FR_LOCATION).Split('/');
+				Assert.Equal(new string[] { "Bob Level " + player.GetLevel(5000) + "\n" + where[0], "Cid Level 1\n" + where[4] },
+					Array.ConvertAll(rows, delegate(csFriendLine l) { return l.txtName.strText + " " + l.txtWhere.strText; }));
+
+				Tap(rows[1]);
+				Tap(dlg, "Invite");
+				Assert.NotNull(Shown<csFriendsDialog>());
+				Tap(rows[0]);
+				Tap(dlg, "Invite");
+				Assert.Null(Shown<csFriendsDialog>());
+				string invited = string.Format(csText.get(csText.Type.FR_INVITE_RESULT).Split('/')[0], "Ann", "Bob");
+				Assert.True(Behind.Until(delegate() { return csWaitingRoom.theWaitRoom.msHelp.strText.Contains(invited); }), csWaitingRoom.theWaitRoom.msHelp.strText);
+			} finally {
+				csGame.mySNStype = csGame.SNS.none;
+			}
 		}
 	}
 }

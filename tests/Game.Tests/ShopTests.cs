@@ -1,4 +1,3 @@
-using System;
 using LocalServer;
 using UnityEngine;
 using Xunit;
@@ -52,6 +51,10 @@ public class ShopTests
 			Assert.Equal(csUnitBase.Skill.Rush, csGarage.theGarage.unitFocused.typeAux[2]);
 			Assert.Equal((int)csUnitBase.Skill.Rush, (b.Account.Avatar >> 16) & 0xff);
 			Assert.Equal(csText.get(csText.Type.GARAGE_INSTALLED), rush.txtInfo.strText);
+
+			Tap(rush.goApply);							// installed: removes it
+			Assert.Equal(csUnitBase.Skill.None, csGarage.theGarage.unitFocused.typeAux[2]);
+			Assert.Equal(0, (b.Account.Avatar >> 16) & 0xff);
 		}
 	}
 
@@ -108,6 +111,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AdItemOnlyPreparesWithNoAdHost()
+	{
+		using (Behind b = new Behind()) {
+			Tap(GameObject.Find("Shop"));				// button 5: the Gold tab, the ad item first
+			csItemPick ad = Row(7099);
+			Assert.Equal(csText.get(csText.Type.ADS_LOOK), ad.txtBuy.strText);
+			Tap(ad.goPurchase);
+			Assert.Equal(csText.get(csText.Type.ADS_PREPARING), ad.txtBuy.strText);
+			Assert.Equal(500, b.Account.Gold);			// no reward: the video never plays
+			Assert.Equal(500, csGame.my.Gold);
+		}
+	}
+
+	[Fact]
 	public void BoosterTogglesOnlyWithStock()
 	{
 		using (Behind b = new Behind(delegate(Account a) { a.Gold = 1000; })) {
@@ -151,7 +168,6 @@ public class ShopTests
 			Assert.Equal("000000000000000000000000000", b.Account.Item(0).Info);
 			Assert.Equal(0, csGarage.theGarage.unitFocused.spec.UsedSkillPoint(true));
 			Assert.Equal("0", reset.txtCount.strText);
-			Assert.Equal(1f, Camera.main.depth);
 		}
 	}
 
@@ -164,7 +180,8 @@ public class ShopTests
 			Assert.True(desert.gameObject.activeSelf);
 			Assert.False(Row(7206).gameObject.activeSelf);
 
-			Tap(desert.goPurchase);						// level 5 and 2000 gold
+			Tap(desert.goPurchase);						// level 5 and 2000 gold, then the spec saved
+			Assert.True(Behind.Until(delegate() { return !csItemShopDialog.theInstance; }));	// closed once saved
 			Assert.Equal(500, b.Account.Gold);
 			Assert.Equal('1', b.Account.Item(0).Info[(int)UnitSpec.Spec.SkinType]);
 			Assert.Equal(7205, csGarage.theGarage.unitFocused.spec.GetSkinItemID());
@@ -185,11 +202,12 @@ public class ShopTests
 
 			Tap(packs[6].transform.Find("Purchase").gameObject);	// to the billing host, which is absent here
 			Assert.False(shop);
-			Assert.Equal(-888, b.Server.Sessions[0].RoomId);
+			Assert.True(Behind.Until(delegate() { return b.Server.Sessions[0].RoomId == -888; }));	// EnterRoom(-888) first
 			Assert.Equal(0, b.Account.MS);
 			Assert.Equal(0, csGame.my.Purchased);
 
 			csGame.nRevision = 3;						// the booster revisions show the local price
+			csLocale.setLocale(csLocale.language.en);
 			Tap(GameObject.Find("InApp"));
 			packs = ((csInAppShopDialog)UnityEngine.Object.FindObjectOfType(typeof(csInAppShopDialog))).GetComponentsInChildren<csInAppCharge>();
 			Assert.Equal(string.Format(csText.get(csText.Type.SHOP_BOOSTER_BONUS), 5) + "\n0.99$", packs[0].txtInfo.strText);

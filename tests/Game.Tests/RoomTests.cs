@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using LocalServer;
+using UnityEngine;
+using Xunit;
+
+// Job 24, the waiting room: the game (behind the check, in the Garage) and the other members of its
+// room, each a csNetwork connection of its own to the same server stand-in, logged in and driven here.
+[Collection("Game")]
+public class RoomTests : IDisposable
+{
+	readonly Behind game = new Behind(delegate(Account a) { a.Exp = 1000; });	// level 2: no lesson dialog before Quick Start
+	readonly List<csNetwork> members = new List<csNetwork>();
+	readonly List<int> loaded = new List<int>();
+
+	public RoomTests()
+	{
+		// The arena scenes' own setup is another issue's: their loads are only recorded.
+		Action<int, string> load = EnginePlayer.SceneLoader;
+		EnginePlayer.SceneLoader = delegate(int index, string name) {
+			loaded.Add(index);
+			if (index < (int)csGame.Scene.Arena00) load(index, name);
+		};
+	}
+
+	public void Dispose()
+	{
+		foreach (csNetwork n in members) n.Disconnect();
+		game.Dispose();
+	}
+
+	// Another player, logged in; what reaches it (rooms found, members entering, room talk) goes to log.
+	csNetwork Member(string name, List<string> log)
+	{
+		csNetwork net = new csNetwork();
+		members.Add(net);
+		bool bDone = false;
+		net.Connect(0, "127.0.0.1", game.Server.Port, delegate(csNetwork con, bool bOK) {
+			con.ReqURL("ACC_LogIn.asp?UDID=" + name + "&VN=1.08.02&Name=" + csTextFile.StringToBase64URLSafe(name), delegate(csTextFile src) { bDone = true; });
+		}, null);
+		net.cbFindRoom = delegate(int id, player[] ps) {
+			string s = "found " + id;
+			foreach (player p in ps) s += " " + p.Name + ":" + p.idTeam;
+			log.Add(s);
+		};
+		net.SetTeamPlayCallBacks(delegate(int nT, player p) { if (p != null) log.Add("enter " + p.Name + ":" + p.idTeam); }, null);
+		net.cbTalk = delegate(int idFrom, byte type, byte[] data) { if (type == 0) log.Add("talk " + idFrom + " " + Encoding.UTF8.GetString(data)); };
+		Assert.True(Behind.Until(delegate() { return bDone; }));
+		return net;
+	}
+
+	// The waiting room's slot of that player, once its mech stands on the stage.
+	static csSlot Slot(string name)
+	{
+		return csWaitingRoom.slots.Find(delegate(csSlot s) { return s.info != null && s.info.Name == name && s.unit != null; });
+	}
+
+	[Fact]
+	public void QuickStartMeetsAMemberChatGoesBothWaysAndTheCountdownLoadsTheArena()
+	{
+		string me = csGame.my.Name;
+		Assert.True(EnginePlayer.Tap(GameObject.Find("QuickStart")));
+		Assert.True(Behind.Until(delegate() { return Slot(me) != null; }));
+		Assert.True(csWaitingRoom.theWaitRoom.uiWaitingRoom.activeSelf);
+
+		List<string> log = new List<string>();
+		csNetwork bob = Member("bob", log);
+		bob.FindRoomEX(csGarage.nRoomType);
+		Assert.True(Behind.Until(delegate() { return Slot("bob") != null; }));
+		Assert.Equal("found " + csNetwork.nRoomID + " " + me + ":0 bob:1", log[0]);
+		Assert.True(Slot("bob").unit.bRedTeam);
+		Assert.Equal("bob", Slot("bob").nametag.txtName.strText);
+
+		// The game types through the on-screen keyboard, bob talks to the room: both lines reach both, in the senders' bubbles.
+		EnginePlayer.Tap(GameObject.Find("Chat"));
+		Assert.True(Behind.Until(delegate() { return EnginePlayer.Keyboard != null; }));
+		EnginePlayer.Type("hello bob");
+		bob.Talk(0, Slot("bob").info.RID, 0, Encoding.UTF8.GetBytes("hi"));
+		Assert.True(Behind.Until(delegate() { return log.Contains("talk " + csGame.my.RID + " hello bob") && Slot("bob").nametag.txtMsg.strText == "hi"; }));
+		Assert.Equal("hello bob", Slot(me).nametag.txtMsg.strText);
+
+		// bob forces the start: the game counts down 10 s and asks for the arena of the room (Arena00 + id % 2).
+		bob.Talk(0, -4, 0, Encoding.UTF8.GetBytes("bob"));
+		Assert.True(Behind.Until(delegate() { return loaded.Count > 0; }));
+		Assert.Equal(new int[] { (int)csGame.Scene.Arena00 }, loaded);
+		Assert.True(game.Server.Rooms[0].Closed);		// Started reported
+	}
+
+	[Fact]
+	public void ALockedRoomIsNotFoundByQuickStartButTakesAnInvitedPlayer()
+	{
+		Assert.True(EnginePlayer.Tap(GameObject.Find("CreateRoom")));
+		Assert.True(Behind.Until(delegate() { return Slot(csGame.my.Name) != null; }));
+		int idRoom = csNetwork.nRoomID;
+		EnginePlayer.Tap(GameObject.Find("RoomLock"));
+		Assert.True(Behind.Until(delegate() { return game.Server.Rooms[0].Locked; }));
+
+		List<string> log = new List<string>();
+		csNetwork carol = Member("carol", log);
+		carol.FindRoomEX(csGarage.nRoomType);
+		Assert.True(Behind.Until(delegate() { return log.Count == 1; }));
+		Assert.Equal("found " + (idRoom + 1) + " carol:0", log[0]);		// a room of her own
+
+		carol.JoinRoomEX(idRoom);
+		Assert.True(Behind.Until(delegate() { return Slot("carol") != null; }));
+		Assert.Equal("found " + -idRoom + " " + csGame.my.Name + ":0 carol:1", log[1]);	// shown locked
+	}
+
+	[Fact]
+	public void AForcedStartGivesTheSmallerTeamHelperMinions()
+	{
+		Assert.True(EnginePlayer.Tap(GameObject.Find("CreateRoom")));
+		Assert.True(Behind.Until(delegate() { return Slot(csGame.my.Name) != null && Slot(csGame.my.Name).bPingChecked; }));
+
+		EnginePlayer.Tap(GameObject.Find("ForcedMatch"));
+		Assert.True(Behind.Until(delegate() { return UnityEngine.Object.FindObjectsOfType(typeof(csMinionHeli)).Length > 0; }));
+		UnityEngine.Object[] helpers = UnityEngine.Object.FindObjectsOfType(typeof(csMinionHeli));
+		Assert.Single(helpers);
+		Assert.True(((csMinionHeli)helpers[0]).bRedTeam);		// one for the empty red team
+		Assert.True(game.Server.Rooms[0].Closed);
+
+		Assert.True(Behind.Until(delegate() { return loaded.Count > 0; }));
+		Assert.Equal(1, csArena.nBoostRedMinion);
+		Assert.Equal(0, csArena.nBoostBlueMinion);
+	}
+}
