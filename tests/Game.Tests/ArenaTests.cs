@@ -51,9 +51,10 @@ public class ArenaTests
 		}
 	}
 
-	// The player's account: MZ with Rush and Mine, as the Garage's quick start needs two skills.
+	// The player's account: level 3 (past the training offer) with MZ, Rush and Mine equipped (the quick start needs two skills).
 	static void Mech(Account a)
 	{
+		a.Exp = 1000;
 		a.Avatar = 0x401;
 		a.Items.Add(new OwnedItem(0, 0x401, 0, new string('0', 27)));
 	}
