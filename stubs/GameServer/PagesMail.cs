@@ -11,7 +11,8 @@ public static class PagesMail
 
 	/// <summary>
 	/// MC_Mail_List.asp → ASP 6, scene 11: the inbox, newest first; a row per mail: id, sender RID,
-	/// type, param, new (1 unread), sent time (Unix s); lines text, sender name, sender FID.
+	/// type, param, new (1 unread), sent time (Unix s); lines text, sender name, sender FID. Listed
+	/// mails are read from then on, but a bonus (types 1 to 3) stays new until collected (AC=2).
 	/// </summary>
 	[Page("MC_Mail_List")]
 	static void Inbox(PageRequest p)
@@ -40,6 +41,7 @@ public static class PagesMail
 			p.Line(m.Text);
 			p.Line(o == null ? "" : o.Name);
 			p.Line(o == null ? "" : o.FID);
+			if (!bSent && (m.Type < 1 || m.Type > 3)) m.Read = true;
 		}
 	}
 

@@ -11,7 +11,8 @@
 //   UnityEngine first for plain names like BoxCollider) and name=value words. A word with '=' sets a public field (or a property)
 //   of the component before it; before any component it sets the object's own pos, rot, scale (local position, Euler angles,
 //   scale), tag, layer or active.
-// - In a scene, "name: @path ..." is an instance of the prefab at Resources/path, named name; the words after it go on as above.
+// - In a scene, "name: @path ..." is an instance of the prefab at Resources/path, named name; the words after it go on as above
+//   (a component class the instance already has names that component, so its fields can be set).
 // - A line starting with '+' after its tabs continues the words of the object above. Blank lines and "//" lines are skipped.
 // - Values: numbers; true / false; enum names (A|B for flags); text, in "quotes" when it has spaces (\" \n \\ inside);
 //   (x,y[,z]) for vectors, rotations (Euler angles), colours (r,g,b[,a]) and rects (x,y,w,h); a comma list for an array or a
@@ -39,6 +40,7 @@ namespace UnityEngine
 			internal string name;
 			internal List<string> words;
 			internal GameObject go;
+			internal bool instance;		// of a prefab (@path)
 			// Each name=value word with what it sets (null: the object itself).
 			internal readonly List<KeyValuePair<object, string>> fields = new List<KeyValuePair<object, string>>();
 		}
@@ -84,6 +86,7 @@ namespace UnityEngine
 					l.go = (GameObject)Object.Instantiate(pf);
 					l.go.name = l.name;
 					l.words.RemoveAt(0);
+					l.instance = true;
 				} else l.go = template ? GameObject.NewTemplate(l.name) : new GameObject(l.name);
 				while (parents.Count > 0 && parents[parents.Count - 1].depth >= l.depth) parents.RemoveAt(parents.Count - 1);
 				if (parents.Count > 0) l.go.transform.SetParent(parents[parents.Count - 1].go.transform, false);
@@ -97,7 +100,8 @@ namespace UnityEngine
 					}
 					Type t = FindType(word, typeof(Component));
 					if (t == null) throw Error(word, "no component class of that name");
-					target = t == typeof(Transform) ? l.go.transform : l.go.AddComponent(t);
+					Component had = l.instance && t != typeof(Transform) ? l.go.GetComponent(t) : null;
+					target = t == typeof(Transform) ? l.go.transform : had != null ? had : l.go.AddComponent(t);
 				}
 			}
 

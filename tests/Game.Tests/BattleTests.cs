@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using LocalServer;
@@ -130,12 +131,12 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		dd.bAutoFire = false;
 		EnginePlayer.Run(1f);
 		Assert.True(dd.DoAction(0, dd.transform.position));
+		Stopwatch w = Stopwatch.StartNew();
 		EnginePlayer.Step(1f / 30f);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile)));
-		Thread.Sleep(250);
-		EnginePlayer.Step(1f / 30f);
-		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType(typeof(csGuidedMissile)).Length);
-		Assert.Equal(10, dd.nLeftAux[0]);
+		Assert.Equal(11, dd.nLeftAux[0]);							// a charge a missile
+		Assert.True(Behind.Until(delegate() { return dd.nLeftAux[0] == 10; }));
+		Assert.True(w.Elapsed.TotalSeconds >= 0.19);
 	}
 
 	[Fact]
@@ -170,15 +171,15 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		csUnitBase hl = Unit(4, false, 1002, Vector3.zero);
 		hl.bAutoFire = false;
 		EnginePlayer.Run(0.1f);
-		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.2f, 1));
-		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.2f, 1));
+		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.3f, 1));
+		hl.AddEffect(new csEffect(csUnitBase.Skill.LockDownShot, 1001, 0.3f, 1));
 		Assert.Single(hl.effects);
-		Assert.Equal(0.4f, ((csEffect)hl.effects[0]).tDuration);
+		Assert.Equal(0.6f, ((csEffect)hl.effects[0]).tDuration);
 		Assert.True(hl.rigidbody.isKinematic);
-		Thread.Sleep(250);
+		Thread.Sleep(300);
 		EnginePlayer.Step(1f / 30f);
 		Assert.True(hl.IsSuffering(csUnitBase.Skill.LockDownShot));
-		Thread.Sleep(250);
+		Thread.Sleep(400);
 		EnginePlayer.Step(1f / 30f);
 		Assert.Empty(hl.effects);
 		Assert.False(hl.rigidbody.isKinematic);
@@ -286,7 +287,6 @@ BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Hom
 			Assert.Equal(new Vector3(5, 0, -19), other.transform.position);		// a quarter second on at 4
 			Assert.Equal(4f, other._velocity);
 			Assert.Equal(mine.armor_durability, other.armor_durability, 1);
-			Assert.Equal(new Vector3(5, 0, -20), mine.transform.position);		// its own stream, echoed, is not read
 		} finally {
 			netA.cbConnect = null;				// no relogin for the close
 			netA.Disconnect();

@@ -221,7 +221,8 @@ public class ShopTests
 			lock (b.Server.Sync) b.Server.NewAccount("udid-friend").Friend = b.Account.UUID;
 			Tap(GameObject.Find("Bonus"));				// button 8
 			csLinkBonusDialog link = (csLinkBonusDialog)UnityEngine.Object.FindObjectOfType(typeof(csLinkBonusDialog));
-			Assert.Equal(string.Format(csText.get(csText.Type.LINK_INFO), 1, "+100 Gold", "+100 Gold"), link.msMsg.strText);
+			string info = string.Format(csText.get(csText.Type.LINK_INFO), 1, "+100 Gold", "+100 Gold");
+			Assert.True(Behind.Until(delegate() { return link.msMsg.strText == info; }));	// once the count is back
 			Assert.False(link.txtPost.transform.parent.gameObject.activeSelf);	// no SNS: no feed
 			Tap(link.txtPaste.transform.parent.gameObject);	// the link goes to the host, which is absent here
 			Assert.False(link);
