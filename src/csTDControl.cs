@@ -115,7 +115,7 @@ public class csTDControl : MonoBehaviour {
             if ((int)unit.unitTag >= 0)
                 nCount++;
         newModifier = Mathf.Max(0.1f, nCount*0.08f+0.2f) / fOldModifier;
-        fOldModifier = newModifier;
+        fOldModifier *= newModifier;
 
         foreach (csUnitBase unit in csArena.theArena.UnitList)
             if (unit.unitTag == csUnitBase.Type.Home || unit.unitTag == csUnitBase.Type.Turret)

@@ -26,6 +26,8 @@ public class RoomTests : IDisposable
 
 	public void Dispose()
 	{
+		// The members' leaving would reach the next test's game: csGame.Update re-queues a leave while no room or arena is there.
+		game.Net.SetTeamPlayCallBacks(null, null);
 		foreach (csNetwork n in members) n.Disconnect();
 		game.Dispose();
 	}
@@ -67,10 +69,9 @@ public class RoomTests : IDisposable
 		List<string> log = new List<string>();
 		csNetwork bob = Member("bob", log);
 		bob.FindRoomEX(csGarage.nRoomType);
-		Assert.True(Behind.Until(delegate() { return Slot("bob") != null; }));
+		Assert.True(Behind.Until(delegate() { return Slot("bob") != null && Slot("bob").nametag.txtName.strText == "bob"; }));
 		Assert.Equal("found " + csNetwork.nRoomID + " " + me + ":0 bob:1", log[0]);
 		Assert.True(Slot("bob").unit.bRedTeam);
-		Assert.Equal("bob", Slot("bob").nametag.txtName.strText);
 
 		// The game types through the on-screen keyboard, bob talks to the room: both lines reach both, in the senders' bubbles.
 		EnginePlayer.Tap(GameObject.Find("Chat"));
