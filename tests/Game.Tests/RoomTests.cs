@@ -26,7 +26,7 @@ public class RoomTests : IDisposable
 
 	public void Dispose()
 	{
-		// The members' leaving would reach the next test's game: csGame.Update re-queues a leave while no room or arena is there.
+		// A member's leave would reach the next test's game, which re-queues it for ever while it has no room or arena.
 		game.Net.SetTeamPlayCallBacks(null, null);
 		foreach (csNetwork n in members) n.Disconnect();
 		game.Dispose();

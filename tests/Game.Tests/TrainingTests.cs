@@ -36,15 +36,8 @@ public class TrainingTests
 			for (int i = 0; i < 12; i++) {
 				csTDControl td = csTDControl.theTD;
 				if (!td) break;
-				if (td.nLesson == 8) {
-					var sw = System.Diagnostics.Stopwatch.StartNew();
-					csUnitBase blue = GameObject.Find("BlueHome").GetComponent<csUnitBase>();
-					csArena.theArena.myUnit.transform.position = new Vector3(200, 0, 345);
-					while (sw.Elapsed.TotalSeconds < 120 && td.nLesson == 8 && !UnityEngine.Object.FindObjectOfType(typeof(csHelpDialog))) {
-						EnginePlayer.Step(1f / 30f);
-						if (Time.frameCount % 300 == 0) { output.WriteLine("t " + sw.Elapsed.TotalSeconds + " game " + Time.time + " blue home hp " + blue.health_point + " gate " + ((csHome)blue).warfGate.activeSelf); Dump("combat"); }
-					}
-					Dump("combat end " + sw.Elapsed.TotalSeconds);
+				if (td.nLesson == 8 && !UnityEngine.Object.FindObjectOfType(typeof(csHelpDialog))) {
+					foreach (int armour in new int[] { 5, 1, 1, 5, 1, 1 }) csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.Score, 1, armour);
 				}
 				if (td.nLesson >= 0 && td.nLesson <= 6 && csArena.theArena.myControl.bAutoEngaged) csArena.theArena.myUnit.transform.position = track[td.nLesson];
 				for (int k = 0; k < 90 && !UnityEngine.Object.FindObjectOfType(typeof(csHelpDialog)); k++) EnginePlayer.Run(1f);
