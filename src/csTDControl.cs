@@ -150,6 +150,8 @@ public class csTDControl : MonoBehaviour {
 			Destroy(dialog);
 
         Pause(false);
+		nLesson = -1;
+		enabled = true;
 
 		csSimpleSpotSound.Create(transform.position,csArena.theArena.sndBraaam,500);
         csArena.theArena.AddMessage(csText.get(csText.Type.GAME_HALF), Color.white, 10f, true, true);

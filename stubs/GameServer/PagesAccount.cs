@@ -184,7 +184,8 @@ public static class PagesAccount
 	/// star, used stars; scene 2: the value (arg 0) and the lines of the type; scene 9: gold, exp.
 	/// Types: 1 name, 4 purchased MS (no receipt: nothing credited), 8 avatar (body: its spec; the
 	/// mech keeps its skills in its count),
-	/// 9 bonus (Price gold, Param exp, MS), 10 training done, 11 use Param stars, 12 test for Param
+	/// 9 bonus (Price gold, Param exp, MS), 10 training done (below level 2: +2,000 gold, +10 MS
+	/// and level 2, as its card says), 11 use Param stars, 12 test for Param
 	/// stars, 13 level-up reward (level × 200 gold), 14 recommend count and bonus texts, 15 server
 	/// and invitation block.
 	/// </summary>
@@ -205,6 +206,7 @@ public static class PagesAccount
 		}
 		case 8:		a.Avatar = nParam; nValue = nParam; lines.Add(a.Spec); if (a.Item(nParam >> 24) != null) a.Item(nParam >> 24).Count = nParam & 0xffffff;	break;
 		case 9:		a.Exp += nParam; a.Gold += p.Int("Price"); a.MS += p.Int("MS"); nValue = a.Gold;	break;
+		case 10:	if (a.Level < 2) { a.Gold += 2000; a.MS += 10; a.Exp = 400; }	nValue = a.Level;	break;
 		case 11:	a.SecsNextStar(); if (a.Star >= nParam) { a.Star -= nParam; a.UsedStar += nParam; nValue = nParam; }	break;
 		case 12:	a.SecsNextStar(); nValue = a.Star >= nParam ? 1 : 0;	break;
 		case 13:

@@ -148,8 +148,10 @@ public class MailTests
 		}
 		using (Behind bob = new Behind(null, "udid-bob", server)) {
 			Assert.Equal(1, csGame.nNewMail);
-			csMailList inbox = OpenMailBox().tabsRoot[0].GetComponent<csMailList>();
-			Assert.Equal(new string[] { "Ann: Hello Bob" }, Rows(inbox).ToArray());
+			csMailDialog box = OpenMailBox();
+			Assert.Equal(new string[] { "Ann: Hello Bob" }, Rows(box.tabsRoot[0].GetComponent<csMailList>()).ToArray());
+			Tap(box, "Back");		// nothing to go back to, though Ann's mailbox was left on a page
+			Assert.Null(Shown<csMailDialog>());
 		}
 	}
 
@@ -269,7 +271,7 @@ public class MailTests
 		bob.Exp = 5000;
 		cid.Name = "Cid";
 		cid.Server = 101;		// blocks invitations
-		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; a.Avatar = 0x401; }, "udid-ann", server)) {
+		using (Behind ann = new Behind(delegate(Account a) { a.Name = "Ann"; a.Exp = 1000; }, "udid-ann", server)) {	// level 2: no lesson first
 			Assert.True(EnginePlayer.Tap(GameObject.Find("QuickStart")));
 			Assert.True(Behind.Until(delegate() { return GameObject.Find("Invite") != null; }));
 			csGame.mySNStype = csGame.SNS.ForKakao;		// a Kakao player's invite button opens the friend list
