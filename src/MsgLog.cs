@@ -189,7 +189,7 @@ public class csMsgLogDialog : csDialog
                 // failure.
                 if (nAction == 1 && !csArena.bMyTeam || nAction == 2 && csArena.bMyTeam || nAction == -1) index = csText.Type.MISSION_FAILED;
                 // The text must yield title and message separated by '/'.
-                string[] item2 = string.Format(csText.get(index), strMissionTitle, strMessage).Split(new char[] { '/' });
+                string[] item2 = string.Format(csText.get(index), strMissionTitle, strCondition).Split(new char[] { '/' });
                 strMissionTitle = item2[0];
                 strMessage = item2[1];     
                 break;

@@ -161,7 +161,7 @@ public class csArena : csMobileHelper
 
             case StageEnum.TestDrive:
                 nGoalScore = 10;
-                fTimeLeft = 300;
+                fGameTime = fTimeLeft = 300;
                 bAmIServer = true;
                 csNetEventHelper.net = null;
                 tEnd = DateTime.UtcNow.AddSeconds(fTimeLeft);
@@ -333,7 +333,7 @@ public class csArena : csMobileHelper
             if (csGame.nRevision >= 5 && bHalfGameMode)
             {
                 nGoalScore = csGame.nRevision == 5 ? 20 : 10;
-                fTimeLeft = 300;
+                fGameTime = fTimeLeft = 300;
                 AddMessage(csText.get(csText.Type.GAME_HALF), Color.white, 10f, true, true);
             }
             else
@@ -525,9 +525,9 @@ public class csArena : csMobileHelper
 
         if (uqtyHomeA == 0 || uqtyHomeB == 0)
         {
-            // Within the first 10 s of a full-length match, a team left empty cancels the round.
+            // Within the first 10 s of the match, a team left empty cancels the round.
             // Later it ends the match now and the score decides.
-            if (fTimeLeft > GAME_TIME - 10f)
+            if (fTimeLeft > fGameTime - 10f)
                 CancelGame();
             else
                 tEnd = DateTime.UtcNow;
@@ -560,7 +560,7 @@ public class csArena : csMobileHelper
         // cancelled or ended here and this client acts as server.
         if (Stage != StageEnum.Wait4Enter && myRID == 0)
         {
-            if (fTimeLeft > GAME_TIME - 10f)
+            if (fTimeLeft > fGameTime - 10f)
                 CancelGame();
             else
                 tEnd = DateTime.UtcNow;
@@ -923,6 +923,7 @@ public class csArena : csMobileHelper
     int nRedRules = 0; // higher
 
     public float fTimeLeft = 600;
+    float fGameTime = GAME_TIME;    // the match's clock: 300 s for the half game and the test drive
     DateTime tEnd;
 
     List<Alert> AlertList = new List<Alert>();
@@ -1391,6 +1392,7 @@ public class csArena : csMobileHelper
                 break;
 
             case StageEnum.Wait4Result:
+                Stage_Wait4Result();
                 break;
 			case StageEnum.Result:
 				Stage_Result();
@@ -1624,9 +1626,9 @@ public class csArena : csMobileHelper
                 return true;
         }
 
-        // Time mission: the match must end within param minutes of the full 600 s clock. Example:
+        // Time mission: the match must end within param minutes of its clock. Example:
         // param 3 means 180 s or less played.
-        if (hi == 1 && GAME_TIME - fTimeLeft <= param * 60)
+        if (hi == 1 && fGameTime - fTimeLeft <= param * 60)
         {
             return true;
         }

@@ -271,7 +271,7 @@ public class csGame : csGameHelper {
 		}
 		
 		while (ShortMsgQue.Count>0) csSpotMessage.Create((SystemNotifyMessage)ShortMsgQue.Dequeue());
-		while (netEvent.Count>0) csNetEventHelper.OnEvent((csNetwork.typeSerialized)netEvent.Dequeue());
+		for (int n = netEvent.Count; n>0; n--) csNetEventHelper.OnEvent((csNetwork.typeSerialized)netEvent.Dequeue());	// an event put back waits for the next frame
 		while (netASP.Count>0) Parse((csTextFile)netASP.Dequeue());
 		csNetwork.Poll();	// also delivers the results of connections still being made
 	}

@@ -75,7 +75,7 @@ public class ArenaTests
 		}
 		other.Net.Talk(0, -4, 0, Encoding.UTF8.GetBytes("other"));
 		EnginePlayer.Run(12f);
-		Assert.True(Behind.Until(delegate() { csNetwork.Poll(); return other.Has(b.Account.RID, IAM_READY); }));
+		Assert.True(Behind.Until(delegate() { return other.Has(b.Account.RID, IAM_READY); }));
 		Assert.Equal((int)csGame.Scene.Arena00, Application.loadedLevel);
 		other.Net.Sync(other.RID, IAM_READY, BitConverter.GetBytes(bOtherServes ? 0 : 60000));
 		other.Net.Talk(0, other.RID, INSTANTIATE, new byte[] { (byte)other.Team, 4, 0, 0, 0, 0, 0, 0, 0 });
@@ -90,6 +90,17 @@ public class ArenaTests
 	static string Text(Component c, string path)
 	{
 		return c.transform.Find(path).GetComponent<csMsText>().strText;
+	}
+
+	// NetEvent.Damaged: a hit of w x h by ridFrom.
+	static byte[] Hit(int ridFrom, float w, float h)
+	{
+		MemoryStream ms = new MemoryStream();
+		BinaryWriter bw = new BinaryWriter(ms);
+		bw.Write(ridFrom);
+		bw.Write(w);
+		bw.Write(h);
+		return ms.ToArray();
 	}
 
 	static void Tap(string path)
@@ -116,12 +127,7 @@ public class ArenaTests
 
 			mine.rigidbody.velocity = new Vector3(0, 0, 20);			// the engine's part: the body drives on
 			EnginePlayer.Run(6f);
-			MemoryStream ms = new MemoryStream();
-			BinaryWriter bw = new BinaryWriter(ms);
-			bw.Write(b.Account.RID);
-			bw.Write(20f);
-			bw.Write(10f);
-			other.Net.Sync(other.RID, DAMAGED, ms.ToArray());			// its unit, hit by the game's bullets,
+			other.Net.Sync(other.RID, DAMAGED, Hit(b.Account.RID, 20, 10));	// its unit, hit by the game's bullets,
 			other.Net.Sync(other.RID, DESTROYED, BitConverter.GetBytes(b.Account.RID));	// is destroyed by the game
 			Assert.True(Behind.Until(delegate() { return arena.nBlueScore + arena.nRedScore == 1; }));
 			Assert.Equal(1, mine.nKill);
@@ -151,13 +157,14 @@ public class ArenaTests
 		}
 	}
 
-	// Job 26: the joystick held forward goes out in the control stream, its release stops the unit; a tap on the other
-	// unit in the unit camera's view picks it as the target, for the room too.
+	// Job 26: the joystick held forward goes out in the control stream, its release stops the unit (the don't-stop mode
+	// off); a tap on the other unit in the unit camera's view picks it as the target, for the room too.
 	[Fact]
 	public void JoystickMovesTheControlStreamAndATapPicksTheTarget()
 	{
 		using (Behind b = new Behind(Mech))
 		using (Member other = new Member(b.Server, "other")) {
+			csGame.bDontStopMode = false;
 			csArena arena = Match(b, other);
 			Collider jog = arena.myControl.colJOG;
 			Vector2 up = Camera.main.WorldToScreenPoint(jog.bounds.center + Vector3.up * jog.bounds.extents.y * 0.8f);
@@ -212,9 +219,9 @@ public class ArenaTests
 			csUnitBase theirs = arena.GetUnit(other.RID);
 			Assert.Equal(Color.yellow, arena.myUnit.marker.arrow.renderer.material.color);
 			Assert.Equal(Color.green, theirs.marker.arrow.renderer.material.color);
-			theirs.OnDamage(0, 1, 1);		// as a hit of a tower's bullet
-			Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(csMinimapAttention)));
-			EnginePlayer.Run(2f);
+			other.Net.Sync(other.RID, DAMAGED, Hit(-1, 1, 1));		// the ally's unit hit by a tower
+			Assert.True(Behind.Until(delegate() { return UnityEngine.Object.FindObjectOfType(typeof(csMinimapAttention)); }));
+			EnginePlayer.Run(3f);
 			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(csMinimapAttention)));
 			Assert.Empty(EnginePlayer.Errors);
 		}
@@ -243,12 +250,7 @@ public class ArenaTests
 		using (Behind b = new Behind(Mech))
 		using (Member other = new Member(b.Server, "other")) {
 			csArena arena = Match(b, other);
-			MemoryStream ms = new MemoryStream();
-			BinaryWriter bw = new BinaryWriter(ms);
-			bw.Write(other.RID);
-			bw.Write(100f);
-			bw.Write(100f);
-			other.Net.Sync(b.Account.RID, DAMAGED, ms.ToArray());		// the game's unit hit to death by the other's
+			other.Net.Sync(b.Account.RID, DAMAGED, Hit(other.RID, 100, 100));	// the game's unit hit to death by the other's
 			Assert.True(Behind.Until(delegate() { return GameObject.Find("Countdown(Clone)"); }));
 			Assert.False(arena.myUnit.IsAlive);
 			Tap("Countdown(Clone)");

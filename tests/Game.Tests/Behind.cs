@@ -71,6 +71,7 @@ public class Behind : IDisposable
 
 	public void Dispose()
 	{
+		Net.cbConnect = null;		// its close, polled later, would reach the next test's csGame (a re-login)
 		Net.Disconnect();
 		csGame.net = null;
 		Server.Stop();

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using LocalServer;
 using UnityEngine;
@@ -22,10 +21,10 @@ public class TrainingTests
 		EnginePlayer.Run(0.2f);
 	}
 
-	// From the Garage into the training; the difficulty stored is none unless given.
-	static void Enter(int nBots = 0)
+	// From the Garage into the training (with no bots stored unless kept).
+	static void Enter(bool bKeepBots = false)
 	{
-		PlayerPrefs.SetInt("TD", nBots);
+		if (!bKeepBots) PlayerPrefs.SetInt("TD", 0);
 		EnginePlayer.Tap(GameObject.Find("TestDrive"));
 		Assert.True(Behind.Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.TestDrive && csTDControl.theTD; }));
 		EnginePlayer.Run(0.2f);
@@ -117,7 +116,7 @@ public class TrainingTests
 			EnginePlayer.Run(0.5f);
 			Assert.Equal(csText.Type.TD_TRAINMORE, Card().typeHelp);
 			Tap("Next");
-			Assert.True(Behind.Until(delegate() { return csGarage.theGarage; }));
+			Assert.True(Behind.Until(delegate() { return csGarage.theGarage && !csGame.theGame.IsWaiting(); }));
 			Assert.Equal(gold, b.Account.Gold);		// no reward outside the lessons
 			Assert.Empty(EnginePlayer.Errors);
 		}
@@ -145,11 +144,9 @@ public class TrainingTests
 			Assert.False(option.goUnit[1].activeSelf);
 
 			Tap("Quit");
-			Assert.True(Behind.Until(delegate() { return csGarage.theGarage; }));
+			Assert.True(Behind.Until(delegate() { return csGarage.theGarage && !csGame.theGame.IsWaiting(); }));
 			Assert.Equal((int)csGame.Location.On_Line, b.Account.Location);
-			EnginePlayer.Tap(GameObject.Find("TestDrive"));
-			Assert.True(Behind.Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.TestDrive && csTDControl.theTD; }));
-			EnginePlayer.Run(0.2f);
+			Enter(true);
 			Assert.True(GameObject.Find("Bot0").activeSelf && GameObject.Find("Bot3").activeSelf);
 			Assert.True(GameObject.Find("UnitCam/Camera/UI/Option/3").GetComponent<csSimpleTrigger>().bTrigger);
 			Assert.Empty(EnginePlayer.Errors);
