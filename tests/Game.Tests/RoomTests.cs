@@ -78,8 +78,7 @@ public class RoomTests : IDisposable
 		Assert.True(Behind.Until(delegate() { return EnginePlayer.Keyboard != null; }));
 		EnginePlayer.Type("hello bob");
 		bob.Talk(0, Slot("bob").info.RID, 0, Encoding.UTF8.GetBytes("hi"));
-		Assert.True(Behind.Until(delegate() { return log.Contains("talk " + csGame.my.RID + " hello bob") && Slot("bob").nametag.txtMsg.strText == "hi"; }));
-		Assert.Equal("hello bob", Slot(me).nametag.txtMsg.strText);
+		Assert.True(Behind.Until(delegate() { return log.Contains("talk " + csGame.my.RID + " hello bob") && Slot("bob").nametag.txtMsg.strText == "hi" && Slot(me).nametag.txtMsg.strText == "hello bob"; }));
 
 		// bob forces the start: the game counts down 10 s and asks for the arena of the room (Arena00 + id % 2).
 		bob.Talk(0, -4, 0, Encoding.UTF8.GetBytes("bob"));
