@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The arena camera that follows a unit (target) from behind at distance and height, looking at
-/// Targetheight above it or through targetThrough (camera lock); the player's drag turns the view by lookAngle.x, and rotateMode
-/// (the player's unit is dead) circles the wreck.
+/// Targetheight above it or through targetThrough (camera lock); the player's drag turns the view
+/// by lookAngle.x, and rotateMode (the player's unit is dead) circles the wreck.
 /// </summary>
 public class SmoothFollowAlign : MonoBehaviour {
 	public Transform target;

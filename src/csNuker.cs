@@ -130,7 +130,6 @@ public class csNuker : csUnitBase
         {
             _CommitSync(true);
             csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.NukeAt, RID, pos);
-            SkillUsed(nUsingAux, null);
         }
 	}
 

@@ -67,7 +67,7 @@ public class ArenaTests
 	{
 		Assert.True(EnginePlayer.Tap(GameObject.Find("QuickStart")));
 		Assert.True(Behind.Until(delegate() { return csWaitingRoom.slots.Count == 1; }));
-		other.Net.FindRoomEX(0);
+		other.Net.FindRoomEX(csGarage.nRoomType);
 		Assert.True(Behind.Until(delegate() { return csWaitingRoom.slots.Count == 2 && other.RID != 0; }));
 		if (bAlly) {
 			other.Net.UpdateMyChange(other.Team = csGame.my.idTeam);
@@ -147,12 +147,12 @@ public class ArenaTests
 			Assert.Equal(csText.get(csText.Type.ARENA_WIN), arena.msGameResult.strText);
 			Assert.Equal(1, b.Account.Win);
 			Assert.Equal(100, arena.nMissionBonus);
-			Assert.Equal(gold + int.Parse(Text(row, "Bar6")) + 100, b.Account.Gold);	// the row's gold, the mission's bonus
+			int paid = gold + int.Parse(Text(row, "Bar6")) + 100;					// the row's gold, the mission's bonus
+			Assert.True(Behind.Until(delegate() { return b.Account.Gold == paid; }));
 			Assert.Equal(2, csMsgLogDialog.theLog.msgs.Count);						// the mission, then its success
 
 			Tap("Result/Leave");
-			Assert.True(Behind.Until(delegate() { return csGarage.theGarage; }));
-			Assert.Equal(0, csNetwork.nRoomID);
+			Assert.True(Behind.Until(delegate() { return csGarage.theGarage && csNetwork.nRoomID == 0; }));
 			Assert.Empty(EnginePlayer.Errors);
 		}
 	}
@@ -256,8 +256,7 @@ public class ArenaTests
 			Tap("Countdown(Clone)");
 			Assert.Single(csDialog.Popup);
 			Tap("Countdown(Clone)/MsgBox(Clone)/CircleButton(Clone)");		// OK
-			Assert.True(Behind.Until(delegate() { return csGarage.theGarage && other.Has(b.Account.RID, DISCONNECT); }));
-			Assert.Equal(1, b.Account.Lose);
+			Assert.True(Behind.Until(delegate() { return csGarage.theGarage && other.Has(b.Account.RID, DISCONNECT) && b.Account.Lose == 1; }));
 			Assert.Empty(EnginePlayer.Errors);
 		}
 	}

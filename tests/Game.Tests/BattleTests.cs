@@ -294,4 +294,22 @@ BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Hom
 			server.Stop();
 		}
 	}
+
+	[Fact]
+	public void Try()
+	{
+		Load();
+		csNuker nk = (csNuker)Unit(1, true, 1001, new Vector3(0, 0, -150), true);
+		nk.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Nuke, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
+		nk.bAutoFire = false;
+		EnginePlayer.Run(0.1f);
+		Console.WriteLine("push " + csNetEventHelper.PushButton(nk, 0));
+		EnginePlayer.Run(2.5f);
+		nk.audio.oneShots.Clear();
+		nk.OnCoordinateReceived(new Vector3(0, 0, 30));
+		EnginePlayer.Run(0.1f);
+		foreach (AudioClip c in nk.audio.oneShots) Console.WriteLine("  sound " + (c == null ? "null" : c.name));
+		Console.WriteLine("missiles " + UnityEngine.Object.FindObjectsOfType(typeof(csNuclearMissile)).Length + " left " + nk.nLeftAux[0]);
+		Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
+	}
 }
