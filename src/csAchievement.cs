@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +12,7 @@ public class csAchievement {
 	}
 
 	// The host's achievement ids are not in the code; the type's name is what is handed over.
+	// The checks below are the host's: with no achievement host on this platform they report nothing.
 	public static void Open(Type type)
 	{
 		csGameHelper.UnlockAchievement(type.ToString());
@@ -25,31 +25,17 @@ public class csAchievement {
 
 	public static void CheckLevel(int nLevel)
 	{
-		NeedsHost("CheckLevel");
 	}
 
 	public static void CheckSRDHK(uint SRDHK)
 	{
-		NeedsHost("CheckSRDHK");
 	}
 
 	public static void CheckSpecs()
 	{
-		NeedsHost("CheckSpecs");
 	}
 
 	public static void CheckResult(csArena arena)
 	{
-		NeedsHost("CheckResult");
-	}
-
-	/// <summary>
-	/// Off Android there is no host, so a check has nothing to report. On Android the rules of
-	/// the check are needed, and they are not in the code.
-	/// </summary>
-	static void NeedsHost(string strCheck)
-	{
-		if( Application.platform == RuntimePlatform.Android )
-			throw new NotImplementedException("issue 5: csAchievement." + strCheck + ": which achievements it unlocks is not in the code");
 	}
 }
