@@ -86,13 +86,14 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		return u;
 	}
 
+	// Job 27: MZ's lock-down shot rides its next bullet, which hits the HL in front of it and freezes it.
 	[Fact]
 	public void LockDownShotRidesTheNextBulletAndFreezesTheUnitItHits()
 	{
 		Load();
 		csUnitBase mz = Unit(0, true, 1001, new Vector3(0, 0, -10));
 		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 10));
-		mz.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.LockDownShot, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
+		mz.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.LockDownShot, csUnitBase.Skill.None, csUnitBase.Skill.None };
 		EnginePlayer.Run(0.1f);
 		Assert.True(mz.DoAction(0, mz.transform.position));
 		Assert.Equal(0, mz.nLeftAux[0]);
@@ -137,6 +138,42 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		Assert.Equal(11, dd.nLeftAux[0]);							// a charge a missile
 		Assert.True(Behind.Until(delegate() { return dd.nLeftAux[0] == 10; }));
 		Assert.True(w.Elapsed.TotalSeconds >= 0.19);
+	}
+
+	// NK's nuke: pressed, the truck unfolds (its animation's event), the minimap tap launches the
+	// missile from its pod; the sender's NukeAt comes back to it. The engine's part (the flight) is
+	// done here: off the pod, up in the sky, over the target, down on it.
+	[Fact]
+	public void NukeLeavesItsPodAndItsBlastDestroysWhatIsAtTheTarget()
+	{
+		Load();
+		csNuker nk = (csNuker)Unit(1, true, 1001, new Vector3(0, 0, -150), true);
+		csUnitBase hl = Unit(4, false, 1002, new Vector3(0, 0, 30));
+		nk.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Nuke, csUnitBase.Skill.None, csUnitBase.Skill.None };
+		EnginePlayer.Run(0.1f);
+		csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.PushButton0, nk.RID);
+		EnginePlayer.Run(2.5f);
+		nk.audio.oneShots.Clear();
+		nk.OnCoordinateReceived(hl.transform.position);
+		EnginePlayer.Run(0.1f);
+		csNuclearMissile m = (csNuclearMissile)UnityEngine.Object.FindObjectOfType(typeof(csNuclearMissile));
+		Assert.Same(nk.tMissilePod, m.transform.parent);
+		Assert.Equal(0, nk.nLeftAux[0]);
+		Assert.Single(nk.audio.oneShots);
+		m.transform.localPosition += Vector3.up * 2;
+		EnginePlayer.Run(0.1f);
+		Assert.Null(m.transform.parent);
+		m.transform.position = new Vector3(0, 301, -150);
+		EnginePlayer.Run(0.1f);
+		m.transform.position = new Vector3(0, 301, 30);
+		EnginePlayer.Run(0.1f);
+		m.transform.position = new Vector3(0, 1, 30);
+		EnginePlayer.Collide(m.gameObject, hl.collider, new Vector3(0, 0, 30));
+		EnginePlayer.Run(0.1f);
+		Assert.False(hl.IsAlive);
+		Assert.True(nk.IsAlive);
+		Assert.True(m == null);
+		Assert.Empty(EnginePlayer.Errors);
 	}
 
 	[Fact]
@@ -295,21 +332,4 @@ BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Hom
 		}
 	}
 
-	[Fact]
-	public void Try()
-	{
-		Load();
-		csNuker nk = (csNuker)Unit(1, true, 1001, new Vector3(0, 0, -150), true);
-		nk.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.Nuke, csUnitBase.Skill.CoolReset, csUnitBase.Skill.None };
-		nk.bAutoFire = false;
-		EnginePlayer.Run(0.1f);
-		Console.WriteLine("push " + csNetEventHelper.PushButton(nk, 0));
-		EnginePlayer.Run(2.5f);
-		nk.audio.oneShots.Clear();
-		nk.OnCoordinateReceived(new Vector3(0, 0, 30));
-		EnginePlayer.Run(0.1f);
-		foreach (AudioClip c in nk.audio.oneShots) Console.WriteLine("  sound " + (c == null ? "null" : c.name));
-		Console.WriteLine("missiles " + UnityEngine.Object.FindObjectsOfType(typeof(csNuclearMissile)).Length + " left " + nk.nLeftAux[0]);
-		Console.WriteLine("errors: " + string.Join("\n", EnginePlayer.Errors));
-	}
 }
