@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using LocalServer;
 using UnityEngine;
 using Xunit;
@@ -44,18 +42,6 @@ public class DialogTests : IDisposable
 		if (csGame.net != null) csGame.net.Disconnect();
 		csGame.net = null;
 		server.Stop();
-	}
-
-	// Steps frames until done, for 10 s of real time at most.
-	static bool Until(Func<bool> done)
-	{
-		Stopwatch w = Stopwatch.StartNew();
-		while (!done()) {
-			if (w.Elapsed.TotalSeconds > 10) return false;
-			EnginePlayer.Step(1f / 30f);
-			Thread.Sleep(2);
-		}
-		return true;
 	}
 
 	// Taps the shown button with that label and plays the two frames of the touch.
@@ -128,7 +114,7 @@ public class DialogTests : IDisposable
 	public void ConnectStopsAtSecurityCheckDialogThenQuits()
 	{
 		csGame.MainJob.Enqueue(csGame.JOB.CONNECT);
-		Assert.True(Until(delegate() { return Shown() != null; }));
+		Assert.True(Behind.Until(delegate() { return Shown() != null; }));
 		csDialog d = Shown();
 		Assert.Equal("Security Check Failed", d.msTitle.strText);
 		Assert.Equal("Application is not genuine.", d.msMsg.strText);
@@ -152,7 +138,7 @@ public class DialogTests : IDisposable
 		Assert.True(csSimpleButton.block);
 
 		Connect(port);
-		Assert.True(Until(delegate() { return Shown() != null; }));
+		Assert.True(Behind.Until(delegate() { return Shown() != null; }));
 		Assert.Equal(csText.get(csText.Type.DLG_NETWORKFAIL), Shown().msMsg.strText);
 		Assert.False(csGame.theGame.IsWaiting());
 		Assert.False(csSimpleButton.block);
@@ -167,7 +153,7 @@ public class DialogTests : IDisposable
 	{
 		server.MinVersion = "99.0.0";
 		Connect(server.Port);
-		Assert.True(Until(delegate() { return Shown() != null; }));
+		Assert.True(Behind.Until(delegate() { return Shown() != null; }));
 		csDialog d = Shown();
 		Assert.Equal("Update", d.msTitle.strText);
 		Assert.Equal("Version 99.0.0 or newer is needed to play.", d.msMsg.strText);
@@ -183,10 +169,10 @@ public class DialogTests : IDisposable
 	{
 		csItemHelper.sellings.Clear();
 		Connect(server.Port);
-		Assert.True(Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.Garage; }));
+		Assert.True(Behind.Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.Garage; }));
 		server.Notify("Hello all", 3f);
 		server.ServerDown(65);
-		Assert.True(Until(delegate() { return EnginePlayer.GuiText.Count == 2; }));
+		Assert.True(Behind.Until(delegate() { return EnginePlayer.GuiText.Count == 2; }));
 		Assert.Equal("[Box] Hello all", EnginePlayer.GuiText[0]);
 		Assert.Equal("[Box] " + string.Format(csText.get(csText.Type.SERVER_DOWN), 1, 5), EnginePlayer.GuiText[1]);
 
@@ -194,7 +180,7 @@ public class DialogTests : IDisposable
 		Assert.Equal(new string[] { "[Box] " + string.Format(csText.get(csText.Type.SERVER_DOWN), 1, 2) }, EnginePlayer.GuiText);
 
 		server.ServerDown(0);		// now: disconnected, back to LogIn to log in again
-		Assert.True(Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.LogIn; }));
+		Assert.True(Behind.Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.LogIn; }));
 		Assert.False(csGame.net.isConnected());
 	}
 }
