@@ -100,9 +100,15 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
+			return Begin(routine, null);
+		}
+
+		Coroutine Begin(IEnumerator routine, string methodName)
+		{
 			Coroutine c = new Coroutine();
 			c.routine = routine;
 			c.owner = this;
+			c.methodName = methodName;
 			coroutines.Add(c);
 			c.MoveNext();
 			return c;
@@ -120,14 +126,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value });
-			Coroutine c = new Coroutine();
-			c.routine = routine;
-			c.owner = this;
-			c.methodName = methodName;
-			coroutines.Add(c);
-			c.MoveNext();
-			return c;
+			return Begin((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value }), methodName);
 		}
 
 		public void StopCoroutine(string methodName)
