@@ -292,6 +292,11 @@ public class csGameHelper : csMobileHelper
 			{
 				MainActivity().Call("GooglePlusSignIn");
 			}
+			else
+			{
+				// No Google sign-in host off Android: nobody signs in, the host's cancel (an empty answer).
+				SendMessage("GooglePlusSignInResult", string.Empty);
+			}
 		}
 		catch( System.Exception ) 
 		{ 

@@ -133,6 +133,7 @@ public class csLogIn : csMobileHelper {
 			}
 			else
 			{
+				csIntro.bServerSelect 	= false;
 				csServerDialog.Create (this, Connect);
 				SetButton(false);
 			}

@@ -60,11 +60,11 @@ public class player {
     /// reachable. Bits 26 and up give the index into strGrade, clamped to 15.
     /// </summary>
     public static string Grade( uint SRDHK ) {
-        int nDerank = 0, nGradeLimit = 7, i;
+        int nDerank = 0, nGradeLimit = 0, i;
         for (i = 0; i <= 24; i += 6) { if ((((SRDHK >> i) & 0x3F) <= 2)) ++nDerank; }
-        if (nDerank >= 1) nGradeLimit = 4;
-        if (nDerank >= 3) nGradeLimit = 1;
-        if (nDerank >= 5) nGradeLimit = 0;
+        if (nDerank >= 1) nGradeLimit = 1;
+        if (nDerank >= 3) nGradeLimit = 4;
+        if (nDerank >= 5) nGradeLimit = 7;
         return strGrade[Mathf.Clamp(((int)(SRDHK>>26))&0xFF, nGradeLimit, 15)];
     }
 

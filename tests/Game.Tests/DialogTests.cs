@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using LocalServer;
@@ -94,20 +95,36 @@ public class DialogTests : IDisposable
 	public void ServerDialogStoresPreferredServerAndRelogs()
 	{
 		csGame.preferServer = -1;
-		EnginePlayer.Load((int)csGame.Scene.Garage);
-		csServerDialog.Create(null);		// as the options' account page opens it
-		EnginePlayer.Step(1f / 30f);
+		csIntro.bServerSelect = true;		// a new user: Guest asks for the server
+		Action<int, string> empty = EnginePlayer.SceneLoader;
+		EnginePlayer.SceneLoader = delegate(int index, string name) {		// the LogIn scene as the game loads it
+			if (index != (int)csGame.Scene.LogIn) empty(index, name);
+			else EnginePlayer.AddView(Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".scene"));
+		};
+		EnginePlayer.Load((int)csGame.Scene.LogIn);
+		EnginePlayer.Run(0.2f);
+		Assert.True(EnginePlayer.Tap(GameObject.Find("Buttons/Guest")));
+		EnginePlayer.Run(0.1f);
 		string[] items = csText.get(csText.Type.SERVER_LIST).Split('/');		// Auto, Asia, North America, Europe
 		List<string> labels = new List<string>();
 		foreach (csSimpleTrigger t in ((csServerDialog)Shown()).buttons) labels.Add(t.GetComponentInChildren<csMsText>().strText + (t.bTrigger ? "*" : ""));
 		Assert.Equal(new string[] { items[0] + "*", items[1], items[2], items[3] }, labels);
+		Assert.True(EnginePlayer.Tap(GameObject.Find("Server(Clone)/Asia")));
+		Assert.True(Behind.Until(delegate() { return Shown() != null; }));		// connects: the security check
 
+		EnginePlayer.Load((int)csGame.Scene.Garage);
+		csServerDialog.Create(null);		// as the options' account page opens it
+		EnginePlayer.Step(1f / 30f);
 		Tap(items[3]);
 		Assert.Equal(2, csGame.preferServer);
 		Assert.Equal(2, PlayerPrefs.GetInt("Server", -9));
 		Assert.True(csLogIn.bAutoLogin);
-		Assert.Null(Shown());
-		Assert.Equal((int)csGame.Scene.LogIn, Application.loadedLevel);		// the relogin
+		Assert.True(Behind.Until(delegate() { return Application.loadedLevel == (int)csGame.Scene.LogIn; }));		// the relogin
+		EnginePlayer.Step(1f / 30f);
+		Assert.True(csGame.theGame.IsWaiting());		// goes on to connect
+		Assert.False(GameObject.Find("Buttons"));
+		Assert.True(Behind.Until(delegate() { return Shown() != null; }));
+		Assert.Equal("Security Check Failed", Shown().msTitle.strText);
 	}
 
 	[Fact]

@@ -243,6 +243,15 @@ public class MailTests
 	}
 
 	[Fact]
+	public void WeakFieldsCapTheBestGradeAndNoneLeaveItFree()		// player.Grade: a field of 2 or less is weak
+	{
+		Assert.Equal("SS", player.Grade(3u << 24 | 3u << 18 | 3u << 12 | 3u << 6 | 3u));
+		Assert.Equal("A+", player.Grade(3u << 18 | 3u << 12));
+		Assert.Equal("B+", player.Grade(0u));
+		Assert.Equal("C+", player.Grade(10u << 26));		// a worse grade stays
+	}
+
+	[Fact]
 	public void KakaoRankingOpensOnFriendsWithoutNationTabs()
 	{
 		GameServer server = new GameServer();

@@ -122,6 +122,13 @@ public class StartTests : IDisposable
 
 		Tap("TopMostDialog(Clone)/CircleButton(Clone)");
 		Assert.True(EnginePlayer.HasQuit);
+
+		Start("udid-known", 0, 0);
+		EnginePlayer.Run(4f);
+		Tap("Google");		// nobody signs in off Android: the wait ends, and a failed store sign-in asks for the server
+		Assert.False(csGame.theGame.IsWaiting());
+		Assert.True(Shown("Server(Clone)/Auto"));
+		Assert.False(Shown("Buttons"));
 	}
 
 	[Fact]
