@@ -74,27 +74,30 @@ public class MailTests
 		ann.Name = "Ann";
 		using (Behind bob = new Behind(delegate(Account b) {
 			b.Name = "Bob";
+			server.NewMail(0, b.RID, 1, 500, "Gift");					// 500 gold from the game
 			server.NewMail(ann.RID, b.RID, 0, 0, "Hi Bob");
 			server.NewMail(ann.RID, b.RID, 200, 0 << 16 | 2, "");		// research proposals
 			server.NewMail(ann.RID, b.RID, 200, 1 << 16 | 2, "");
-			server.NewMail(0, b.RID, 1, 500, "Gift");					// 500 gold from the game
 		}, "udid-bob", server)) {
+			csUnitBase focused = csGarage.theGarage.unitFocused;
 			csMailDialog box = OpenMailBox();
 			csMailList inbox = box.tabsRoot[0].GetComponent<csMailList>();
 			string ask = csText.get(csText.Type.MAIL_REQUEST_HELP).Split('{')[0];
 			Assert.Equal(4, Rows(inbox).Count);
-			Assert.Equal("…: Gift", Rows(inbox)[0]);
-			Assert.StartsWith("Ann: " + ask, Rows(inbox)[1]);
-			Assert.Equal("Ann: Hi Bob", Rows(inbox)[3]);
+			Assert.Equal("…: Gift", Rows(inbox)[3]);
+			Assert.StartsWith("Ann: " + ask, Rows(inbox)[0]);
+			Assert.Equal("Ann: Hi Bob", Rows(inbox)[2]);
 
 			int gold = csGame.my.Gold;
-			Tap(Row(inbox, 0), "Proceed");		// collect, after the confirm box
+			Tap(Row(inbox, 3), "Proceed");		// collect, after the confirm box; over a mech, the tap stays on the dialog
+			Assert.Same(focused, csGarage.theGarage.unitFocused);
+			Assert.Null(Shown<csEnableMechDialog>());
 			Assert.Contains("500 G", Shown<csTopmostDialog>().msMsg.strText);
 			Ok();
 			Assert.Equal(gold + 500, csGame.my.Gold);
 			Assert.Equal(gold + 500, bob.Account.Gold);
-			Assert.False(Row(inbox, 0).goProceed.activeSelf);
-			Tap(Row(inbox, 0), "Delete");
+			Assert.False(Row(inbox, 3).goProceed.activeSelf);
+			Tap(Row(inbox, 3), "Delete");
 			Ok();
 			Tap(Row(inbox, 0), "Proceed");		// accept the proposal
 			Ok();
@@ -113,7 +116,7 @@ public class MailTests
 			Ok();
 			csMailList sent = box.tabsRoot[2].GetComponent<csMailList>();
 			Assert.True(sent.gameObject.activeSelf);
-			Assert.Equal(3, Rows(sent).Count);		// with the answers to the proposals
+			Assert.True(Behind.Until(delegate() { return Rows(sent).Count == 3; }));		// with the answers to the proposals
 			Assert.Equal("To : Ann: Thanks Ann", Rows(sent)[0]);
 			Assert.Equal("Thanks Ann", server.Mails.FindLast(delegate(ServerMail m) { return m.ToRID == ann.RID; }).Text);
 

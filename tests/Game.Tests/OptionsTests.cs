@@ -79,9 +79,12 @@ public class OptionsTests : IDisposable
 			csMobileHelper.bVibration = false;
 			csGame.bBlockInvitation = false;
 			b.Account.Server = 0;
+			csUnitBase focused = csGarage.theGarage.unitFocused;
 			csOptionsDialog dlg = Open(0);
 			Tap(dlg, "General/Music");
-			Tap(dlg, "General/Vibration");
+			Tap(dlg, "General/Vibration");		// over a mech of the wheel: the tap stays on the dialog
+			Assert.Same(focused, csGarage.theGarage.unitFocused);
+			Assert.Null(Shown<csEnableMechDialog>());
 			Tap(dlg, "General/BlockInvite");
 			Close(dlg);
 			Assert.True(Behind.Until(delegate() { return b.Account.Server == 100; }));	// INFO_Update Type=15: connection 0, +100 blocked
