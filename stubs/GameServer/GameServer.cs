@@ -32,6 +32,9 @@ public class GameServer
 	public readonly List<Session> Sessions = new List<Session>();
 	public readonly List<Room> Rooms = new List<Room>();
 	public string MinVersion = "1.00.00";	// ACC_LogIn from an older VN gets the update dialog
+	// csGame.nRevision from ACC_LogIn: below 7 stats and skills rise with tech points, below 2 the Bonus button can open
+	// the star bonus dialog, 2 to 4 the cash shop shows local prices and booster bonus lines, 0 to 5 unit rules differ
+	public int Revision = 7;
 	public TextWriter LogTo;				// null: quiet
 	public int Port;
 

@@ -6,8 +6,6 @@ namespace LocalServer;
 
 public static class PagesAccount
 {
-	const int REVISION = 7;			// csGame.nRevision: 7 and up keeps every gated feature on
-
 	/// <summary>
 	/// ACC_LogIn.asp?FB,UDID,FID,SV,MFID,GCM,Name,URL,TM,VN,BL → ASP 1. An unknown or empty UDID makes
 	/// a new account (an empty one also gets a new UUID, sent back). Older VN than MinVersion: ASP 117.
@@ -39,7 +37,7 @@ public static class PagesAccount
 		int nOld = 0, nNew = 0;
 		foreach (Mail m in server.Mails) if (m.ToRID == a.RID && !m.InboxDeleted) { if (m.Read) nOld++; else nNew++; }
 		int secs = a.SecsNextStar();
-		p.Scene(1, 1, 0, REVISION, nOld, nNew);
+		p.Scene(1, 1, 0, server.Revision, nOld, nNew);
 		p.Scene(2, a.RID, a.RP, a.Avatar, a.Exp, a.Win, a.Lose, a.Star, a.MS, p.Int("TM") >= 200 ? a.Researched : a.RewardedLevel, secs, 0, a.UsedStar, a.Gold);
 		p.Line(a.Name);
 		p.Line(a.LOC);

@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the console program (dotnet run --project stubs/GameServer [port]).
+// Stand-in for the game's server: the console program (dotnet run --project stubs/GameServer [port] [--revision N]).
 using System;
 using System.Threading;
 
@@ -7,7 +7,8 @@ namespace LocalServer;
 public static class Program
 {
 	/// <summary>
-	/// Listens on 127.0.0.1 (port 17470 or the first argument) and logs every page. Console
+	/// Listens on 127.0.0.1 (port 17470 or the argument) and logs every page; --revision N: the
+	/// revision the login reports (GameServer.Revision). Console
 	/// commands: "notice TEXT" (a toast for everyone), "down SECONDS" (the server-down notice; 0
 	/// disconnects now), "accounts", "quit".
 	/// </summary>
@@ -15,8 +16,13 @@ public static class Program
 	{
 		GameServer server = new GameServer();
 		server.LogTo = Console.Out;
-		server.Start(args.Length > 0 ? int.Parse(args[0]) : GameServer.PORT);
-		Console.WriteLine("GameServer listening on 127.0.0.1:" + server.Port + ", " + server.Catalogue.Count + " catalogue items");
+		int port = GameServer.PORT;
+		for (int i = 0; i < args.Length; i++) {
+			if (args[i] == "--revision") server.Revision = int.Parse(args[++i]);
+			else port = int.Parse(args[i]);
+		}
+		server.Start(port);
+		Console.WriteLine("GameServer listening on 127.0.0.1:" + server.Port + ", " + server.Catalogue.Count + " catalogue items, revision " + server.Revision);
 
 		while (true) {
 			string line = Console.ReadLine();

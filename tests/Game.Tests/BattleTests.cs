@@ -54,7 +54,7 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		files.Add(file);
 		File.WriteAllText(file, View + extra);
 		EnginePlayer.Reset();
-		csGame.nRevision = 7;
+		csGame.nRevision = new GameServer().Revision;		// as the login reports it
 		csGame.my = new player();
 		csGame.my.RID = 1001;
 		csGame.my.idTeam = 1;

@@ -151,9 +151,8 @@ public class GarageTests
 	public void StatsRiseWithinTechPointsAndTheSpecIsSaved()		// job 10
 	{
 		GameServer server;
-		using (Behind b = new Behind(delegate(Account a) { a.Exp = LEVEL3; a.RewardedLevel = 3; a.Gold = 5500; })) {
-			server = b.Server;
-			csGame.nRevision = 6;									// a server from before skins alone raised stats
+		using (Behind b = new Behind(delegate(Account a) { a.Exp = LEVEL3; a.RewardedLevel = 3; a.Gold = 5500; }, "udid-behind", new GameServer { Revision = 6 })) {
+			server = b.Server;										// a server from before skins alone raised stats
 			Tap(GameObject.Find("Upgrade").transform);
 			csUpgradeMechDialog d = Shown<csUpgradeMechDialog>();
 			float apChart = d.hexaSpec.ratio[0];
@@ -184,10 +183,9 @@ public class GarageTests
 	{
 		csGameHelper.MARKET = 200;
 		try {
-			using (Behind b = new Behind(delegate(Account a) { Researcher(a); a.MS = 120; a.Gold = 3000; })) {
+			using (Behind b = new Behind(delegate(Account a) { Researcher(a); a.MS = 120; a.Gold = 3000; }, "udid-behind", new GameServer { Revision = 6 })) {
 				Account bob = b.Server.NewAccount("udid-bob");
 				b.Server.NewMail(bob.RID, b.Account.RID, 201, 0 << 16 | 2, "");	// Bob helped with MZ's Cloaking
-				csGame.nRevision = 6;
 				csUpgradeSkillDialog d = OpenResearch(csUnitBase.Skill.Cloaking);
 				Assert.Equal(ResearchText(1), d.msResarchInfo.strText);
 				Assert.Equal("0on,1off,2off", string.Join(",", Array.ConvertAll(d.tResearchProgress, delegate(Transform t) { return t.renderer.material.mainTexture.name; })));
@@ -297,8 +295,7 @@ public class GarageTests
 	[Fact]
 	public void ShortGoldRefusesTheSpec()
 	{
-		using (Behind b = new Behind(delegate(Account a) { a.Exp = LEVEL3; a.RewardedLevel = 3; })) {
-			csGame.nRevision = 6;
+		using (Behind b = new Behind(delegate(Account a) { a.Exp = LEVEL3; a.RewardedLevel = 3; }, "udid-behind", new GameServer { Revision = 6 })) {
 			Tap(GameObject.Find("Upgrade").transform);
 			csUpgradeMechDialog d = Shown<csUpgradeMechDialog>();
 			Tap(d, "AP/Plus");
@@ -349,16 +346,9 @@ public class GarageTests
 	[Fact]
 	public void SkillHintCountsTheLastOpenSkill()
 	{
-		int nRevision = csGame.nRevision;
-		csGame.nRevision = 6;
-		csGame.my = new player();
-		csGame.my.Exp = LEVEL15;									// five skills open, 17 tech points
 		UnitSpec s = new UnitSpec();
 		s.Parse(csUnitBase.Type.MZ, "000000" + "222200" + "222200", UnitSpec.Spec.AP, UnitSpec.Spec.SkinType);	// 16 spent on the first four
-		try {
+		using (new Behind(delegate(Account a) { a.Exp = LEVEL15; }, "udid-behind", new GameServer { Revision = 6 }))	// five skills open, 17 tech points
 			Assert.True(csUpgradeSkillDialog.IsUpgradeAvailable(csUnitBase.Type.MZ, s));
-		} finally {
-			csGame.nRevision = nRevision;
-		}
 	}
 }

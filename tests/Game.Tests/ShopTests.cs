@@ -205,11 +205,11 @@ public class ShopTests
 			Assert.True(Behind.Until(delegate() { return b.Server.Sessions[0].RoomId == -888; }));	// EnterRoom(-888) first
 			Assert.Equal(0, b.Account.MS);
 			Assert.Equal(0, csGame.my.Purchased);
-
-			csGame.nRevision = 3;						// the booster revisions show the local price
+		}
+		using (new Behind(null, "udid-behind", new GameServer { Revision = 3 })) {	// the booster revisions show the local price
 			csLocale.setLocale(csLocale.language.en);
 			Tap(GameObject.Find("InApp"));
-			packs = ((csInAppShopDialog)UnityEngine.Object.FindObjectOfType(typeof(csInAppShopDialog))).GetComponentsInChildren<csInAppCharge>();
+			csInAppCharge[] packs = ((csInAppShopDialog)UnityEngine.Object.FindObjectOfType(typeof(csInAppShopDialog))).GetComponentsInChildren<csInAppCharge>();
 			Assert.Equal(string.Format(csText.get(csText.Type.SHOP_BOOSTER_BONUS), 5) + "\n0.99$", packs[0].txtInfo.strText);
 		}
 	}
@@ -217,7 +217,7 @@ public class ShopTests
 	[Fact]
 	public void BonusButtonShowsTheLinkBonusAndTheStarTimer()
 	{
-		using (Behind b = new Behind()) {
+		using (Behind b = new Behind(null, "udid-behind", new GameServer { Revision = 1 })) {	// the star bonus once its wait is over
 			lock (b.Server.Sync) b.Server.NewAccount("udid-friend").Friend = b.Account.UUID;
 			Tap(GameObject.Find("Bonus"));				// button 8
 			csLinkBonusDialog link = (csLinkBonusDialog)UnityEngine.Object.FindObjectOfType(typeof(csLinkBonusDialog));
@@ -228,8 +228,7 @@ public class ShopTests
 			Assert.False(link);
 			Assert.Equal(500, b.Account.Gold);			// 1000 less the starter mech: no bonus paid
 
-			csGame.nRevision = 1;						// the star bonus: the wait of the login reply counts down
-			Assert.False(csBonusDialog.IsCompleted());
+			Assert.False(csBonusDialog.IsCompleted());	// the wait of the login reply counts down
 			EnginePlayer.Run(301f, 1f);
 			Assert.True(csBonusDialog.IsCompleted());
 			Tap(GameObject.Find("Bonus"));
