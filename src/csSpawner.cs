@@ -44,6 +44,7 @@ public class csSpawner : MonoBehaviour {
 			if (w.unit == null) continue;
 			Place(w);
 			w.unit.enabled = true;
+			w.unit.OnRevive();		// alive for its marker (LateUpdate) before its Start, as a revived unit
 		}
 		starting.Clear();
 	}

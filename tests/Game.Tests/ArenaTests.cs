@@ -158,7 +158,8 @@ public class ArenaTests
 	}
 
 	// Job 26: the joystick held forward goes out in the control stream, its release stops the unit (the don't-stop mode
-	// off); a tap on the other unit in the unit camera's view picks it as the target, for the room too.
+	// off); a tap on the other unit in the unit camera's view picks it as the target, for the room too; the first
+	// auto-fire tap turns off the auto-fire the match started with.
 	[Fact]
 	public void JoystickMovesTheControlStreamAndATapPicksTheTarget()
 	{
@@ -185,13 +186,15 @@ public class ArenaTests
 			Assert.Same(theirs, arena.myControl.unitNewTarget);
 			Assert.True(Behind.Until(delegate() { return other.Has(b.Account.RID, CLICK_ON_TARGET); }));
 			Assert.Equal(other.RID, BitConverter.ToInt32(other.Last(b.Account.RID, CLICK_ON_TARGET).szStream, 0));
+			Tap("UI/AutoFire");
+			Assert.True(Behind.Until(delegate() { return !arena.myUnit.bAutoFire; }));
 			Assert.Empty(EnginePlayer.Errors);
 		}
 	}
 
 	// Job 30: the mission's line in the log; a chat line typed in the game's log reaches the other member, the other's line
-	// reaches the game's log; the kill / assist / death board with a row for each; the minimap arrows; an ally hit pulses on
-	// the minimap.
+	// reaches the game's log; the kill / assist / death board with a row for each; the minimap arrows, on their units from
+	// the start; an ally hit pulses on the minimap.
 	[Fact]
 	public void ChatLinesReachTheOtherLogAndThePanelsShowTheTeam()
 	{
@@ -219,6 +222,10 @@ public class ArenaTests
 			csUnitBase theirs = arena.GetUnit(other.RID);
 			Assert.Equal(Color.yellow, arena.myUnit.marker.arrow.renderer.material.color);
 			Assert.Equal(Color.green, theirs.marker.arrow.renderer.material.color);
+			foreach (csUnitBase u in new csUnitBase[] { arena.myUnit, theirs }) {
+				Assert.True(u.marker.gameObject.activeSelf);
+				Assert.Equal(new Vector2(u.transform.position.x, u.transform.position.z), new Vector2(u.marker.transform.position.x, u.marker.transform.position.z));
+			}
 			other.Net.Sync(other.RID, DAMAGED, Hit(-1, 1, 1));		// the ally's unit hit by a tower
 			Assert.True(Behind.Until(delegate() { return UnityEngine.Object.FindObjectOfType(typeof(csMinimapAttention)); }));
 			EnginePlayer.Run(3f);

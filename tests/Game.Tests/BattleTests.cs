@@ -9,8 +9,8 @@ using Xunit;
 
 // Jobs 27 to 29 (skills and weapons, minions and bases, match sync) and the rules they rest on, with
 // the units spawned from Units/Unit_<name> into an arena set up here as the units need it (tracks,
-// spawners, score texts, minimap), not the arena's own scene. Where a collision would come from the
-// physics engine, the test makes it.
+// spawners, score texts, minimap), not the arena's own scene; job 28 in the Arena00 scene as the game
+// loads it. Where a collision would come from the physics engine, the test makes it.
 [Collection("Game")]
 public class BattleTests : IDisposable
 {
@@ -47,12 +47,13 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		foreach (string f in files) File.Delete(f);
 	}
 
-	// The arena scene with a csGame object (it drains csGame.netEvent) and the view; the player is red.
-	void Load(string extra = "")
+	// The arena scene with a csGame object (it drains csGame.netEvent) and the view, or the Arena00 scene as
+	// the game loads it (bScene); the player is red.
+	void Load(bool bScene = false)
 	{
 		string file = Path.GetTempFileName();
 		files.Add(file);
-		File.WriteAllText(file, View + extra);
+		File.WriteAllText(file, View);
 		EnginePlayer.Reset();
 		csGame.nRevision = 7;
 		csGame.my = new player();
@@ -64,10 +65,12 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		EnginePlayer.Scenes = Enum.GetNames(typeof(csGame.Scene));
 		EnginePlayer.SceneLoader = delegate(int index, string name) {
 			new GameObject("Game").AddComponent<csGame>();
-			EnginePlayer.AddView(file);
+			EnginePlayer.AddView(bScene ? Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".scene") : file);
 		};
 		EnginePlayer.Load((int)csGame.Scene.Arena00);
 		arena = csArena.theArena;
+		arena.enabled = false;
+		arena.Stage = csArena.StageEnum.Combat;		// the scene's waits for the members
 		arena.Start();		// the tracks; the arena's own frames (timer, HUD) stay off
 	}
 
@@ -250,41 +253,28 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		Assert.Equal(0, b.nAssist);
 	}
 
-	const string Homes = @"
-RedHome: pos=(0,8,-50) BoxCollider size=(6,6,6) csHome unitTag=Home bRedTeam=true RID=-1 GunPower=0 armor=5 matDefault=Home
-+ typeAux=AreaDotRepair,Spawn,None pfMinion=@Units/Unit_MinionH Seal=#RedHome/Seal warfGate=#RedHome/Gate healEffect=#RedHome/Heal AudioSource
-	Seal:
-	Heal:
-	Gate: active=false pos=(0,-8,0) csRepeatEffect type=Score fRange=12 fHeight=15
-BlueHome: pos=(0,8,50) BoxCollider size=(6,6,6) csHome enabled=false unitTag=Home RID=-2 GunPower=0 armor=5 matDefault=Home
-+ typeAux=AreaDotRepair,Spawn,None pfMinion=@Units/Unit_MinionH Seal=#BlueHome/Seal warfGate=#BlueHome/Gate healEffect=#BlueHome/Heal AudioSource
-	Seal:
-	Heal:
-	Gate: active=false pos=(0,-8,0) csRepeatEffect type=Score fRange=12 fHeight=15
-";
-
 	// Job 28: the red base sends its squad down lane 1 to the blue base, destroyed, whose open warp
 	// gate scores each minion by its armour (the leader 5, the others 1). The blue base is shut down
-	// (Start only), so no blue squad meets it.
+	// (Start only), so no blue squad meets it, and the blue turret of lane 1 is destroyed too.
 	[Fact]
 	public void SquadFromTheBaseScoresThroughTheGateOfTheDestroyedBase()
 	{
-		Load(Homes);
-		csHome red = GameObject.Find("RedHome").GetComponent<csHome>(), blue = GameObject.Find("BlueHome").GetComponent<csHome>();
-		arena.RegisterOnMap(red);
-		arena.RegisterOnMap(blue);
+		Load(true);
+		csHome blue = GameObject.Find("BlueHome").GetComponent<csHome>();
+		blue.enabled = false;
 		blue.Start();
 		csArena.bAmIServer = true;
-		Unit(2, true, 1001, new Vector3(150, 0, -150));
+		Unit(2, true, 1001, new Vector3(390, 0, 10));
 		EnginePlayer.Run(0.1f);
 		blue.OnDamage(1001, 1000, 100);
+		GameObject.Find("BlueTurret1").GetComponent<csUnitBase>().OnDamage(1001, 1000, 100);
 		Assert.True(blue.warfGate.activeSelf);
 		Assert.False(blue.Seal.activeSelf);
 		EnginePlayer.Run(3f);
 		List<csUnitBase> squad = arena.UnitList.FindAll(delegate(csUnitBase u) { return u is csMinionHeli; });
 		Assert.Equal(new int[] { -101, -102, -103 }, squad.ConvertAll(delegate(csUnitBase u) { return u.RID; }).ToArray());
 		Assert.Equal(5f, squad[0].armor);
-		EnginePlayer.Run(20f);
+		EnginePlayer.Run(60f);
 		Assert.Equal(7, arena.nRedScore);
 		Assert.DoesNotContain(arena.UnitList, delegate(csUnitBase u) { return u is csMinionHeli; });
 		Assert.Empty(EnginePlayer.Errors);
