@@ -55,7 +55,7 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		files.Add(file);
 		File.WriteAllText(file, View);
 		EnginePlayer.Reset();
-		csGame.nRevision = new GameServer().Revision;		// as the login reports it
+		csGame.nRevision = 7;				// the server stand-in's default, as its login reports it
 		csGame.my = new player();
 		csGame.my.RID = 1001;
 		csGame.my.idTeam = 1;
