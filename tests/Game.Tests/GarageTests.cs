@@ -214,6 +214,10 @@ public class GarageTests
 		csGameHelper.MARKET = 200;
 		try {
 			using (Behind b = new Behind(Researcher)) {
+				Tap(OpenResearch(csUnitBase.Skill.Cloaking), "Research/Ask");	// no friends: a top-most box over TechWorks
+				Tap(Array.Find(Shown<csTopmostDialog>().GetComponentsInChildren<csSimpleButton>(), delegate(csSimpleButton x) { return x.id == 0; }));
+				Assert.False(Shown<csTechWorks>());								// its OK closes both
+
 				Account ann = b.Server.NewAccount("udid-ann"), bob = b.Server.NewAccount("udid-bob");
 				ann.Name = "Ann";
 				bob.Name = "Bob";
