@@ -105,8 +105,12 @@ public class ShopTests
 			Assert.Equal(200, b.Account.Gold);
 			Assert.Equal(csText.get(csText.Type.GARAGE_NOT_ENOUGH_ELRORO), csDialog.Popup[csDialog.Popup.Count - 1].msMsg.strText);
 
-			Tap(PopupButton(1));						// "Purchase": the cash shop
-			Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(csInAppShopDialog)), delegate(UnityEngine.Object d) { return ((csInAppShopDialog)d).bCashShop; });
+			Tap(PopupButton(1));						// "Purchase": the cash shop, in front of the item shop
+			csInAppShopDialog cash = (csInAppShopDialog)System.Array.Find(UnityEngine.Object.FindObjectsOfType(typeof(csInAppShopDialog)), delegate(UnityEngine.Object d) { return ((csInAppShopDialog)d).bCashShop; });
+			Tap(cash.transform.Find("Close").gameObject);
+			Assert.False(cash);
+			Tap(csItemShopDialog.theInstance.transform.Find("Close").gameObject);
+			Assert.False(csItemShopDialog.theInstance);
 		}
 	}
 
