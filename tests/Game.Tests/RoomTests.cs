@@ -74,7 +74,12 @@ public class RoomTests : IDisposable
 		Assert.True(Slot("bob").unit.bRedTeam);
 
 		// The game types through the on-screen keyboard, bob talks to the room: both lines reach both, in the senders' bubbles.
-		EnginePlayer.Tap(GameObject.Find("Chat"));
+		// The tap on Chat, over the wheel's pad, leaves the wheel alone.
+		Vector2 chat = Camera.main.WorldToScreenPoint(GameObject.Find("Chat").collider.bounds.center);
+		EnginePlayer.TouchBegin(chat);
+		EnginePlayer.TouchEnd(chat);
+		EnginePlayer.Step(1f / 30f);
+		Assert.False(csGarage.theGarage.tWheel.GetComponent<csSimpleDragger>().isDragging());
 		Assert.True(Behind.Until(delegate() { return EnginePlayer.Keyboard != null; }));
 		EnginePlayer.Type("hello bob");
 		bob.Talk(0, Slot("bob").info.RID, 0, Encoding.UTF8.GetBytes("hi"));
