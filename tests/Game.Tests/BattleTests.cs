@@ -280,6 +280,20 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		Assert.Empty(EnginePlayer.Errors);
 	}
 
+	// Minions of both teams meeting at one height in range aim at each other's centre and hit it.
+	[Fact]
+	public void MinionsMeetingAtOneHeightDamageEachOther()
+	{
+		Load();
+		csArena.bAmIServer = true;
+		csUnitBase red = Unit(5, true, -101, new Vector3(0, 5, 0)), blue = Unit(5, false, -201, new Vector3(0, 5, 20));
+		EnginePlayer.Run(0.1f);
+		float hp = red.health_point;
+		Assert.Equal(hp, blue.health_point);
+		EnginePlayer.Run(5f);
+		Assert.True(red.health_point < hp && blue.health_point < hp, red.health_point + " " + blue.health_point);
+	}
+
 	// Job 29: my unit's state goes out through the server stand-in to another connection, which
 	// sends it back as its own unit's; my game moves that unit to where the stream says it will be.
 	[Fact]
