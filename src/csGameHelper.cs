@@ -243,6 +243,11 @@ public class csGameHelper : csMobileHelper
 				// changes which host method is called.
 				MainActivity().Call(action.ToString());
 			}
+			else if (action == SNS_ACTION.SnsLogin)
+			{
+				// No Band or Kakao sign-in host off Android: nobody signs in, as GooglePlusSignIn answers.
+				SendMessage("SNSLoginResult", string.Empty);
+			}
 		}
 		catch( System.Exception ) 
 		{ 

@@ -129,6 +129,17 @@ public class StartTests : IDisposable
 		Assert.False(csGame.theGame.IsWaiting());
 		Assert.True(Shown("Server(Clone)/Auto"));
 		Assert.False(Shown("Buttons"));
+
+		csGameHelper.MARKET = 200;				// Kakao: its mark and its sign-in in place of the buttons
+		try {
+			Start("udid-known", 0, 0);
+			EnginePlayer.Run(6f);				// after the partner's splash
+			Assert.True(Shown("KakaoMark"));
+			Tap("Kakao");						// nobody signs in off Android either: with its one server, back to the sign-in
+			Assert.True(Shown("Kakao"));
+		} finally {
+			csGameHelper.MARKET = 4;
+		}
 	}
 
 	[Fact]
