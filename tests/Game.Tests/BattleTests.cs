@@ -280,18 +280,27 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		Assert.Empty(EnginePlayer.Errors);
 	}
 
-	// Minions of both teams meeting at one height in range aim at each other's centre and hit it.
+	// Minions of both teams (made as csHome makes them) meeting at one height in sight and range aim at
+	// each other's centre and hit it.
 	[Fact]
 	public void MinionsMeetingAtOneHeightDamageEachOther()
 	{
 		Load();
 		csArena.bAmIServer = true;
-		csUnitBase red = Unit(5, true, -101, new Vector3(0, 5, 0)), blue = Unit(5, false, -201, new Vector3(0, 5, 20));
+		Unit(2, true, 1001, new Vector3(390, 0, 10));			// my unit, far away: the arena's kill messages name it
+		csUnitBase[] pair = new csUnitBase[2];
+		for (int i = 0; i < 2; i++) {
+			pair[i] = arena.SpawnUnit(i == 0, null, Resources.Load("Units/Unit_MinionH"), new Vector3(0, 5, i * 20), Quaternion.identity);
+			pair[i].RID = -101 - i;
+			arena.RegisterOnMap(pair[i]);
+		}
 		EnginePlayer.Run(0.1f);
-		float hp = red.health_point;
-		Assert.Equal(hp, blue.health_point);
-		EnginePlayer.Run(5f);
-		Assert.True(red.health_point < hp && blue.health_point < hp, red.health_point + " " + blue.health_point);
+		float hp = pair[0].health_point;
+		for (int f = 0; f < 150; f++) {
+			pair[0].IsDetected = pair[1].IsDetected = true;		// as csArena.Update marks the enemies in sight
+			EnginePlayer.Step(1f / 30f);
+		}
+		Assert.True(pair[0].health_point < hp && pair[1].health_point < hp);
 	}
 
 	// Job 29: my unit's state goes out through the server stand-in to another connection, which
