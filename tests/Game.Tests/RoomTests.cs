@@ -75,10 +75,8 @@ public class RoomTests : IDisposable
 
 		// The game types through the on-screen keyboard, bob talks to the room: both lines reach both, in the senders' bubbles.
 		// The tap on Chat, over the wheel's pad, leaves the wheel alone.
-		Vector2 chat = Camera.main.WorldToScreenPoint(GameObject.Find("Chat").collider.bounds.center);
-		EnginePlayer.TouchBegin(chat);
-		EnginePlayer.TouchEnd(chat);
-		EnginePlayer.Step(1f / 30f);
+		Assert.True(EnginePlayer.Tap(GameObject.Find("Chat")));
+		EnginePlayer.Step(1f / 30f);						// the finger down, not yet lifted
 		Assert.False(csGarage.theGarage.tWheel.GetComponent<csSimpleDragger>().isDragging());
 		Assert.True(Behind.Until(delegate() { return EnginePlayer.Keyboard != null; }));
 		EnginePlayer.Type("hello bob");
