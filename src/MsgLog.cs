@@ -270,7 +270,7 @@ public class csMsgLogDialog : csDialog
     {
         if (bTyping)
         {
-            strChat.Trim();
+            strChat = strChat.Trim();
             if (strChat.Length > 0)
             {
                 csGame.net.Talk(0, csGame.my.RID, 0, Encoding.UTF8.GetBytes(strChat.ToCharArray()));

@@ -163,7 +163,8 @@ public class csItemHelper
 		// Skin ids interleave units: index 2 for unit type 3 is 7200 + 10 + 3 = 7213. GetInfo
 		// returns null if the id is not in sellings.
 		int id = 7200 + nIndex * 5 + (int) type;
-		return GetInfo(id).lsInfo.ToString();
+		ShopItem info = GetInfo(id);
+		return info == null ? null : info.lsInfo.ToString();
 	}
 
 	public static ShopItem GetItem(int id)
@@ -239,13 +240,13 @@ public class csItemHelper
 		return !info.lsTitle.IsEmpty();
 	}
 
-	public static float GetCurrentTime()
+	public static double GetCurrentTime()
 	{
 		System.DateTime now = System.DateTime.Now;
 		long span = now.Ticks - new DateTime(1970, 1, 1).Ticks;
 
 		// Whole seconds since 1970 in local time; the long division truncates before the value is
-		// converted to float.
+		// converted to double.
 		return span / TimeSpan.TicksPerSecond;
 	}
 

@@ -628,8 +628,7 @@ public class csGame : csGameHelper {
 	
 	private string getMyDownloadURL()
 	{
-		DOWNLOAD_URL 	+= (DOWNLOAD_URL.Contains("?") ? "&" : "?");
-		return DOWNLOAD_URL + "referrer=" + my.UUID;
+		return DOWNLOAD_URL + (DOWNLOAD_URL.Contains("?") ? "&" : "?") + "referrer=" + my.UUID;
 	}
 	
 	private string getPictureURL()
@@ -1555,6 +1554,7 @@ public class csGame : csGameHelper {
 	    var bytes = tex.EncodeToJPG(75);
 		string strImagePath = Application.persistentDataPath + "/ScreenShot.jpg";
 		File.WriteAllBytes(strImagePath, bytes);
+		Destroy(tex);
 		
 		csGameHelper.ShareImage(strImagePath);
 	}  

@@ -363,7 +363,7 @@ public class csGameHelper : csMobileHelper
 
 	public static void OpenBBS(int GID, int Sub, int RID, string strName, string strLocale)
 	{	// GameID, Sub, RID, name, 언어
-		string strURL = "http://elroro.com/MobileBBS/Login.asp?param=";
+		string strURL = "https://elroro.com/MobileBBS/Login.asp?param=";
 		// Same backspace-separated layout, then Base64 URL-safe encoded so it can sit in the query
 		// string.
 		string strParam = GID + "\x8" + Sub + "\x8" + RID + "\x8" + strName + "\x8" + strLocale;

@@ -96,7 +96,7 @@ public class player {
 
 	public override int GetHashCode()
 	{
-		return base.GetHashCode ();
+		return RID.GetHashCode ();
 	}
 
     public static int GetLevel( int Exp ) {

@@ -252,6 +252,9 @@ public class MailTests
 		Assert.Equal("A+", player.Grade(3u << 18 | 3u << 12));
 		Assert.Equal("B+", player.Grade(0u));
 		Assert.Equal("C+", player.Grade(10u << 26));		// a worse grade stays
+		player a = new player(), b = new player();
+		a.RID = b.RID = 7;
+		Assert.Single(new HashSet<player> { a, b });		// one player by RID
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System;
 using LocalServer;
 using UnityEngine;
 using Xunit;
@@ -82,6 +83,8 @@ public class ShopTests
 
 		Assert.True(csItemHelper.CanUseAnyTime(csItemHelper.GetInfo(8001)));
 		Assert.False(csItemHelper.CanUseAnyTime(csItemHelper.GetInfo(8005)));	// boosters are not
+		Assert.Null(csItemHelper.GetSkinSpec(csUnitBase.Type.MZ, 3));		// a skin not on sale has no spec
+		Assert.InRange(csItemHelper.GetCurrentTime() - (DateTime.Now - new DateTime(1970, 1, 1)).TotalSeconds, -2, 1);
 		csItemHelper.NewSellings(true);
 	}
 
