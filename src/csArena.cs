@@ -660,10 +660,10 @@ public class csArena : csMobileHelper
 
     public static string ShortName(string org, int nMax)
     {
-        if (org == null || org.Length < nMax)
+        if (org == null || org.Length <= nMax)
             return org;
-        // Returns names shorter than nMax as they are; longer names are cut to nMax characters and
-        // get an ellipsis.
+        // Returns names of at most nMax characters as they are; longer names are cut to nMax
+        // characters and get an ellipsis.
         return org.Substring(0, Mathf.Min(org.Length, nMax)) + "…";
     }
 
@@ -810,7 +810,8 @@ public class csArena : csMobileHelper
             scrPos.x += fSize;
             if (++nColumn == 2)
             {
-                scrPos.x = nColumn = 0;
+                nColumn = 0;
+                scrPos.x = x;
                 scrPos.y += fSize;
             }
         }
@@ -860,7 +861,7 @@ public class csArena : csMobileHelper
     {
         csGameHelper.StopTTS();
         AddMessage(csText.get((csText.Type)((int)csText.Type.ARENA_TOWN + (int)warn)), Color.red, 10f, false, true);
-        PlayOneShot(sndMinion);
+        if (bSound && bEffect) PlayOneShot(sndMinion);
     }
 
     // if bClear == true, you never see the second message. coz if gone.

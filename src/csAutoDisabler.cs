@@ -8,9 +8,8 @@ public class csAutoDisabler : MonoBehaviour {
 	public Color toColor;
 
 	public void SetAliveTime(float t) {
-		// The countdown is scaled by the time scale at the moment it is set, so it runs in step
-		// with Time.deltaTime, which is scaled too.
-		tOrg = tAlive = t * Time.timeScale;
+		// The countdown runs on Time.deltaTime, which the time scale already scales.
+		tOrg = tAlive = t;
 
 	}
 

@@ -305,6 +305,7 @@ public class csControl : csSyncBase, interfaceControl {
 	private void Navigate() {
 		
 		Vector3 vDiff = FollowPath(myUnit);
+		if (!bAutoEngaged) return;		// the last corner was reached
 		float angle;
 		Vector3 axis;
 		RaycastHit hitMe;
@@ -535,7 +536,10 @@ public class csControl : csSyncBase, interfaceControl {
 
 		Vector3 vFixed = CalculatePath(myUnit.navCenter, point);
 		
-		if (float.IsNaN(vFixed.x)) return;
+		if (float.IsNaN(vFixed.x)) {
+			CancelAutoNavigation();
+			return;
+		}
 		
 		if (colMap) {
 			// Draw NAV_Point
@@ -863,6 +867,7 @@ public class csMedKit : csMobileHelper {
 	void OnTriggerEnter(Collider col) {
 		if (col.attachedRigidbody) {
 			csUnitBase unit = col.attachedRigidbody.GetComponent<csUnitBase>();
+			if (unit == null) return;		// a projectile, not a unit
 
 			if (sndTrigger) {
 				csSimpleSpotSound.Create(transform.position, sndTrigger, 10f);

@@ -96,7 +96,7 @@ public class csDealer : csUnitBase
 		tGunYAxis.rotation = Quaternion.Lerp(tGunYAxis.rotation, desire, Time.deltaTime*6f);
 
 		// Snaps to the target once within 5 degrees, so the lerp does not creep forever.
-		if (Mathf.DeltaAngle(tGunYAxis.rotation.eulerAngles.y,desire.eulerAngles.y)<=5f)
+		if (Mathf.Abs(Mathf.DeltaAngle(tGunYAxis.rotation.eulerAngles.y,desire.eulerAngles.y))<=5f)
 		{
 			tGunYAxis.rotation = desire;
 			tMainGun.rotation = Quaternion.LookRotation(to);

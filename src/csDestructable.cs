@@ -198,10 +198,9 @@ public class csDestructable : csSyncObject {
 
         if (damages.Count > 0)
         {
-            // Descending sort, so index 0 holds the largest total. The cast truncates, so
-            // differences under 1 compare as equal. The list is cleared afterwards, so each kill
-            // reads it once.
-            damages.Sort(delegate(csDamageMeter x, csDamageMeter y) { return (int)(y.fImpact - x.fImpact); });
+            // Descending sort, so index 0 holds the largest total. The list is cleared afterwards,
+            // so each kill reads it once.
+            damages.Sort(delegate(csDamageMeter x, csDamageMeter y) { return y.fImpact.CompareTo(x.fImpact); });
             rid = damages[0].RID;
         }
 

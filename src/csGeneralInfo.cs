@@ -85,7 +85,7 @@ public class csGeneralInfo : csMobileHelper
             // Reset first so the translation below does not pile up from frame to frame; it is
             // scaled by the lerp's alpha.
             transform.localPosition = orgPosition;
-            transform.Translate(-dir*lerp.GetColor().a);
+            transform.Translate(-dir*lerp.GetColor().a, Space.World);
         }
 
         if (bDirty)

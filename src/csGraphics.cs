@@ -95,7 +95,7 @@ public class csGraphics
 			
 			if( subT.gameObject.activeSelf == false )
 				continue;
-			if( t.GetComponent<csMsText>() != null ) // ms text는 제외
+			if( subT.GetComponent<csMsText>() != null ) // ms text는 제외
 				continue;
 			
 			Bounds b = GetBounds(subT);

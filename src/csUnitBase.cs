@@ -264,7 +264,7 @@ public class csUnitBase : csDestructable {
 			if (nAccAux[i] > 1) {
 				// Stacking skills gain one charge per 0.1 of power above 1. For example, a
 				// modifier of 1.3 on a 3-charge skill gives 6 charges.
-				nAccAux[i] += (int)((fAuxModifier[i] - 1) * 10);
+				nAccAux[i] += Mathf.RoundToInt((fAuxModifier[i] - 1) * 10);
 				nLeftAux[i] = nAccAux[i];
 			}
 		}
@@ -926,7 +926,7 @@ public class csUnitBase : csDestructable {
 		
 		// The gun fires once its yaw is within 5 degrees of the target. Only then does it snap to
 		// the exact direction.
-		if (Mathf.DeltaAngle(tMainGun.transform.rotation.eulerAngles.y, toRotation.eulerAngles.y) <= 5.0f){
+		if (Mathf.Abs(Mathf.DeltaAngle(tMainGun.transform.rotation.eulerAngles.y, toRotation.eulerAngles.y)) <= 5.0f){
 			tMainGun.transform.eulerAngles = new Vector3(MinAngle(MaxXAngleMuzzle, toRotation.eulerAngles.x), toRotation.eulerAngles.y, toRotation.eulerAngles.z);
 			return true;
 		}

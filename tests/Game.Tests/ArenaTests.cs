@@ -188,6 +188,17 @@ public class ArenaTests
 			Assert.Equal(other.RID, BitConverter.ToInt32(other.Last(b.Account.RID, CLICK_ON_TARGET).szStream, 0));
 			Tap("UI/AutoFire");
 			Assert.True(Behind.Until(delegate() { return !arena.myUnit.bAutoFire; }));
+
+			// A minimap goal a step ahead, a wall just past it: the goal is reached and the auto drive ends.
+			Transform t = arena.myUnit.transform;
+			arena.myUnit.minRotationRadius = 1;
+			GameObject wall = new GameObject("Wall");
+			wall.transform.position = t.position + t.forward * 2.5f;		// half a unit past the unit's box
+			wall.AddComponent<BoxCollider>().size = new Vector3(20, 20, 1);
+			arena.myControl.NavigateTo(t.position + t.forward);
+			Assert.True(arena.myControl.bAutoEngaged);
+			EnginePlayer.Run(0.1f);
+			Assert.False(arena.myControl.bAutoEngaged);
 			Assert.Empty(EnginePlayer.Errors);
 		}
 	}

@@ -244,13 +244,61 @@ Arena: csArena enabled=false txtRedScore=#Arena/Red txtBlueScore=#Arena/Blue tMi
 		a.bAutoFire = b.bAutoFire = killer.bAutoFire = hl.bAutoFire = false;
 		EnginePlayer.Run(0.1f);
 		hl.OnDamage(1004, 10, 1);
-		hl.OnDamage(1003, 30, 1);
+		hl.OnDamage(1003, 10.5f, 1);		// less than 1 more is still more
 		hl.OnDamage(1005, 100, 1);
 		Assert.False(hl.IsAlive);
 		Assert.Equal(1, hl.nDeath);
 		Assert.Equal(1, killer.nKill);
 		Assert.Equal(1, a.nAssist);
 		Assert.Equal(0, b.nAssist);
+	}
+
+	// Job 27: a gun aims within 5 degrees before it fires, whichever side the target is on.
+	[Fact]
+	public void GunsTurnToATargetFarToEitherSideBeforeTheyFire()
+	{
+		Load();
+		csUnitBase mz = Unit(0, true, 1001, Vector3.zero), dd = Unit(3, true, 1003, new Vector3(0, 0, 20));
+		csUnitBase left = Unit(4, false, 1002, new Vector3(-40, 0, 10));
+		EnginePlayer.Run(0.1f);
+		Assert.False(mz.AimGun(left));
+		Assert.False(dd.AimGun(left));
+	}
+
+	// Job 26: a skill button's active time runs on the game's clock, in slow motion too.
+	[Fact]
+	public void SkillButtonsActiveTimeRunsOnTheGameClock()
+	{
+		Load();
+		GameObject button = new GameObject("Skill");
+		button.AddComponent<Renderer>();
+		csAutoDisabler d = button.AddComponent<csAutoDisabler>();
+		Time.timeScale = 0.5f;
+		d.SetAliveTime(1f);
+		EnginePlayer.Run(1f);
+		Assert.InRange(d.tAlive, 0.4f, 0.6f);
+	}
+
+	// Job 27: HL's med kit is left alone by a shot through it and taken by a unit.
+	[Fact]
+	public void MedKitIsTakenByAUnitNotByAShot()
+	{
+		Load();
+		csUnitBase hl = Unit(4, true, 1001, Vector3.zero);
+		hl.typeAux = new csUnitBase.Skill[] { csUnitBase.Skill.DropMedKit, csUnitBase.Skill.None, csUnitBase.Skill.None };
+		EnginePlayer.Run(0.1f);
+		Assert.True(hl.DoAction(0, hl.transform.position));
+		csMedKit kit = (csMedKit)UnityEngine.Object.FindObjectOfType(typeof(csMedKit));
+		GameObject shot = new GameObject("Shot");
+		shot.AddComponent<Rigidbody>();
+		kit.SendMessage("OnTriggerEnter", shot.AddComponent<SphereCollider>());
+		EnginePlayer.Run(0.1f);
+		Assert.True(kit);
+		kit.SendMessage("OnTriggerEnter", hl.GetComponentInChildren<Collider>());
+		EnginePlayer.Run(0.1f);
+		Assert.False(kit);
+		Assert.True(hl.IsSuffering(csUnitBase.Skill.DropMedKit));
+		Assert.Empty(EnginePlayer.Errors);
 	}
 
 	// Job 28: the red base sends its squad down lane 1 to the blue base, destroyed, whose open warp

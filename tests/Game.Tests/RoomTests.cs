@@ -82,6 +82,11 @@ public class RoomTests : IDisposable
 		EnginePlayer.Type("hello bob");
 		bob.Talk(0, Slot("bob").info.RID, 0, Encoding.UTF8.GetBytes("hi"));
 		Assert.True(Behind.Until(delegate() { return log.Contains("talk " + csGame.my.RID + " hello bob") && Slot("bob").nametag.txtMsg.strText == "hi" && Slot(me).nametag.txtMsg.strText == "hello bob"; }));
+		// bob's name tag with its bubble comes toward the camera, along the line from the camera to it.
+		Transform tag = Slot("bob").nametag.transform;
+		Vector3 cam = Slot("bob").nametag.camLook.transform.position, seen = tag.position - cam;
+		EnginePlayer.Run(0.5f);
+		Assert.InRange(Vector3.Cross(seen.normalized, (tag.position - cam).normalized).magnitude, 0f, 0.01f);
 
 		// bob forces the start: the game counts down 10 s and asks for the arena of the room (Arena00 + id % 2).
 		bob.Talk(0, -4, 0, Encoding.UTF8.GetBytes("bob"));

@@ -102,6 +102,20 @@ public class TextTests : IDisposable
 		Assert.Equal("aaaaaaaaaaaaaaaa \nbbbbbbbbbbbbbbbbbbbb\nbbbbbbbbbbbbbbbbbbbbb\nbbbb", csMsText.AutoLineFeed("aaaaaaaaaaaaaaaa " + new string('b', 45), 10));
 	}
 
+	// Lists and scroll views measure their rows without the rows' texts.
+	[Fact]
+	public void RowBoundsLeaveTextsOut()
+	{
+		GameObject row = new GameObject("Row"), panel = new GameObject("Panel"), text = new GameObject("Text");
+		row.AddComponent<csMsText>();
+		panel.AddComponent<Renderer>();
+		text.AddComponent<Renderer>();
+		text.AddComponent<csMsText>();
+		panel.transform.parent = text.transform.parent = row.transform;
+		text.transform.localPosition = new Vector3(5, 0, 0);
+		Assert.Equal(Vector3.one, csGraphics.GetBounds(row.transform).size);
+	}
+
 	[Fact]
 	public void LineCountOfShownText()
 	{
