@@ -247,6 +247,7 @@ public class csAccountPage : csMobileHelper
 		char[] trimedString = raw.ToCharArray();
 		for(int index = trimedString.Length;index > 0; index--)
 		{
+			if(char.IsHighSurrogate(trimedString[index-1])) continue;
 			if(System.Text.Encoding.UTF8.GetBytes(trimedString, 0, index) .Length <= nBytes)
 				return new string(trimedString, 0, index);
 		}

@@ -389,7 +389,7 @@ public class csGarage : csMobileHelper
                     unit.spec.Parse(unit.unitTag, unit.info.SPEC, UnitSpec.Spec.AP, UnitSpec.Spec.SkinType);
                 }
                 unit.Reset();
-                unit.name = unit.unitTag.ToString() + unit.spec.NameTag();
+                unit.name = unit.unitTag.ToString() + (unit.spec != null ? unit.spec.NameTag() : string.Empty);
 
                 csArena.RemoveEffect(unit, false, 3);
             } else {

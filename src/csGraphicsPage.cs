@@ -147,12 +147,11 @@ public class csGraphicsPage : csMobileHelper
 		}
 		PlayerPrefs.Save();
 		
-		if(bNow)
+		for(int i = 0; i < 4 ; i++)
 		{
-			for(int i = 0; i < 4 ; i++)
-			{
+			// Antialiasing alone waits for the restart when not applied now.
+			if(bNow || i != 2)
 				setValue(i, tmpSetting[i]);
-			}
 		}
 	}
 

@@ -19,11 +19,12 @@ public class csHelpDialog : csDialog
 	public override void Start()
 	{
 		// Beginners at level 1 with no lesson skip help: the lesson advances and the dialog is
-		// destroyed. The rest of Start still runs this frame.
+		// destroyed.
 		if( csTDControl.theTD.nLesson == -1 && csGame.my.Level() < 2 )
 		{
 			csTDControl.theTD.Progress();
 			Destroy(this.gameObject);
+			return;
 		}
 		string[] strText = csText.get(typeHelp).Split('/');
 		// The text must be "title/message"; without a '/' the text is left unchanged.

@@ -268,7 +268,7 @@ public class csMechChangeDialog : csDialog
         {
         case 0:  // OK button
 			// With no change, or changes locked, this acts like cancel (999).
-			if(nOldAvatar == MakeParam() || !csWaitingRoom.theWaitRoom.IsUpdateAllowed())
+			if(nOldAvatar == MakeParam() || (csWaitingRoom.theWaitRoom != null && !csWaitingRoom.theWaitRoom.IsUpdateAllowed()))
 			{
 				OnClick(999,param);
                 return false;

@@ -206,7 +206,7 @@ public class csMemberLine : MonoBehaviour
             // each other.
             Bar[nIndex].renderer.material = (Material)Instantiate(matBlue);
         }
-        Bar[nIndex].renderer.material.SetFloat("_Ratio", fValue / MaxValue[nIndex]);
+        Bar[nIndex].renderer.material.SetFloat("_Ratio", MaxValue[nIndex] > 0 ? fValue / MaxValue[nIndex] : 0f);
 
 
         csMsText t = Bar[nIndex].GetComponentInChildren<csMsText>();

@@ -23,7 +23,8 @@ public class csMsInputBox : csMobileHelper
 	
 	void OnDestroy()
 	{
-		CloseKeyboard();
+		if( editing == this )
+			CloseKeyboard();
 	}
 
 	void Update()
@@ -150,7 +151,8 @@ public class csMsInputBox : csMobileHelper
 
 	/// <summary>
 	/// Returns the longest prefix whose UTF-8 size fits nBytes, e.g. three 3-byte characters with a
-	/// limit of 7 keep two; if even one character is too large the whole string is returned.
+	/// limit of 7 keep two; a surrogate pair is never cut, and if even one character is too large
+	/// the result is empty.
 	/// </summary>
 	string makeShort(string raw, int nBytes)
 	{
@@ -158,11 +160,12 @@ public class csMsInputBox : csMobileHelper
 
 		for(int i = chars.Length; i > 0; i--)
 		{
+			if( char.IsHighSurrogate(chars[i-1]) ) continue;
 			if( System.Text.Encoding.UTF8.GetBytes(chars, 0, i).Length <= nBytes ) {
 				return new string(chars, 0, i);
 			}
 		}
 
-		return raw;
+		return string.Empty;
 	}
 }

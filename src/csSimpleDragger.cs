@@ -64,6 +64,10 @@ public class csSimpleDragger : MonoBehaviour
             Ray r = cam.ScreenPointToRay(t.position);
             RaycastHit rh;
 
+            // A finger lifted or cancelled anywhere ends the drag.
+            if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
+                OnEnd();
+
             // Touches over static UI are ignored.
             if (csMobileHelper.IsThereStaticUI(t.position))
                 continue;

@@ -26,7 +26,7 @@ public class csSimpleXYDragger : MonoBehaviour
 	{
 		// Content wider than 1 may scroll from x - w + 1 up to x; the height likewise. A size of 1
 		// or less gives a zero-size range.
-		scrollLimit.Set(w>1?-w+x+1:x, y-h+1, w>1?w-1:0, h>1?h-1:0);
+		scrollLimit.Set(w>1?-w+x+1:x, h>1?y-h+1:y, w>1?w-1:0, h>1?h-1:0);
 
 		ScrollLeftTop();
 	}
@@ -80,6 +80,8 @@ public class csSimpleXYDragger : MonoBehaviour
 		foreach (Touch touch in Input.touches)
 		{
 			ray = cam.ScreenPointToRay(new Vector2(touch.position.x, touch.position.y));
+			// A finger lifted or cancelled anywhere ends the drag.
+			if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) OnEnd();
 			// Only touches that hit this collider drive the scroll, so touches elsewhere are
 			// ignored.
 			if (Physics.Raycast(ray, out hit, float.PositiveInfinity, layerMask) && hit.collider == col) {

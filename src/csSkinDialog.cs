@@ -139,6 +139,7 @@ public class csSkinDialog : csDialog
                         {
                             csGarage.theGarage.OnSkinChanged();
                         }
+                        else unitFocused.spec.SetSkinType(skins[orgSkin].id, null);	// not saved: the old skin stays
                         base.OnClick(idButton, param);
                     });
                     return true;

@@ -126,8 +126,8 @@ public class csWaitingRoom : csMobileHelper
 		int nResult = int.MaxValue;
 		syncMembers.Enter();
 		// An empty slot list returns -1, which ForceStartGame uses as an index into the '/'-split
-		// failure text. This early return skips Leave, so the section is still entered afterwards.
-		if(slots.Count == 0) return -1; // Room is Invalid/
+		// failure text.
+		if(slots.Count == 0) { syncMembers.Leave(); return -1; } // Room is Invalid/
 		foreach(csSlot s in slots)
 		{
 			if(s.unit != null)
@@ -203,7 +203,7 @@ public class csWaitingRoom : csMobileHelper
 			for(int i = 0; i < ps.Length; ++i)
 			{
 				player p = ps[i];
-				csSlot slot = slots.Find(delegate(csSlot obj) { return obj.info.RID == p.RID; });
+				csSlot slot = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == p.RID; });
 				
 				if(p.RID == csGame.my.RID)
 				{
@@ -243,7 +243,7 @@ public class csWaitingRoom : csMobileHelper
 		if(p != null)
 		{
 			syncMembers.Enter();
-			csSlot idx = slots.Find(delegate(csSlot obj) { return obj.info.RID == p.RID; });
+			csSlot idx = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == p.RID; });
 			if(p.RID == csGame.my.RID)
 			{
 				CopyPlayerMC(p, csGame.my);

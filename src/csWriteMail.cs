@@ -99,7 +99,7 @@ public class csWriteMail : csMobileHelper {
 					// gold, any other value is success.
 					switch( src.getIntArg(3) ) {
 					default: //SendSuccess
-						csGame.my.Gold = src.getIntArg(3);
+						csGame.my.Gold = src.getIntArg(4);
 						csGarage.theGarage.UpdateUserInfo();
 
 						SetNewMail();
@@ -178,9 +178,10 @@ public class csWriteMail : csMobileHelper {
 	private string makeShort(string raw, int nBytes) {
 		char[] names = raw.ToCharArray();
 		for( int i = names.Length; i > 0; i-- ) {
+			if( char.IsHighSurrogate(names[i-1]) ) continue;
 			if( System.Text.Encoding.UTF8.GetBytes(names, 0, i).Length <= nBytes )
 				return new string(names, 0, i);
 		}
-		return raw;
+		return string.Empty;
 	}
 }

@@ -77,9 +77,9 @@ public static class PagesMail
 	}
 
 	/// <summary>
-	/// MC_Mail_List.asp?AC=4&amp;TO&amp;MSG (both Base64) → ASP 6, scene 1: 6, 4, result, then the gold
-	/// left, or the result again when it failed (-1 no such player, -2 oneself, -3 less than 100
-	/// gold); scene 11: the recipient's RID and name. A mail costs 100 gold.
+	/// MC_Mail_List.asp?AC=4&amp;TO&amp;MSG (both Base64) → ASP 6, scene 1: 6, 4, the new mail's id (0:
+	/// none), the result (0 sent, -1 no such player, -2 oneself, -3 less than 100 gold), the gold
+	/// left; scene 11: the recipient's RID and name. A mail costs 100 gold.
 	/// </summary>
 	[Page("MC_Mail_List?AC=4")]
 	static void Write(PageRequest p)
@@ -88,11 +88,12 @@ public static class PagesMail
 		string to = p.Text("TO");
 		Account o = p.Server.FindAccount(delegate(Account x) { return x.Name == to; });
 		int nResult = o == null ? -1 : o == a ? -2 : a.Gold < 100 ? -3 : 0;
+		Mail m = null;
 		if (nResult == 0) {
 			a.Gold -= 100;
-			p.Server.NewMail(a.RID, o.RID, 0, 0, p.Text("MSG"));
+			m = p.Server.NewMail(a.RID, o.RID, 0, 0, p.Text("MSG"));
 		}
-		p.Scene(1, LIST, 4, nResult, nResult < 0 ? nResult : a.Gold);
+		p.Scene(1, LIST, 4, m == null ? 0 : m.Id, nResult, a.Gold);
 		if (nResult < 0) return;
 		p.Scene(11, o.RID);
 		p.Line(o.Name);

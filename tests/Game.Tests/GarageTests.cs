@@ -112,6 +112,13 @@ public class GarageTests
 			EnginePlayer.TouchEnd(cam.WorldToScreenPoint(new Vector3(3, -3.3f, 12)));
 			Assert.True(Behind.Until(delegate() { return Mathf.DeltaAngle(g.tWheel.eulerAngles.y, FrontAngle(g.unitFocused)) == 0; }));
 			Assert.NotEqual(csUnitBase.Type.NK, g.unitFocused.unitTag);
+
+			Vector2 off = cam.WorldToScreenPoint(new Vector3(3, 6, 12));		// a drag that leaves the pad ends where the finger lifts
+			EnginePlayer.TouchBegin(cam.WorldToScreenPoint(new Vector3(-3, -3.3f, 12)));
+			EnginePlayer.TouchMove(off);
+			EnginePlayer.Run(0.5f);
+			EnginePlayer.TouchEnd(off);
+			Assert.True(Behind.Until(delegate() { return !g.tWheel.GetComponent<csSimpleDragger>().isDragging(); }));
 		}
 	}
 

@@ -113,6 +113,18 @@ public class RoomTests : IDisposable
 		carol.JoinRoomEX(idRoom);
 		Assert.True(Behind.Until(delegate() { return Slot("carol") != null; }));
 		Assert.Equal("found " + -idRoom + " " + csGame.my.Name + ":0 carol:1", log[1]);	// shown locked
+
+		// carol drops out; before the frame that clears her slot, a newcomer and a room list come. Then, with no
+		// slot left, the forced start's revision check: the members' lock is free for the network's thread.
+		csWaitingRoom room = csWaitingRoom.theWaitRoom;
+		room.OnPlayerDisconect(Slot("carol").info.RID);
+		player dan = new player();
+		dan.RID = 4242;
+		room.OnEnterPlayer(1, dan);
+		room.OnFindRoom(-idRoom, new player[] { csGame.my, dan });
+		csWaitingRoom.slots.Clear();
+		Assert.Equal(-1, room.GetMinSupportedRevision());
+		Assert.True(System.Threading.Tasks.Task.Run(delegate() { room.OnPlayerDisconect(0); }).Wait(2000));
 	}
 
 	[Fact]

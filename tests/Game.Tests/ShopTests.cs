@@ -56,6 +56,14 @@ public class ShopTests
 			Tap(rush.goApply);							// installed: removes it
 			Assert.Equal(csUnitBase.Skill.None, csGarage.theGarage.unitFocused.typeAux[2]);
 			Assert.Equal(0, (b.Account.Avatar >> 16) & 0xff);
+
+			Transform rows = rush.transform.parent;		// a drag on the rows that leaves the window ends where the finger lifts
+			Vector2 off = Camera.main.WorldToScreenPoint(rows.parent.position + new Vector3(0, -5, 0));
+			EnginePlayer.TouchBegin(Camera.main.WorldToScreenPoint(rows.parent.position));
+			EnginePlayer.TouchMove(off);
+			EnginePlayer.Run(0.5f);
+			EnginePlayer.TouchEnd(off);
+			Assert.True(Behind.Until(delegate() { return !rows.GetComponent<csSimpleXYDragger>().isDragging(); }));
 		}
 	}
 

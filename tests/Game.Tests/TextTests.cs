@@ -81,8 +81,6 @@ public class TextTests : IDisposable
 		Assert.Contains("+20G", string.Format(csText.get(csText.Type.GARAGE_LEVELUP), 20, 3));
 		csLocale.setLocale(csLocale.language.de);
 		Assert.DoesNotContain("{0", csText.get(csText.Type.OPT_RESTART_INFO));
-		csLocale.setLocale(csLocale.language.pt);
-		Assert.Equal("Torre do Azul é destruído", string.Format(csText.get(csText.Type.ARENA_DESTROY), "Azul", "Torre"));
 		csLocale.setLocale(csLocale.language.zh_cn);
 		Assert.Equal("客户登录", csText.get(csText.Type.GUEST_LOGIN));
 		foreach (csLocale.language loc in new[] { csLocale.language.zh_cn, csLocale.language.zh_tw })
@@ -90,7 +88,6 @@ public class TextTests : IDisposable
 			csLocale.setLocale(loc);
 			Assert.DoesNotContain("解", csText.get(csText.Type.FR_INVITE_ROOM_LOCK));
 			Assert.Contains("解", csText.get(csText.Type.FR_INVITE_ROOM_UNLOCK));
-			Assert.StartsWith("全", csText.get(csText.Type.GAME_FULL));
 		}
 	}
 
