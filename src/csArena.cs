@@ -860,7 +860,7 @@ public class csArena : csMobileHelper
     public void AddWarnning(WarnType warn, bool bSound)
     {
         csGameHelper.StopTTS();
-        AddMessage(csText.get((csText.Type)((int)csText.Type.ARENA_TOWN + (int)warn)), Color.red, 10f, false, true);
+        AddMessage(csText.get((csText.Type)((int)csText.Type.ARENA_WARN_MINION + (int)warn)), Color.red, 10f, false, true);
         if (bSound && bEffect) PlayOneShot(sndMinion);
     }
 
@@ -1037,7 +1037,7 @@ public class csArena : csMobileHelper
         }
         // An RID of 0 or below is not a player: -100 or lower names a minion, anything else a
         // tower.
-        return csText.get(RID <= -100 ? csText.Type.ARENA_NIM_MINION : csText.Type.ARENA_NIM_TOWN);
+        return csText.get(RID <= -100 ? csText.Type.UNIT_MINION : csText.Type.UNIT_TURRET);
     }
 
     public int GetEnemyMinionValue(Vector3 org, bool bEnemyTeam)
@@ -1317,7 +1317,7 @@ public class csArena : csMobileHelper
         switch (unitDead.unitTag)
         {
             case csUnitBase.Type.Home:
-                AddMessage(string.Format(csText.get((csText.Type)((bMyTeam == unitDead.bRedTeam ? (int)csText.Type.ARENA_LOSE_HOME : (int)csText.Type.ARENA_WIN_HOME))), strAddText), color, 10f, false, true);
+                AddMessage(string.Format(csText.get((csText.Type)((bMyTeam == unitDead.bRedTeam ? (int)csText.Type.ARENA_GATE_OPEN_2ALLY : (int)csText.Type.ARENA_GATE_OPEN_2ENEMY))), strAddText), color, 10f, false, true);
                 break;
 
             case csUnitBase.Type.Turret:
@@ -1705,7 +1705,7 @@ public class csArena : csMobileHelper
         if (tfShare)
             tfShare.GetComponent<csSimpleMotion>().DoIt(bRedWin == bMyTeam);
 
-        msGameResult.UpdateText(csText.get(bMyTeam == bRedWin ? csText.Type.ARENA_RESULT_WIN : csText.Type.ARENA_RESULT_LOSE));
+        msGameResult.UpdateText(csText.get(bMyTeam == bRedWin ? csText.Type.ARENA_WIN : csText.Type.ARENA_LOSE));
         if (infoDialog != null)
             Destroy(infoDialog.gameObject);
 

@@ -123,7 +123,7 @@ public class csInAppShopDialog : csDialog
 		for (int i = 0; i < csGame.InAppParam.GetLength(0); i++)
 		{
 			float nPrice = csLocale.GetLocaleMoney(csGame.InAppParam[i, 0]);
-			csLocaleString lsTitle = csLocaleString.Make("|" + string.Format("{0:#,#}", csGame.InAppParam[i, 1]) + csText.get(csText.Type.INAPP_MANASTONE));
+			csLocaleString lsTitle = csLocaleString.Make("|" + string.Format("{0:#,#}", csGame.InAppParam[i, 1]) + csText.get(csText.Type.INAPP_ELRORO));
 			csLocaleString lsInfo;
 			// Bonus is relative to pack 0's stones-per-price: a pack giving 3x the stones for 2x
 			// the price yields 100*3/2-100 = 50%. Integer division truncates, and a zero price or

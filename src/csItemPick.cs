@@ -42,7 +42,7 @@ public class csItemPick : csInAppCharge
 		case 7099: // ads
 			// Shows "look" until the first click starts the ad preparation; after that it shows
 			// "preparing" until a video is available.
-			txtBuy.UpdateText(csText.get(csGameHelper.IsRewardVideoAvailable() || !bAdsPrepare ? csText.Type.ADS_LOOK : csText.Type.ADS_PREPARING));
+			txtBuy.UpdateText(csText.get(csGameHelper.IsRewardVideoAvailable() || !bAdsPrepare ? csText.Type.ADS_WATCH : csText.Type.ADS_PREPARING));
 
 			if (bPlayWhenReady && csGameHelper.IsRewardVideoAvailable()) {
 				csGameHelper.ShowRewardVideo();

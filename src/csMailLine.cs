@@ -93,8 +93,8 @@ public class csMailLine : csSimpleButton {
 		case 200: // PROPOSAL
 		case 201:
 		case 202:
-			// Types 200, 201 and 202 map to consecutive text entries starting at RR_CONFIRM.
-			return string.Format( csText.get((csText.Type)(csText.Type.RR_CONFIRM + (info.nType - 200)) ),
+			// Types 200, 201 and 202 map to consecutive text entries starting at MAIL_REQUEST_HELP.
+			return string.Format( csText.get((csText.Type)(csText.Type.MAIL_REQUEST_HELP + (info.nType - 200)) ),
 			csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[(int)csGarage.AvailSkills[higher,lower]] );
 		}
 		return info.strParam;
@@ -134,7 +134,7 @@ public class csMailLine : csSimpleButton {
 		strMsg = string.Format( strMsgType[Convert.ToInt32(IsProposal())], strParam);
 
 		csTopmostDialog.Create( this, Vector3.zero, 
-			IsProposal() ? csText.get(csText.Type.RR_REQ) : csText.get(csText.Type.MAIL_TITLE_PROCEED),
+			IsProposal() ? csText.get(csText.Type.RD_REQUEST) : csText.get(csText.Type.GARAGE_NOTIFY),
 			strMsg,
 			new string[2] { csText.get(csText.Type.OK), csText.get(csText.Type.CANCEL) },
 			delegate(int result) {

@@ -22,7 +22,7 @@ public class csMinionHeli : csUnitBase
     public override String ToString()
     {
         // Minions with armor above 2 (the strengthened leader) get the heavy-minion name.
-        return csText.get((csText.Type)(armor > 2 ? (int)csText.Type.UNIT_MINION_HS : (int)csText.Type.UNIT_MINION));
+        return csText.get((csText.Type)(armor > 2 ? (int)csText.Type.UNIT_MINION_LEADER : (int)csText.Type.UNIT_MINION));
     }
 
     public void SetTrack(int nTrack)

@@ -51,9 +51,9 @@ public class csTDControl : MonoBehaviour {
                     break;
                 default:
                     // Lessons without their own rule map onto consecutive help types, so lesson 2
-                    // shows TD_MOVE + 2. The help types must keep that order.
+                    // shows TD_WELCOME + 2. The help types must keep that order.
                     if (!csArena.theArena.myControl.bAutoEngaged)
-                        CreateHelpDialog((csText.Type)((int)csText.Type.TD_MOVE + nLesson));
+                        CreateHelpDialog((csText.Type)((int)csText.Type.TD_WELCOME + nLesson));
                     break;
             }
         }

@@ -249,23 +249,7 @@ public class csText {
 		/// OPT_REDEEM is the last member. Each array needs at least OPT_REDEEM + 1 entries, or get
 		/// throws for it.
 		/// </summary>
-		OPT_REDEEM,
-		// Names some callers use for entries above; equal values, so no index moves.
-		ADS_LOOK = ADS_WATCH,
-		ARENA_TOWN = ARENA_WARN_MINION,
-		ARENA_NIM_MINION = UNIT_MINION,
-		ARENA_NIM_TOWN = UNIT_TURRET,
-		ARENA_LOSE_HOME = ARENA_GATE_OPEN_2ALLY,
-		ARENA_WIN_HOME = ARENA_GATE_OPEN_2ENEMY,
-		ARENA_RESULT_WIN = ARENA_WIN,
-		ARENA_RESULT_LOSE = ARENA_LOSE,
-		GARAGE_NOT_ENOUGH_MANASTONE = GARAGE_NOT_ENOUGH_ELRORO,
-		INAPP_MANASTONE = INAPP_ELRORO,
-		RR_CONFIRM = MAIL_REQUEST_HELP,
-		RR_REQ = RD_REQUEST,
-		MAIL_TITLE_PROCEED = GARAGE_NOTIFY,
-		TD_MOVE = TD_WELCOME,
-		UNIT_MINION_HS = UNIT_MINION_LEADER
+		OPT_REDEEM
 		}
 	/// <summary>
 	/// Korean table. Entries must stay in Type order. Comma-joined literals sit on shared lines, so

@@ -355,7 +355,7 @@ public class csUpgradeSkillDialog : csDialog
 
     void OnNotEnoughMS()
     {
-        Create(this, Vector3.zero, csText.get(csText.Type.GARAGE_NOTIFY), csText.get(csText.Type.GARAGE_NOT_ENOUGH_MANASTONE), csText.get(csText.Type.OK), null);
+        Create(this, Vector3.zero, csText.get(csText.Type.GARAGE_NOTIFY), csText.get(csText.Type.GARAGE_NOT_ENOUGH_ELRORO), csText.get(csText.Type.OK), null);
     }
 
     void OnResearchCompleted()

@@ -327,7 +327,7 @@ public class GarageTests
 			using (Behind b = new Behind(delegate(Account a) { Researcher(a); a.MS = 149; })) {
 				Tap(OpenResearch(csUnitBase.Skill.Cloaking), "Research/Complete");
 				Tap(PopupButton(0));										// 150 MS for three steps
-				Assert.Equal(csText.get(csText.Type.GARAGE_NOT_ENOUGH_MANASTONE), csDialog.Popup[0].msMsg.strText);
+				Assert.Equal(csText.get(csText.Type.GARAGE_NOT_ENOUGH_ELRORO), csDialog.Popup[0].msMsg.strText);
 				Assert.Equal(149, b.Account.MS);
 				Assert.Null(Toggle(csUnitBase.Skill.Cloaking));
 			}

@@ -131,7 +131,7 @@ public class ShopTests
 		using (Behind b = new Behind()) {
 			Tap(GameObject.Find("Shop"));				// button 5: the Gold tab, the ad item first
 			csItemPick ad = Row(7099);
-			Assert.Equal(csText.get(csText.Type.ADS_LOOK), ad.txtBuy.strText);
+			Assert.Equal(csText.get(csText.Type.ADS_WATCH), ad.txtBuy.strText);
 			Tap(ad.goPurchase);
 			Assert.Equal(csText.get(csText.Type.ADS_PREPARING), ad.txtBuy.strText);
 			Assert.Equal(500, b.Account.Gold);			// no reward: the video never plays
@@ -211,7 +211,7 @@ public class ShopTests
 			csInAppShopDialog shop = ((csInAppShopDialog)UnityEngine.Object.FindObjectOfType(typeof(csInAppShopDialog)));
 			csInAppCharge[] packs = shop.GetComponentsInChildren<csInAppCharge>();
 			Assert.Equal(7, packs.Length);
-			Assert.Equal("100" + csText.get(csText.Type.INAPP_MANASTONE), packs[0].txtTitle.strText);
+			Assert.Equal("100" + csText.get(csText.Type.INAPP_ELRORO), packs[0].txtTitle.strText);
 			Assert.Equal("BONUS 0%", packs[0].txtInfo.strText);
 			Assert.Equal("BONUS 20%", packs[6].txtInfo.strText);	// 12,000 for 110,000 against 100 for 1,100
 
