@@ -1567,5 +1567,5 @@ public class csGame : csGameHelper {
 	public enum SNS {none, FaceBook, Kakao, Band, ForKakao, GooglePlus};
 	public enum Protocol {BS_MAILLIST = 11};								// scene of a list reply, as every other list page reads
 	public enum MailType {Bonus_Golds = 1, Bonus_Medalstar, Bonus_Exps};	// csMailLine: 1 G, 2 MS, 3 Exp
-	public enum Wcbal {ClaimedXtra, UseBooster};						// codes of csNetwork.Report
+	public enum ReportCode {ClaimedXtra, UseBooster};						// codes of csNetwork.Report
 }

@@ -259,13 +259,13 @@ public class csNetEventHelper {
   }
   public static void ReportXtraUsed() {
     if (net != null) {
-      net.Report((int)csGame.Wcbal.ClaimedXtra);
+      net.Report((int)csGame.ReportCode.ClaimedXtra);
       csArena.theArena.bDirtyDB = true;
     }
   }
   public static void ReportBoosterUsed() {
     if (net != null) {
-      net.Report((int)csGame.Wcbal.UseBooster, csGame.my.flagBooster);
+      net.Report((int)csGame.ReportCode.UseBooster, csGame.my.flagBooster);
     }
   }
   public static void EndOfGame(bool bWin) {

@@ -23,7 +23,7 @@ public class GameServer
 	public const byte GAME_STATISTICS = 0, MISSION = 1;			// csNetwork.TalkProtocol
 	public const byte NET_TEXT = 0, GAME_RESULT = 29;			// csNetEventHelper.NetEvent
 	public const int OPEN_ROOM = 0, CLOSE_ROOM = 1, LOCK_ROOM = 2, STARTED = 3, GAME_WIN = 4, GAME_LOSE = 5;	// csNetwork.TeamPlay
-	public const int CLAIMED_XTRA = 0, USE_BOOSTER = 1;		// csGame.Wcbal
+	public const int CLAIMED_XTRA = 0, USE_BOOSTER = 1;		// csGame.ReportCode
 
 	public readonly object Sync = new object();
 	public readonly List<Account> Accounts = new List<Account>();
