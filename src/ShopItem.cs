@@ -162,7 +162,7 @@ public class csItemHelper
 	{
 		// Skin ids interleave units: index 2 for unit type 3 is 7200 + 10 + 3 = 7213. GetInfo
 		// returns null if the id is not in sellings.
-		int id = 7200 + nIndex * 5 + (int) type;
+		int id = (int) Group.SkinTexture + nIndex * 5 + (int) type;
 		ShopItem info = GetInfo(id);
 		return info == null ? null : info.lsInfo.ToString();
 	}

@@ -336,7 +336,7 @@ public class csGame : csGameHelper {
 									ShowWait(false);
 									csSpotMessage.ClearAll();
 									MainJob.Clear();
-									csTopmostDialog.Create(null, new Vector3(0, 0, 0), csText.get(csText.Type.GARAGE_WARN), 
+									csTopmostDialog.Create(null, Vector3.zero, csText.get(csText.Type.GARAGE_WARN), 
 														csText.get(csText.Type.DLG_NETWORKFAIL), csText.get(csText.Type.RECONNECT)
 														, delegate(int _result) {
 															net = null;
@@ -954,7 +954,7 @@ public class csGame : csGameHelper {
 		
 		++nDirty;
 		if (resultInfo != null) {
-			OnInfoUpdated tempRef = resultInfo; resultInfo(((int)param0)); if (tempRef == resultInfo) resultInfo	= null;
+			OnInfoUpdated tempRef = resultInfo; resultInfo((int)param0); if (tempRef == resultInfo) resultInfo	= null;
 		}
 	}
 	
@@ -1532,7 +1532,7 @@ public class csGame : csGameHelper {
 //
 	public void SimpleNotify(string strTitle="", string strMessage="", csDialog.OnDialogResult cb=null)
 	{
-		csDialog.Create(null, new Vector3(0, 0, 0), strTitle, strMessage, csText.get(csText.Type.OK), cb);
+		csDialog.Create(null, Vector3.zero, strTitle, strMessage, csText.get(csText.Type.OK), cb);
 	}
 
 	public void ShareScreenShot()

@@ -70,17 +70,17 @@ public class csGameHelper : csMobileHelper
 			{
 				AndroidJavaObject jo = MainActivity();
 				MARKET				= jo.Call<int>("getMarket");
-				VERSION_NAME		= (string)jo.Call<string>("getVersionName");
-				VERSION_CODE		= (string)jo.Call<string>("getVersionCode");
+				VERSION_NAME		= jo.Call<string>("getVersionName");
+				VERSION_CODE		= jo.Call<string>("getVersionCode");
 				// Language is read through a static call on the activity, unlike the version and
 				// market fields.
-				LANGUAGE			= (string)jo.CallStatic<string>("getLanguage");
-				FRIEND_UDID			= (string)jo.GetStatic<string>("myFriendID");
-				INVITED_ROOM		= (int)jo.GetStatic<int>("invitedRoomID");	
-				INVITED_SERVER 		= (int)jo.GetStatic<int>("invitedServer");
-				GCM_RID 			= (string)jo.Call<string>("getGCM_RID");
-				PKG_NAME 			= (string)jo.Call<string>("getPackageName");
-				DOWNLOAD_URL 		= (string)jo.Call<string>("getDownloadURL");
+				LANGUAGE			= jo.CallStatic<string>("getLanguage");
+				FRIEND_UDID			= jo.GetStatic<string>("myFriendID");
+				INVITED_ROOM		= jo.GetStatic<int>("invitedRoomID");	
+				INVITED_SERVER 		= jo.GetStatic<int>("invitedServer");
+				GCM_RID 			= jo.Call<string>("getGCM_RID");
+				PKG_NAME 			= jo.Call<string>("getPackageName");
+				DOWNLOAD_URL 		= jo.Call<string>("getDownloadURL");
 			}
 		}
 		catch( System.Exception ) 

@@ -194,9 +194,9 @@ public class csNetEventHelper {
     BinaryWriter bw = new BinaryWriter(ms);
     bw.Write((byte)info.idTeam);
     bw.Write((byte)(info.Avatar >> 24));
-    bw.Write((byte)(info.Avatar & 255));;
-    bw.Write((byte)((info.Avatar>>8) & 255));;
-    bw.Write((byte)((info.Avatar>>16) & 255));;
+    bw.Write((byte)(info.Avatar & 255));
+    bw.Write((byte)((info.Avatar>>8) & 255));
+    bw.Write((byte)((info.Avatar>>16) & 255));
     bw.Write(info.flagBooster);
     if (net == null) OnEvent(new csNetwork.typeSerialized(info.RID, (byte)NetEvent.InstantiateUnit, ms.ToArray()));
     else net.Talk(idTalkTarget, info.RID, (byte)NetEvent.InstantiateUnit, ms.ToArray());
@@ -232,8 +232,7 @@ public class csNetEventHelper {
       case csUnitBase.Skill.AreaShield:
       case csUnitBase.Skill.RemoveBuff:
       case csUnitBase.Skill.DropMedKit:
-        NetEvent ne1 = (NetEvent)((int)NetEvent.PushButton0Position + idxButton);
-        ShootEvent(ne1, unit.RID, unit.transform.position);
+        ShootEvent(NetEvent.PushButton0Position + idxButton, unit.RID, unit.transform.position);
         return true;
       case csUnitBase.Skill.Nuke:
         if (unit._velocity > 0.1f || unit.ltq != 0) {
@@ -242,8 +241,7 @@ public class csNetEventHelper {
         }
         goto default;
       default:
-        NetEvent ne = (NetEvent)((int)NetEvent.PushButton0 + idxButton);
-        ShootEvent(ne, unit.RID);
+        ShootEvent(NetEvent.PushButton0 + idxButton, unit.RID);
         return true;
     }
   }
@@ -307,7 +305,7 @@ public class csNetEventHelper {
     bw.Write(nType);
     bw.Write(nBonus);
     bw.Write(nAction);
-    csGame.net.Talk((int)csNetwork.gameIdx, -1, (byte)csNetwork.TalkProtocol.Mission, ms.ToArray());
+    csGame.net.Talk(csNetwork.gameIdx, -1, (byte)csNetwork.TalkProtocol.Mission, ms.ToArray());
   }
   public static void WriteVector3(ref BinaryWriter bw, Vector3 v) {
     bw.Write(v.x);

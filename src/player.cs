@@ -83,10 +83,7 @@ public class player {
 	/// </summary>
 	public override bool Equals(object obj)
 	{
-		player player;
-        player = (player)obj;
-
-        return player.RID == RID;
+        return ((player)obj).RID == RID;
     }
 
     public bool hasValidFID()
