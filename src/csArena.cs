@@ -123,9 +123,8 @@ public class csArena : csMobileHelper
             Track[i] = LoadTrack("Track" + i);
 
         csList.Enter();
-        var enumerator = this.UnitList.GetEnumerator();
-        while (enumerator.MoveNext())
-            RegisterOnMap(enumerator.Current, false);
+        foreach (csUnitBase unit in UnitList)
+            RegisterOnMap(unit, false);
         csList.Leave();
 
         switch (Stage)
@@ -143,7 +142,6 @@ public class csArena : csMobileHelper
                 myUnit.transform.gameObject.AddComponent<AudioListener>();
                 myUnit.AdjustCam(unitCam);
                 myUnit.localInput = myControl;
-                myUnit.isClient = false;
                 myControl.InstallUnit(myUnit);
                 myUnit.netInput = new NetControl();
                 infoDisplay[0].SetUnit(myUnit, true);
@@ -156,7 +154,7 @@ public class csArena : csMobileHelper
                 myServerKey = (int)(DateTime.UtcNow - tRealtimeSinceLoadStart).TotalMilliseconds
                                 + (int)csNetEventHelper.net.miliAvgPing * 10;
                 csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.IamReady, csGame.my.RID, myServerKey);
-                csMsgLogDialog log = csMsgLogDialog.Create(null);
+                csMsgLogDialog.Create(null);
                 break;
 
             case StageEnum.TestDrive:
@@ -298,7 +296,7 @@ public class csArena : csMobileHelper
     {
         csList.Enter();
         int qty = 0;
-        float fFriday = 1;
+        float fStatScale = 1;
         foreach (csUnitBase unit in UnitList)
         {
             if (unit.unitTag >= 0)
@@ -307,7 +305,7 @@ public class csArena : csMobileHelper
 		qty += nBoostRedMinion + nBoostBlueMinion;
         // Home and turret stats scale with the number of player units plus boosted minions.
         // Example: 6 players and 2 boosts give 8*0.08+0.2 = 0.84.
-        fFriday = qty * 0.08f + 0.2f;
+        fStatScale = qty * 0.08f + 0.2f;
 
         foreach (csUnitBase unit in UnitList)
         {
@@ -322,9 +320,9 @@ public class csArena : csMobileHelper
                 if (unit.unitTag == csUnitBase.Type.Home ||
                     unit.unitTag == csUnitBase.Type.Turret)
                 {
-                    unit.armor *= fFriday;
-                    unit.org_AP *= fFriday;
-                    unit.armor_durability *= fFriday;
+                    unit.armor *= fStatScale;
+                    unit.org_AP *= fStatScale;
+                    unit.armor_durability *= fStatScale;
                 }
         }
 
@@ -382,7 +380,7 @@ public class csArena : csMobileHelper
 
         // not received-yet-request. Instantiate a new unit
         bool bRedTeam = (sync.GetByte() != 0);
-        int nType = (int)sync.GetByte();
+        int nType = sync.GetByte();
         if (nType < 0 || nType >= szUnitName.Length)
             return;
         csSpawner sp = bRedTeam ? redSpawner : blueSpawner;
@@ -483,8 +481,8 @@ public class csArena : csMobileHelper
         if (Stage >= StageEnum.Wait4Result || GetUnit(RID) == null)
             return;
 
-        int uqtyHomeA = nBoostRedMinion;
-        int uqtyHomeB = nBoostBlueMinion;
+        int nRedMembers = nBoostRedMinion;
+        int nBlueMembers = nBoostBlueMinion;
 
         csList.Enter();
         foreach (csUnitBase unit in UnitList.ToArray())
@@ -504,26 +502,26 @@ public class csArena : csMobileHelper
             }
         }
 
-        foreach (csSlot dupe in csWaitingRoom.slots.ToArray())
+        foreach (csSlot slot in csWaitingRoom.slots.ToArray())
         {
-            if (dupe.info == null) // hole already. remove it
+            if (slot.info == null) // hole already. remove it
             {
-                csWaitingRoom.slots.Remove(dupe);
+                csWaitingRoom.slots.Remove(slot);
                 continue;
             }
-            else if (dupe.info.RID == RID)
+            else if (slot.info.RID == RID)
             {
-                csWaitingRoom.slots.Remove(dupe);
+                csWaitingRoom.slots.Remove(slot);
                 continue;
             }
 
-            if (dupe.info.idTeam == 1) uqtyHomeA++;
-            else uqtyHomeB++;
+            if (slot.info.idTeam == 1) nRedMembers++;
+            else nBlueMembers++;
         }
 
         PausePlayer(RID);
 
-        if (uqtyHomeA == 0 || uqtyHomeB == 0)
+        if (nRedMembers == 0 || nBlueMembers == 0)
         {
             // Within the first 10 s of the match, a team left empty cancels the round.
             // Later it ends the match now and the score decides.
@@ -540,7 +538,7 @@ public class csArena : csMobileHelper
         if (Stage == StageEnum.Result)
             return;
 
-        bool bIamServer = bAmIServer;
+        bool bWasServer = bAmIServer;
         // Only a player still in the ready table is paused, so repeated pause or disconnect events
         // for one RID run the rest once.
         if (serverPerfomance.ContainsKey(RID))
@@ -554,11 +552,11 @@ public class csArena : csMobileHelper
         if (RID == csGame.my.RID && goCountDown)
             goCountDown.GetComponent<csCountDown>().tExact = goCountDown.GetComponent<csCountDown>().tExact.AddSeconds(10);
 
-        // I'm the server
-        int myRID = FindServer();
+        // who is the server now
+        int ridServer = FindServer();
         // FindServer returns 0 once no ready players remain. Past the waiting stage, the round is
         // cancelled or ended here and this client acts as server.
-        if (Stage != StageEnum.Wait4Enter && myRID == 0)
+        if (Stage != StageEnum.Wait4Enter && ridServer == 0)
         {
             if (fTimeLeft > fGameTime - 10f)
                 CancelGame();
@@ -569,11 +567,11 @@ public class csArena : csMobileHelper
             return;
         }
 
-        bAmIServer = (csGame.my.RID == myRID);
+        bAmIServer = (csGame.my.RID == ridServer);
 
         // If server duty moved to or from this client, OnCombatStart(false) is rerun so unit sync
         // follows the new authority without scaling stats again.
-        if (bAmIServer != bIamServer)
+        if (bAmIServer != bWasServer)
             OnCombatStart(false);
     }
 
@@ -697,7 +695,7 @@ public class csArena : csMobileHelper
 
         // HUD for new target
         if (myControl.unitNewTarget != null)
-            DrawUnit2(myControl.unitNewTarget);
+            DrawNewTarget(myControl.unitNewTarget);
 
         GUI.color = Color.white;
         Rect rcEffect = new Rect(DefaultScreenWidth - 35, DefaultScreenHeight / 2 - Mathf.Clamp(myUnit.effects.Count, 0, 4) * 18, 32f, 32f);
@@ -722,8 +720,8 @@ public class csArena : csMobileHelper
         var posTarget = unit.posCenter;
 
         RaycastHit hit;
-        // Layer 15 blocks line of sight; an enemy behind it gets no marker.
-        if (Physics.Linecast(radarOrigin, posTarget, out hit, 1 << 15))
+        // The ground blocks line of sight; an enemy behind it gets no marker.
+        if (Physics.Linecast(radarOrigin, posTarget, out hit, 1 << (int)csUnitBase.Layer.Ground))
             return;
 
         string strName = "";
@@ -748,7 +746,7 @@ public class csArena : csMobileHelper
         GUI.Label(rect, strName, GUI.skin.customStyles[2]);
     }
 
-    void DrawUnit2(csUnitBase unit)
+    void DrawNewTarget(csUnitBase unit)
     {
         Camera cam = unitCam.GetCamera();
         Vector3 scrPos = cam.WorldToScreenPoint(unit.posCenter);
@@ -860,7 +858,7 @@ public class csArena : csMobileHelper
     public void AddWarnning(WarnType warn, bool bSound)
     {
         csGameHelper.StopTTS();
-        AddMessage(csText.get((csText.Type)((int)csText.Type.ARENA_WARN_MINION + (int)warn)), Color.red, 10f, false, true);
+        AddMessage(csText.get(csText.Type.ARENA_WARN_MINION + (int)warn), Color.red, 10f, false, true);
         if (bSound && bEffect) PlayOneShot(sndMinion);
     }
 
@@ -923,7 +921,7 @@ public class csArena : csMobileHelper
     public int nRedScore, nBlueScore;
     int nRedRules = 0; // higher
 
-    public float fTimeLeft = 600;
+    public float fTimeLeft = GAME_TIME;
     float fGameTime = GAME_TIME;    // the match's clock: 300 s for the half game and the test drive
     DateTime tEnd;
 
@@ -1191,8 +1189,8 @@ public class csArena : csMobileHelper
             if (!enemy.IsAlive || enemy.IsCloaking)
                 continue;
             Vector3 from = shooter.GetRadarOrigin;
-            Vector3 go = enemy.posCenter;
-            if (!Physics.Linecast(from, go, 1 << 15) && (go - from).sqrMagnitude < fSqrSight)
+            Vector3 to = enemy.posCenter;
+            if (!Physics.Linecast(from, to, 1 << (int)csUnitBase.Layer.Ground) && (to - from).sqrMagnitude < fSqrSight)
                 result.Add(enemy);
         }
         csList.Leave();
@@ -1225,14 +1223,16 @@ public class csArena : csMobileHelper
 	{
 		csUnitBase ptrTarget = null;
 
-        csEffect obj = null;
-        shooter.IsSuffering(csUnitBase.Skill.Threat, out obj);
+        csEffect threat = null;
+        shooter.IsSuffering(csUnitBase.Skill.Threat, out threat);
 
 		RaycastHit hit;
 		float distMin = shooter.Gun_Range;
-		// Each team's mask holds layer 15 plus two layers that belong to the other team. A hit on
-		// layer 15 means the line of fire is blocked.
-		int layerMask = shooter.IsRedTeam ? (1 << 17 | 1 << 15 | 1 << 12) : (1 << 16 | 1 << 15 | 1 << 11);
+		// Each team's mask holds the ground plus the other team's units and buildings. A hit on
+		// the ground means the line of fire is blocked.
+		int layerMask = shooter.IsRedTeam
+			? (1 << (int)csUnitBase.Layer.BlueBuilding | 1 << (int)csUnitBase.Layer.Ground | 1 << (int)csUnitBase.Layer.BlueTeam)
+			: (1 << (int)csUnitBase.Layer.RedBuilding | 1 << (int)csUnitBase.Layer.Ground | 1 << (int)csUnitBase.Layer.RedTeam);
 		
 		csList.Enter();
 		for (int i = 0; i < UnitList.Count; i++)
@@ -1241,18 +1241,17 @@ public class csArena : csMobileHelper
 			if (enemy.IsRedTeam == shooter.IsRedTeam || enemy.IsCloaking || !enemy.IsAlive)
 				continue;
 			Vector3 v2 = enemy.posCenter - posMuzzle;
-            float dist2 = v2.sqrMagnitude;
-            if (dist2 > distMin * distMin)
+            if (v2.sqrMagnitude > distMin * distMin)
 				continue;
 			if (Physics.Raycast(posMuzzle, v2, out hit, distMin, layerMask))
 			{
 				
-				if (hit.collider.gameObject.layer == 15)
+				if (hit.collider.gameObject.layer == (int)csUnitBase.Layer.Ground)
 					continue;							
 				
 				// A shooter under Threat locks onto the unit that applied it, if that unit is in
 				// the ray.
-				if (obj != null && enemy.RID == obj.ridFrom)
+				if (threat != null && enemy.RID == threat.ridFrom)
 				{
 					ptrTarget = enemy;
 					distMin = 0;
@@ -1317,7 +1316,7 @@ public class csArena : csMobileHelper
         switch (unitDead.unitTag)
         {
             case csUnitBase.Type.Home:
-                AddMessage(string.Format(csText.get((csText.Type)((bMyTeam == unitDead.bRedTeam ? (int)csText.Type.ARENA_GATE_OPEN_2ALLY : (int)csText.Type.ARENA_GATE_OPEN_2ENEMY))), strAddText), color, 10f, false, true);
+                AddMessage(string.Format(csText.get(bMyTeam == unitDead.bRedTeam ? csText.Type.ARENA_GATE_OPEN_2ALLY : csText.Type.ARENA_GATE_OPEN_2ENEMY), strAddText), color, 10f, false, true);
                 break;
 
             case csUnitBase.Type.Turret:
@@ -1389,7 +1388,7 @@ public class csArena : csMobileHelper
                 break;
 
             case StageEnum.CountDown:
-                // do nothinag
+                // do nothing
                 break;
 
             case StageEnum.Wait4Result:
@@ -1427,11 +1426,11 @@ public class csArena : csMobileHelper
     void Stage_Wait4Enter()
     {
         player pPlay = null;
-        foreach (csSlot rid in csWaitingRoom.slots)
+        foreach (csSlot slot in csWaitingRoom.slots)
         {
-            if (GetUnit(rid.info.RID) == null)
+            if (GetUnit(slot.info.RID) == null)
             {
-                pPlay = rid.info;
+                pPlay = slot.info;
                 break;
             }
         }

@@ -251,7 +251,7 @@ public class csControl : csSyncBase, interfaceControl {
 		Vector3 offset = posMiniMap - colMap.bounds.center;
 		Vector3 start;
 		// Maps the minimap hit to world space as ±200 around the map center, then casts down from
-		// a height of 50 onto layer 15. In this mode x is clamped to 0–100, and z is based at 200.
+		// a height of 50 onto the ground. In this mode x is clamped to 0–100, and z is based at 200.
 		// A miss returns the default hit point.
 		if (csTDControl.theTD) {
 			start = new Vector3(Mathf.Clamp(offset.x * 200f / colMap.bounds.extents.x + 50, 0, 100), 50f, offset.y * 200f / colMap.bounds.extents.y + 200f);
@@ -260,7 +260,7 @@ public class csControl : csSyncBase, interfaceControl {
 		}
 
 		RaycastHit hit;
-		Physics.Raycast(new Ray(start, Vector3.down), out hit, 100f, 1 << 15);
+		Physics.Raycast(new Ray(start, Vector3.down), out hit, 100f, 1 << (int)csUnitBase.Layer.Ground);
 		return hit.point;
 	}
 
@@ -732,18 +732,18 @@ public class csKADDialog : csDialog {
 	public override void Start() {
 		base.Start();
 		const float dist = 0.65f;
-		float xRED = 2.95f, xBLUE = -3.75f;
+		float yRed = 2.95f, yBlue = -3.75f;
 
 		foreach (csUnitBase unit in csArena.theArena.UnitList) {
 			// Only units whose tag is 0 or more get a row. Red rows go down from 2.95 and blue
 			// rows go up from -3.75, 0.65 apart.
 			if (unit.unitTag >= 0) {
-				csMemberKADLine.Create(transform, new Vector3(0, unit.bRedTeam ? xRED : xBLUE, 0), unit);
+				csMemberKADLine.Create(transform, new Vector3(0, unit.bRedTeam ? yRed : yBlue, 0), unit);
 
 				if (unit.bRedTeam) {
-					xRED -= dist;
+					yRed -= dist;
 				} else {
-					xBLUE += dist;
+					yBlue += dist;
 				}
 			}
 		}
@@ -847,8 +847,8 @@ public class csMedKit : csMobileHelper {
 		if (bRedTeam == csArena.bMyTeam) {
 			goMarker = csArena.theArena.SetMinimapMarker(transform.position, csArena.MarkerType.MedKit);
 		}
-		// The kit goes on layer 14 for red and 13 for blue.
-		gameObject.layer = unitMother.IsRedTeam ? 14 : 13;
+		// The kit goes on the other team's bullet layer.
+		gameObject.layer = unitMother.IsRedTeam ? (int)csUnitBase.Layer.BlueBullet : (int)csUnitBase.Layer.RedBullet;
 		transform.Translate(0, 2, 0);
 	}
 
@@ -873,8 +873,8 @@ public class csMedKit : csMobileHelper {
 				csSimpleSpotSound.Create(transform.position, sndTrigger, 10f);
 			}
 
-			// Skill slot 22 of SkillEngaging gives the effect duration.
-			unit.AddEffect(new csEffect(csUnitBase.Skill.DropMedKit, unitMother.RID, (float)csUnitBase.SkillEngaging[22], nSkillLevel));
+			// SkillEngaging gives the effect duration.
+			unit.AddEffect(new csEffect(csUnitBase.Skill.DropMedKit, unitMother.RID, csUnitBase.SkillEngaging[(int)csUnitBase.Skill.DropMedKit], nSkillLevel));
 
 			if (goMarker) {
 				Destroy(goMarker);
