@@ -110,8 +110,7 @@ public class csDealer : csUnitBase
         if (base.DoAction(nAux, position))
             return true;
 
-        Skill SkillUsed = typeAux[nAux];
-		switch (SkillUsed)
+		switch (typeAux[nAux])
 		{
 		case Skill.Scorch:
 			if (!IsSuffering(Skill.Scorch))
@@ -163,15 +162,14 @@ public class csDealer : csUnitBase
 		if (inst==null) inst = csArena.theArena.AddInstance(GameObject.Instantiate(pfNapalm) as GameObject);
 		inst.transform.position = outlets[nOutletOrder].position;
 		inst.transform.rotation = tGunYAxis.rotation 
-			* Quaternion.AngleAxis(nOutletOrder * 1, nOutletOrder%2==0?Vector3.forward:Vector3.back)
+			* Quaternion.AngleAxis(nOutletOrder, nOutletOrder%2==0?Vector3.forward:Vector3.back)
 			* Quaternion.LookRotation(Vector3.up)
 			* Quaternion.AngleAxis(30f, Vector3.right);
 			
 		// Cycles through 12 outlets. Consecutive shots tilt the opposite way by 1 degree per
 		// outlet index.
 		nOutletOrder = (nOutletOrder+1)%12;
-		// Layer 13 or 14 depending on the team.
-		inst.layer = IsRedTeam?13:14;
+		inst.layer = IsRedTeam ? (int)Layer.RedBullet : (int)Layer.BlueBullet;
 		csGuidedMissile missile = inst.GetComponent<csGuidedMissile>();
 		missile.SetMaxSpeed(MaxPrjSpeed);
 		missile.ridFrom = this.RID;

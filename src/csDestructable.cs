@@ -60,10 +60,9 @@ public class csDestructable : csSyncObject {
 
         if (armor > 0 && armor_durability > 0)
 		{
-			float dmgImpact = 0.0f;
 			// Armour wear scales with penetration up to h = armor. Example: w = 2, h = 3, armor =
 			// 6 give 0.5 * 2 * aFactor, about 3.14.
-			dmgImpact = (Mathf.Min((float)h/armor,1.0f)) * w * aFactor;
+			float dmgImpact = Mathf.Min(h/armor,1.0f) * w * aFactor;
 			
 			if (armor_durability - dmgImpact <= 0) 
 			{

@@ -148,7 +148,7 @@ public class csGeneralInfo : csMobileHelper
         miliPing = mili;
         // Hue runs from 0.5 at 0 ms down to 0 at 300 ms; Mathf.Lerp clamps, so 600 ms still gives
         // 0 and -1 gives 0.5.
-        float hue = Mathf.Lerp(0.5f, 0.0f, (float)mili/300f);
+        float hue = Mathf.Lerp(0.5f, 0.0f, mili/300f);
         Color tint = HSVToRGB(hue,1f,1f);
         lerp.onColor = HSVToRGB(hue,0.5f,0.05f);
         lerp.onColor.a = 0.5f;

@@ -189,7 +189,7 @@ public class csGraphics
 		Color savecolor = GUI.color;
 		GUI.color = color;
 		Matrix4x4 savematrix = GUI.matrix;
-		float angle = Mathf.Atan2(pointB.y-pointA.y, pointB.x-pointA.x) * 180.0f / Mathf.PI;
+		float angle = Mathf.Atan2(pointB.y-pointA.y, pointB.x-pointA.x) * Mathf.Rad2Deg;
 		float length = (pointA - pointB).magnitude;
 		// Rotation is about the start point, so a rectangle of the line's length laid along X
 		// becomes the line; matrix and color are restored afterwards.

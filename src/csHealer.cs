@@ -73,46 +73,46 @@ public class csHealer : csUnitBase
 
         GameObject obj;
         float modifier = fAuxModifier[nAux];
-        float range = tmAuxEngage[nAux];
+        float tDur = tmAuxEngage[nAux];
         // Skill strength maps a modifier to a whole level: 1.0 gives 1, 1.5 gives 6, 2.0 gives 11;
         // the cast truncates, so 1.25 gives 3.
-        int nTemporalInt = (int)((modifier - 1) * 10 + 1);
+        int nSkillLevel = (int)((modifier - 1) * 10 + 1);
         switch (typeAux[nAux])
         {
             case Skill.RemoveBuff:
                 CreateEffectFX(position, pfRemoveBuff, 0, true);
                 // Cleanses enemies of the opposite team within 30 units and strips the caster's
-                // own team of bad effects; on revision 0 only nTemporalInt effects are removed,
+                // own team of bad effects; on revision 0 only nSkillLevel effects are removed,
                 // later all of them.
-                csArena.theArena.DoAreaEffect(this, new csEffect(Skill.RemoveBuff, RID, range, nTemporalInt), !IsRedTeam, 30);
-                csArena.theArena.DoAreaEffectRemove(IsRedTeam, transform.position, 30, (csGame.nRevision == 0) ? nTemporalInt : int.MaxValue);
+                csArena.theArena.DoAreaEffect(this, new csEffect(Skill.RemoveBuff, RID, tDur, nSkillLevel), !IsRedTeam, 30);
+                csArena.theArena.DoAreaEffectRemove(IsRedTeam, transform.position, 30, (csGame.nRevision == 0) ? nSkillLevel : int.MaxValue);
                 SkillUsed(nAux, sndRemoveBuff);
                 return true;
             case Skill.AreaDotRepair:
-                csArena.theArena.DoAreaEffect(this, new csEffect(Skill.AreaDotRepair, RID, range, nTemporalInt), IsRedTeam, 30);
+                csArena.theArena.DoAreaEffect(this, new csEffect(Skill.AreaDotRepair, RID, tDur, nSkillLevel), IsRedTeam, 30);
                 SkillUsed(nAux, null);
                 return true;
             case Skill.DropMedKit:
                 // The med kit drops 4 units behind the vehicle and half a unit up, in its local
                 // frame.
                 obj = (GameObject)Instantiate(pfMedKit, transform.TransformPoint(new Vector3(0, 0.5f, -4)), transform.rotation);
-                obj.GetComponent<csMedKit>().SetInfo(this, nTemporalInt);
+                obj.GetComponent<csMedKit>().SetInfo(this, nSkillLevel);
                 SkillUsed(nAux, null);
                 return true;
             case Skill.MeltDown:
                 // Only counts as used when the effect could be attached to the next bullet;
                 // otherwise it falls through to the illegal sound and returns false.
-                if (AddEffectOnBullet(Skill.MeltDown, RID, range, nTemporalInt))
+                if (AddEffectOnBullet(Skill.MeltDown, RID, tDur, nSkillLevel))
                 {
                     SkillUsed(nAux, null);
                     return true;
                 }
                 break;
             case Skill.AreaShield:
-                AddEffect(new csEffect(Skill.AreaShield, RID, range, nTemporalInt));
+                AddEffect(new csEffect(Skill.AreaShield, RID, tDur, nSkillLevel));
                 if (localInput)
                 {
-                    localInput.SetSkillActivateTime(nAux, range);
+                    localInput.SetSkillActivateTime(nAux, tDur);
                 }
                 SkillUsed(nAux, null);
                 return true;

@@ -90,21 +90,20 @@ public class csHome : csUnitBase
                 SkillUsed(nAux, null);
                 return true;
             case Skill.Spawn:
-                int nTemp;
-                // The local nTrack rotates through lanes 0..2 and is only committed to the field
-                // in OnStartSpawn, so remote peers get the same lane.
-                int nTrack = (this.nTrack + 1) % 3;
-                nTemp = 3;
+                // The next lane rotates through 0..2 and is only committed to nTrack in
+                // OnStartSpawn, so remote peers get the same lane.
+                int nNextTrack = (nTrack + 1) % 3;
+                int nSquadSize = 3;
                 tNextSpawn = DateTime.UtcNow.AddSeconds(tmAuxCool[1]);
                 if (!isSyncObject)
                 {
                     // Track goes in the low byte and squad size in the next byte, e.g. track 2
                     // with 3 minions packs to 0x302.
-                    OnStartSpawn(nTrack | (nTemp << 8));
+                    OnStartSpawn(nNextTrack | (nSquadSize << 8));
                 }
                 else if (isSyncSender)
                 {
-                    csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.StartSpawn, RID, (nTrack | (nTemp << 8)));
+                    csNetEventHelper.ShootEvent(csNetEventHelper.NetEvent.StartSpawn, RID, nNextTrack | (nSquadSize << 8));
 
                 }
                 SkillUsed(nAux, null);
@@ -169,14 +168,14 @@ public class csHome : csUnitBase
         {
             // With a factor of 5 the leader is scaled 3x, gets 5x AP and armor, 2x HP and 3.5x gun
             // power and piercing.
-            StrengthenMinion(ref minion, 5);
+            StrengthenMinion(minion, 5);
         }
         unitElder = minion;
 
         csArena.theArena.RegisterOnMap(minion, true);
     }
 
-    private void StrengthenMinion(ref csMinionHeli m, float fModifier)
+    private void StrengthenMinion(csMinionHeli m, float fModifier)
     {
         m.transform.localScale *= fModifier * 0.6f;
         m.org_AP *= fModifier;

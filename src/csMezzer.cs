@@ -74,25 +74,25 @@ public class csMezzer : csUnitBase
 
         GameObject obj;
         float modifier = fAuxModifier[nAux];
-        float range = tmAuxEngage[nAux];
+        float tDur = tmAuxEngage[nAux];
         // Same level mapping as other units: modifier 1.0 gives 1, 2.0 gives 11.
-        int nTemporalInt = (int)((modifier - 1) * 10 + 1);
+        int nSkillLevel = (int)((modifier - 1) * 10 + 1);
         switch (typeAux[nAux])
         {
             case Skill.AreaSlow:
                 obj = CreateEffectFX(position + 2 * Vector3.up, pfAreaSlow, 1, true);
                 obj.renderer.material.SetColor("_TintColor",
                     IsRedTeam ? new Color(1f, 0f, 0f, 0.2f) : new Color(0f, 0f, 1f, 0.2f));
-                obj.GetComponent<csRepeatEffect>().SetInfo(this, range,
-                    nTemporalInt,
+                obj.GetComponent<csRepeatEffect>().SetInfo(this, tDur,
+                    nSkillLevel,
                     (csGame.nRevision >= 3) ? 15 : 1);
                 SkillUsed(nAux, sndAreaSlow);
                 return true;
             case Skill.Cloaking:
-                AddEffect(new csEffect(Skill.Cloaking, RID, range, nTemporalInt));
+                AddEffect(new csEffect(Skill.Cloaking, RID, tDur, nSkillLevel));
                 if (localInput)
                 {
-                    localInput.SetSkillActivateTime(nAux, range);
+                    localInput.SetSkillActivateTime(nAux, tDur);
                 }
                 SkillUsed(nAux, sndCloaking);
                 return true;
@@ -102,14 +102,14 @@ public class csMezzer : csUnitBase
                 SkillUsed(nAux, null);
                 return true;
             case Skill.LockDownShot:
-                if (AddEffectOnBullet(Skill.LockDownShot, RID, range, nTemporalInt))
+                if (AddEffectOnBullet(Skill.LockDownShot, RID, tDur, nSkillLevel))
                 {
                     SkillUsed(nAux, null);
                     return true;
                 }
                 break;
             case Skill.ConfuseShot:
-                if (AddEffectOnBullet(Skill.ConfuseShot, RID, range, nTemporalInt))
+                if (AddEffectOnBullet(Skill.ConfuseShot, RID, tDur, nSkillLevel))
                 {
                     SkillUsed(nAux, null);
                     return true;

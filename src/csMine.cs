@@ -38,7 +38,7 @@ public class csMine : csMobileHelper
         mines.Remove(this);
         if (bErased)
         {
-            Object exp = Instantiate(pfDestruct, transform.position, Quaternion.identity);
+            Instantiate(pfDestruct, transform.position, Quaternion.identity);
             if (goMarker)
                 Destroy(goMarker);
         }
@@ -75,9 +75,9 @@ public class csMine : csMobileHelper
     {
         base.Start();
         RaycastHit hit;
-        // Drops the mine onto layer 15 within 100 units below; with no ground hit it destroys
+        // Drops the mine onto the ground within 100 units below; with no ground hit it destroys
         // itself and never enters the list.
-        if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 100, 1 << 15))
+        if (Physics.Raycast(new Ray(transform.position + Vector3.up, Vector3.down), out hit, 100, 1 << (int)csUnitBase.Layer.Ground))
         {
             transform.position = hit.point;
             mines.Add(this);
@@ -107,7 +107,7 @@ public class csMine : csMobileHelper
             // 10*200*10*0.08 = 1600 times fModifier.
             LeaveMeAlone(fExplodeRange * dmg_W * dmg_H * 0.08f * fModifier, fExplodeRange);
 
-            Object exp = Instantiate(pfExplode, transform.position, Quaternion.identity);
+            Instantiate(pfExplode, transform.position, Quaternion.identity);
             csArena.theArena.DoAreaHit(unitMother.RID, transform.position, fExplodeRange, dmg_W * fModifier, dmg_H * fModifier);
             if(goMarker) Destroy(goMarker);
             // Only a locally detected explosion is broadcast; a remote trigger already came from
@@ -121,7 +121,7 @@ public class csMine : csMobileHelper
 
     void LeaveMeAlone(float power, float radius)
     {
-        Collider[] cols = Physics.OverlapSphere(transform.position, radius, (1 << 11) | (1 << 12));
+        Collider[] cols = Physics.OverlapSphere(transform.position, radius, (1 << (int)csUnitBase.Layer.RedTeam) | (1 << (int)csUnitBase.Layer.BlueTeam));
         foreach (Collider c in cols)
         {
             if (c == null) continue;

@@ -22,7 +22,7 @@ public class csMinionHeli : csUnitBase
     public override String ToString()
     {
         // Minions with armor above 2 (the strengthened leader) get the heavy-minion name.
-        return csText.get((csText.Type)(armor > 2 ? (int)csText.Type.UNIT_MINION_LEADER : (int)csText.Type.UNIT_MINION));
+        return csText.get(armor > 2 ? csText.Type.UNIT_MINION_LEADER : csText.Type.UNIT_MINION);
     }
 
     public void SetTrack(int nTrack)
@@ -192,9 +192,8 @@ public class csMinionHeli : csUnitBase
     }
     private void CalculatePath(Vector3 vGoal)
     {
-        // Layer mask 32768 is layer 15; a direct line is used unless it hits that layer, otherwise
-        // a NavMesh route is taken.
-        if (Physics.Linecast(transform.position, vGoal, 32768))
+        // A direct line is used unless it hits the ground, otherwise a NavMesh route is taken.
+        if (Physics.Linecast(transform.position, vGoal, 1 << (int)Layer.Ground))
         {
             NavMesh.CalculatePath(transform.position, vGoal, 1, navPath);
             path = navPath.corners;
@@ -234,7 +233,7 @@ public class csMinionHeli : csUnitBase
     {
         Vector3 vA, vB, vG, vCandidate, vF = transform.position, nextPos = vF;
         float fNext = float.MaxValue, fLengthNext;
-        int _nCheckPoint = nCheckPoint; ;
+        int _nCheckPoint = nCheckPoint;
         bool bFlag = true;
         // Scans track segments from the current checkpoint and keeps the closest point on any
         // segment; the scan stops at the first segment whose two points coincide, which marks the
@@ -334,7 +333,7 @@ public class csMinionHeli : csUnitBase
         }
         else
         {
-            Vector3 vLast;
+            Vector3 vCorner;
             NavMeshHit hit;
             // Skips corners whose next corner is directly reachable on the NavMesh.
             while (nCorner < path.Length - 1 && !NavMesh.Raycast(transform.position, path[nCorner + 1], out hit, NavMesh.AllAreas))
@@ -345,8 +344,8 @@ public class csMinionHeli : csUnitBase
             {
 
                 float fSpeed = 1;
-                vLast = path[nCorner];
-                Vector3 vDis = (vLast - transform.position);
+                vCorner = path[nCorner];
+                Vector3 vDis = (vCorner - transform.position);
                 float fSq = vDis.sqrMagnitude;
                 // A corner within 1 unit counts as reached.
                 if (fSq <= 1)
@@ -355,12 +354,12 @@ public class csMinionHeli : csUnitBase
                     if (nCorner >= path.Length)
                     {
                         OnArrived();
-                        return this.vLast;
+                        return vLast;
                     }
                     else
                     {
-                        vLast = path[nCorner];
-                        vDis = (vLast - transform.position);
+                        vCorner = path[nCorner];
+                        vDis = (vCorner - transform.position);
                         fSq = vDis.sqrMagnitude;
                     }
                 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Truck that must stop and unfold into a launcher before it can fire; fSeizeState tracks the
+/// Truck that must stop and unfold into a launcher before it can fire; deployState tracks the
 /// deploy cycle.
 /// </summary>
 public class csNuker : csUnitBase
@@ -22,7 +22,7 @@ public class csNuker : csUnitBase
     /// Transform2Nuker and Transform2Truck are left through OnReady2Shoot and OnReady2Run, which
     /// the deploy animations are expected to call.
     /// </summary>
-    State fSeizeState;
+    State deployState;
     Vector3 posGroundZero;
 
     public GameObject aniBody;
@@ -65,7 +65,7 @@ public class csNuker : csUnitBase
         if (base.DoAction(nAux, position))
         {
             // A base action taken while deployed folds the launcher back first.
-            if (fSeizeState == State.Nuker)
+            if (deployState == State.Nuker)
                 CancelNuke();
             return true;
         }
@@ -85,11 +85,10 @@ public class csNuker : csUnitBase
     {
         nUsingAux = nAux;
         // Using the skill again while the launcher is folding or unfolding cancels the deploy.
-        switch (fSeizeState)
+        switch (deployState)
         {
             case State.Truck:
-                fSeizeState = State.Wait4Stop;
-                nUsingAux = nAux;
+                deployState = State.Wait4Stop;
                 break;
             case State.Nuker:
                 OnReady2Shoot();
@@ -102,7 +101,7 @@ public class csNuker : csUnitBase
 
     void CancelNuke()
     {
-        fSeizeState = State.Transform2Truck;
+        deployState = State.Transform2Truck;
         if (localInput)
             localInput.CancelMinimap();
         // Disabling the component blocks coordinate input until the fold-back animation finishes.
@@ -135,9 +134,8 @@ public class csNuker : csUnitBase
 
     csNuclearMissile ShootNuke()
     {
-        GameObject go = Instantiate(csArena.ResourceLoad("Units/Projectile/", "pfNuclearMissile") as GameObject) as GameObject;
-        // Layers 13 and 14 separate the two teams' projectiles.
-        go.layer = IsRedTeam? 13: 14;
+        GameObject go = (GameObject)Instantiate(csArena.ResourceLoad("Units/Projectile/", "pfNuclearMissile"));
+        go.layer = IsRedTeam ? (int)Layer.RedBullet : (int)Layer.BlueBullet;
         go.transform.parent = tMissilePod;
         go.transform.position = tMissilePod.position;
         go.transform.localRotation = Quaternion.identity;
@@ -155,7 +153,7 @@ public class csNuker : csUnitBase
    public void OnReady2Shoot()
     {
         enabled = true;
-        fSeizeState = State.Nuker;
+        deployState = State.Nuker;
         if (localInput)
         {
             if (!IsAlive || nLeftAux[nUsingAux] <= 0)
@@ -174,12 +172,12 @@ public class csNuker : csUnitBase
     public void OnReady2Run()
     {
         enabled = true;
-        fSeizeState = State.Truck;
+        deployState = State.Truck;
     }
 
     public override void NextFrame(float tq, float ang)
     {
-        switch (fSeizeState)
+        switch (deployState)
         {
             case State.Transform2Nuker:
             case State.Transform2Truck:
@@ -206,7 +204,7 @@ public class csNuker : csUnitBase
                 else
                 {
                     enabled = false;
-                    fSeizeState = State.Transform2Nuker;
+                    deployState = State.Transform2Nuker;
                     csMobileHelper.ShowAnimation(aniBody, "NUKER2015_ANI_01_READY", true);
                     if (csMobileHelper.bEffect)
                         tMissilePod.audio.Play();

@@ -53,7 +53,7 @@ public class csTDControl : MonoBehaviour {
                     // Lessons without their own rule map onto consecutive help types, so lesson 2
                     // shows TD_WELCOME + 2. The help types must keep that order.
                     if (!csArena.theArena.myControl.bAutoEngaged)
-                        CreateHelpDialog((csText.Type)((int)csText.Type.TD_WELCOME + nLesson));
+                        CreateHelpDialog(csText.Type.TD_WELCOME + nLesson);
                     break;
             }
         }
@@ -78,7 +78,7 @@ public class csTDControl : MonoBehaviour {
 
         // Blue units with a non-negative tag are the optional allies, and their deaths are
         // ignored.
-        if (!unit.bRedTeam && (int)unit.unitTag >= 0)
+        if (!unit.bRedTeam && unit.unitTag >= 0)
             return;
 
         csArena.theArena.OnSomeoneDead(unit, byRID);
@@ -112,7 +112,7 @@ public class csTDControl : MonoBehaviour {
     {
         float newModifier = 1f;
         foreach (csUnitBase unit in csArena.theArena.UnitList)
-            if ((int)unit.unitTag >= 0)
+            if (unit.unitTag >= 0)
                 nCount++;
         newModifier = Mathf.Max(0.1f, nCount*0.08f+0.2f) / fOldModifier;
         fOldModifier *= newModifier;

@@ -34,7 +34,7 @@ public class csTDOptionDialog : csDialog {
         // would throw.
         foreach (csUnitBase unit in csArena.theArena.UnitList.ToArray())
         {
-            if (!unit.bRedTeam && (int)unit.unitTag >= 0)
+            if (!unit.bRedTeam && unit.unitTag >= 0)
                 csArena.theArena.UnitList.Remove(unit);
         }
 

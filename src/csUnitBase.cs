@@ -164,8 +164,8 @@ public class csUnitBase : csDestructable {
 		// The damage textures, smoke prefab and sounds are static, so they are loaded once by
 		// whichever unit starts first and then shared.
 		if (texDamaged==null) {
-			texDamaged = (Resources.LoadAll("imgDamaged"));
-			pfSmoke = (Resources.Load("imgEffect/pfDamaged Fire Smoke"));
+			texDamaged = Resources.LoadAll("imgDamaged");
+			pfSmoke = Resources.Load("imgEffect/pfDamaged Fire Smoke");
 			sndOperation = (AudioClip)Resources.Load("Sound/Operation"); 
 			sndIllegal = (AudioClip)Resources.Load("Sound/Illegal"); 
 			sndLeaveMeAlone = (AudioClip)Resources.Load("Sound/LeaveMeAlone"); 
@@ -231,7 +231,7 @@ public class csUnitBase : csDestructable {
 		// A new material instance per unit lets the team colour be set without changing the shared
 		// skin material. This must run after ApplyUnitSpec, which may replace matDefault.
 		matUsed = new Material(matDefault);
-		matUsed.color = bRedTeam ? Color.red : new Color(0, 0.234375f, 0.66015625f);
+		matUsed.color = bRedTeam ? Color.red : ColorBlueTeam;
 		SetMaterial(matUsed, transform);
 		SetTeam(bRedTeam);
 	}
@@ -273,7 +273,7 @@ public class csUnitBase : csDestructable {
 			Debug.LogError("Skin load Failed:" + (spec.GetSkinItemID() + (int)unitTag));
 			// If the skin lookup fails, this falls back to the base skin id 7200 plus the unit
 			// type.
-			matDefault = (Material)Resources.Load("imgSkins/" + (7200 + (int)unitTag));
+			matDefault = (Material)Resources.Load("imgSkins/" + ((int)csItemHelper.Group.SkinTexture + (int)unitTag));
 		}
 	}
 
@@ -952,7 +952,7 @@ public class csUnitBase : csDestructable {
 		rDist = (posMuzzle - target.posCenter).magnitude;
 		if (rDist > Gun_Range) return false;
 		// Ground terrain blocking the line from the muzzle prevents the shot.
-		if (Physics.Linecast(posMuzzle, target.posCenter, 1 << (int)csUnitBase.Layer.Ground) == true) return false;
+		if (Physics.Linecast(posMuzzle, target.posCenter, 1 << (int)csUnitBase.Layer.Ground)) return false;
 		return true;
 	}
 	
