@@ -243,22 +243,22 @@ public class csWaitingRoom : csMobileHelper
 		if(p != null)
 		{
 			syncMembers.Enter();
-			csSlot idx = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == p.RID; });
+			csSlot slot = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == p.RID; });
 			if(p.RID == csGame.my.RID)
 			{
 				CopyPlayerMC(p, csGame.my);
 				p = csGame.my;
 			}
 				
-			if(idx == null)
+			if(slot == null)
 			{
 				slots.Add(new csSlot(p, null));
-				AddHelp(string.Format(csText.@get(csText.Type.FR_ENTERED), p.Name));
+				AddHelp(string.Format(csText.get(csText.Type.FR_ENTERED), p.Name));
 				tLeftTime = nT;
 			}
 			else
 			{
-				CopyPlayerMC(p, idx.info);
+				CopyPlayerMC(p, slot.info);
 				// During a forced match, a non-positive time from the server must not overwrite
 				// the 10-second forced countdown that was set locally.
 				if(!bForceMatch || nT > 0)
@@ -267,7 +267,7 @@ public class csWaitingRoom : csMobileHelper
 			
 			nDirty++;
 			syncMembers.Leave();
-			if(idx == null)
+			if(slot == null)
 				csNetEventHelper.SendPingTime(csNetEventHelper.net.miliAvgPing);
 		
 		}
@@ -278,11 +278,11 @@ public class csWaitingRoom : csMobileHelper
 	public void OnPlayerDisconect(int RID)
 	{
 		syncMembers.Enter();
-		csSlot idx = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == RID; });
-		if(idx != null)
+		csSlot slot = slots.Find(delegate(csSlot obj) { return obj.info != null && obj.info.RID == RID; });
+		if(slot != null)
 		{
-			AddHelp(string.Format(csText.@get(csText.Type.FR_LEFT), idx.info.Name));
-			idx.info = null;
+			AddHelp(string.Format(csText.get(csText.Type.FR_LEFT), slot.info.Name));
+			slot.info = null;
 		}
 		nDirty++;
 		syncMembers.Leave();
@@ -306,7 +306,7 @@ public class csWaitingRoom : csMobileHelper
 				// The failure text is split on '/' and indexed by |revision|. For example, -1
 				// (unreported member) picks part 1 and 0 picks part 0, so the text needs at least
 				// two parts.
-				AddHelp(csText.@get(csText.Type.WAIT_FORCE_FAILED).Split('/')[Mathf.Abs(nRevision)]);
+				AddHelp(csText.get(csText.Type.WAIT_FORCE_FAILED).Split('/')[Mathf.Abs(nRevision)]);
 				btnForcedMatchLock.bTrigger = false;
 				bForceMatch = false;
 				return false;
@@ -331,14 +331,14 @@ public class csWaitingRoom : csMobileHelper
 		
 		csGame.net.EnablePing(true);
 		
-		int nT = countTeamMember(1);
-		int nR = countTeamMember(0);
+		int nRed = countTeamMember(1);
+		int nBlue = countTeamMember(0);
 		// The smaller team gets one helper unit per missing member, capped at 5. For example, 4
 		// blue and 1 red gives nBoostRedMinion = 3.
-		csArena.nBoostBlueMinion = Mathf.Clamp(nT-nR, 0, 5);
-		csArena.nBoostRedMinion  = Mathf.Clamp(nR-nT, 0, 5);
+		csArena.nBoostBlueMinion = Mathf.Clamp(nRed-nBlue, 0, 5);
+		csArena.nBoostRedMinion  = Mathf.Clamp(nBlue-nRed, 0, 5);
 		// Fewer than 8 slots switch the arena to half mode.
-		csArena.bHalfGameMode = slots.Count < 8 ? true : false;
+		csArena.bHalfGameMode = slots.Count < 8;
 		csArena.tRealtimeSinceLoadStart = DateTime.UtcNow;
 		csGame.net.ReportTeamAction(csNetwork.TeamPlay.Started);
 		csGame.pauseBGM();
@@ -534,29 +534,29 @@ public class csWaitingRoom : csMobileHelper
 	
 	private void ShowMinions()
 	{
-		int nT = countTeamMember(1);
-		int nR = countTeamMember(0);
-		bool t = false;
+		int nRed = countTeamMember(1);
+		int nBlue = countTeamMember(0);
+		bool bRedTeam = false;
 		int nFrom = 0;
 		int nTo 	= 0;
 		
 		ClearMinions();
 		// No helpers are spawned when the teams are even or when some member is unreported or has
 		// an old revision. ClearMinions has already reset the forced-match and lock flags by then.
-		if(nT == nR || GetMinSupportedRevision() < 1) return;
+		if(nRed == nBlue || GetMinSupportedRevision() < 1) return;
 		
-		t = nT < nR ? true : false;
-		nFrom = Mathf.Min(nT, nR);
-		nTo 	= Mathf.Max(nT, nR);
+		bRedTeam = nRed < nBlue;
+		nFrom = Mathf.Min(nRed, nBlue);
+		nTo 	= Mathf.Max(nRed, nBlue);
 		for(; nFrom < nTo; ++nFrom)
 		{
-			csMinionHeli mH = (csMinionHeli)csArena.SpawnUnit(t, null, 5, Vector3.zero, Quaternion.identity);
+			csMinionHeli mH = (csMinionHeli)csArena.SpawnUnit(bRedTeam, null, 5, Vector3.zero, Quaternion.identity);
 			mH.transform.parent = unitRoot;
 			mH.transform.localScale *= 3;
 			mH.enabled = false;
 			// Helpers are spaced 10.5 apart starting at ±21 and mirrored for each side, on the
 			// same side as the smaller team.
-			mH.transform.localPosition = t ? new Vector3(21 - (10.5f * nFrom), 3, 13) : new Vector3(-21 + (10.5f * nFrom), 3, -13);
+			mH.transform.localPosition = bRedTeam ? new Vector3(21 - (10.5f * nFrom), 3, 13) : new Vector3(-21 + (10.5f * nFrom), 3, -13);
 			minions.Add(mH);
 		}
 		btnForcedMatchLock.bTrigger = true;
@@ -606,7 +606,7 @@ public class csWaitingRoom : csMobileHelper
 			return true;
 		}
 		
-		bool nPricked = true;
+		bool bPlayable = true;
 		syncMembers.Enter();
 		foreach(csSlot s in slots)
 		{
@@ -619,16 +619,16 @@ public class csWaitingRoom : csMobileHelper
 				if(s.tLeftBeforeBan <= 0)
 				{
 					s.tLeftBeforeBan = TEST_DURATION;
-					AddHelp(string.Format(csText.@get(csText.Type.WAIT_CAUSE), s.info.Name));
-					nPricked = false;
+					AddHelp(string.Format(csText.get(csText.Type.WAIT_CAUSE), s.info.Name));
+					bPlayable = false;
 					if(s.info.RID == mySlot.info.RID)
 					{
 						tLeftTime = -999;
 						csGame.net.EnterRoom(0);
 						RemoveAll();
 						csGarage.theGarage.ReselectDefault();
-						string[] strOK = csText.@get(csText.Type.WAIT_DECLINED).Split('/');
-						csDialog.Create(this, Vector3.zero, csText.@get(csText.Type.GARAGE_NOTIFY), strOK[0], new string[] { strOK[1], csText.@get(csText.Type.DLG_CLOSE) }, delegate(int idButton)
+						string[] strOK = csText.get(csText.Type.WAIT_DECLINED).Split('/');
+						csDialog.Create(this, Vector3.zero, csText.get(csText.Type.GARAGE_NOTIFY), strOK[0], new string[] { strOK[1], csText.get(csText.Type.DLG_CLOSE) }, delegate(int idButton)
 						{
 							if(idButton == 0) csServerDialog.Create(this, null);
 							return false;
@@ -641,7 +641,7 @@ public class csWaitingRoom : csMobileHelper
 			}
 		}
 		syncMembers.Leave();
-		return nPricked;
+		return bPlayable;
 	}
 	
 	public void OnNetworkPing(int mili)
@@ -766,7 +766,7 @@ public class csWaitingRoom : csMobileHelper
 			{
 				// Buttons 8004..8006 toggle booster bits 0..2, matching the bit index that
 				// UpdateBooster checks.
-				csGame.my.flagBooster ^= 1 << ((idButton-8004) & 31);
+				csGame.my.flagBooster ^= 1 << (idButton-8004);
 			}
 			break;
 		}	
@@ -775,12 +775,12 @@ public class csWaitingRoom : csMobileHelper
 	
 	public void SendInvitation(int RID)
 	{
-		string[] talkMsg = csText.@get(csText.Type.FR_INVITE_MSG).Split('/');
+		string[] talkMsg = csText.get(csText.Type.FR_INVITE_MSG).Split('/');
 		csGame.theGame.Invite(RID, string.Format(talkMsg[0], mySlot.info.Name), talkMsg[1], delegate(string strInvited)
 		{
 			if(strInvited == null || strInvited.Length == 0)
 			{
-				string strInviteFailed = csText.@get(csText.Type.FR_INVITE_RESULT).Split('/')[1];
+				string strInviteFailed = csText.get(csText.Type.FR_INVITE_RESULT).Split('/')[1];
 				csGame.OnNotificaiton(strInviteFailed, 5);
 			}
 			else
@@ -815,31 +815,31 @@ public class csWaitingRoom : csMobileHelper
 			}
 
 			// Messages with negative rids are control messages whose payload is a name, or
-			// "inviter/invited" for -1. size[1] needs that '/' to be present.
-			string[] size = strRaw.Split('/');
+			// "inviter/invited" for -1. names[1] needs that '/' to be present.
+			string[] names = strRaw.Split('/');
 			switch(rid)
 			{
 			case -1:
-				strRaw = string.Format(csText.@get(csText.Type.FR_INVITE_RESULT).Split('/')[0], size[0], size[1]);
+				strRaw = string.Format(csText.get(csText.Type.FR_INVITE_RESULT).Split('/')[0], names[0], names[1]);
 				break;
 			case -2:
 				bRoomLocked = true;
 				btnRoomLock.bTrigger = true;
-				strRaw = string.Format(csText.@get(csText.Type.FR_INVITE_LOCK).Split('/')[0], name);
+				strRaw = string.Format(csText.get(csText.Type.FR_INVITE_LOCK).Split('/')[0], name);
 				break;
 			case -3:
 				bRoomLocked = false;
 				btnRoomLock.bTrigger = false;
-				strRaw = string.Format(csText.@get(csText.Type.FR_INVITE_LOCK).Split('/')[1], name);
+				strRaw = string.Format(csText.get(csText.Type.FR_INVITE_LOCK).Split('/')[1], name);
 				break;
 			case -4:
 				// A forced start gives every client a fixed 10-second countdown.
 				tLeftTime = 10;
 				ShowMinions();
-				strRaw = string.Format(csText.@get(csText.Type.WAIT_FORCE_MSG).Split('/')[0], name);
+				strRaw = string.Format(csText.get(csText.Type.WAIT_FORCE_MSG).Split('/')[0], name);
 				break;
 			case -5:
-				strRaw = string.Format(csText.@get(csText.Type.WAIT_FORCE_MSG).Split('/')[1], name);
+				strRaw = string.Format(csText.get(csText.Type.WAIT_FORCE_MSG).Split('/')[1], name);
 				ClearMinions();
 				tLeftTime = -999;
 				break;
@@ -850,7 +850,7 @@ public class csWaitingRoom : csMobileHelper
 	
 	private void CloseKeyboard()
 	{
-		if(keyboard != null && keyboard.active == true)
+		if(keyboard != null && keyboard.active)
 		{
 			inputBox.gameObject.SetActive(false);
 			keyboard.active = false;
@@ -910,7 +910,7 @@ public class csWaitingRoom : csMobileHelper
 		waitingBonus = 0;
 		for(int i = 0 ; i < msBoosters.Length; ++i)
 		{
-			csSimpleTriggerGlow sM = (csSimpleTriggerGlow)msBoosters[i].transform.parent.GetComponent<csSimpleTriggerGlow>();
+			csSimpleTriggerGlow sM = msBoosters[i].transform.parent.GetComponent<csSimpleTriggerGlow>();
 			ShopItem it = csItemHelper.GetItem(sM.id);
 			if(it != null && it.nParam > 0)
 			{
@@ -921,13 +921,13 @@ public class csWaitingRoom : csMobileHelper
 			{
 				// An item with no stock left also drops its booster bit, so an unavailable booster
 				// is never carried into the match.
-				csGame.my.flagBooster &= ~(1 << (i & 31));
+				csGame.my.flagBooster &= ~(1 << i);
 				sM.gameObject.SetActive(false);
 			}
 			
-			sM.bTrigger = (csGame.my.flagBooster & (1<<i)) != 0? true: false;
+			sM.bTrigger = (csGame.my.flagBooster & (1<<i)) != 0;
 		}
-		((csUIAlign)msBoosters[0].transform.parent.parent.GetComponent<csUIAlign>()).Recalc(true);
+		msBoosters[0].transform.parent.parent.GetComponent<csUIAlign>().Recalc(true);
 	}
 	
 	public void Update()
@@ -959,7 +959,7 @@ public class csWaitingRoom : csMobileHelper
 										for(int i = 0; i < 5; ++i)
 										{
 											tIdleTime[i] -= Time.deltaTime;
-											msCTButtons[i].UpdateText(tIdleTime[i] <= 0 ? csText.@get(typeButtons[i]) : string.Format("{0:00.}", tIdleTime[i]));
+											msCTButtons[i].UpdateText(tIdleTime[i] <= 0 ? csText.get(typeButtons[i]) : string.Format("{0:00.}", tIdleTime[i]));
 										}
 										btnRoomLock.bEnable = (tIdleTime[3] <= 0) && !bForceMatch;
 										btnForcedMatchLock.bEnable = tIdleTime[4] <= 0 && (countTeamMember(0) != countTeamMember(1));
@@ -1022,7 +1022,7 @@ public class csWaitingRoom : csMobileHelper
 		if(nRemainSeconds <= Time.deltaTime)
 		{
 			// The bonus is 10 per full minute waited, capped at 50. For example, 185 s gives 30.
-			msBonusInfo.UpdateText(string.Format(csText.@get(csText.Type.ROOM_WAITBONUS), Mathf.Clamp((int)(waitingBonus / 60) * 10, 0, 50)));
+			msBonusInfo.UpdateText(string.Format(csText.get(csText.Type.ROOM_WAITBONUS), Mathf.Clamp((int)(waitingBonus / 60) * 10, 0, 50)));
 		}
 		bonusTimer.renderer.material.SetFloat("_Ratio", waitingBonus >= 300? 1: waitingBonus % 60 / 60);
 		
@@ -1048,8 +1048,7 @@ public class csWaitingRoom : csMobileHelper
 			{
 				Ray ray = unitCam.ScreenPointToRay(touch.position);
 				RaycastHit hitInfo;
-				// Layer mask 6144 is layers 11 and 12.
-				if(Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, 6144) && !IsThereStaticUI(touch.position))
+				if(Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, (1 << (int)csUnitBase.Layer.RedTeam) | (1 << (int)csUnitBase.Layer.BlueTeam)) && !IsThereStaticUI(touch.position))
 				{
 					OnFocus(hitInfo.collider.attachedRigidbody.GetComponent<csUnitBase>());
 					break;
@@ -1092,7 +1091,7 @@ public class csWaitingRoom : csMobileHelper
 		{
 			player guest = createRandomPlayer(nOldCount + i, seed + i);
 			slots.Add(new csSlot(guest, null));
-			AddHelp(string.Format(csText.@get(csText.Type.FR_ENTERED), guest.Name));
+			AddHelp(string.Format(csText.get(csText.Type.FR_ENTERED), guest.Name));
 		}
 		nDirty++;
 		syncMembers.Leave();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using dg = csDialog;
 
 //////////////////////////////////////////
 public class csFriendLine : csSimpleButton
@@ -36,7 +35,7 @@ public class csFriendLine : csSimpleButton
 			locLevel = 4;
 		}
 		// RID 0 is shown as an unknown level instead of computing one from nExp.
-		txtWhere.UpdateText(r.RID == 0 ? "Level ??" : ("Level " + player.GetLevel(r.nExp) + "\n" + csText.@get(csText.Type.FR_LOCATION).Split('/')[locLevel]));
+		txtWhere.UpdateText(r.RID == 0 ? "Level ??" : ("Level " + player.GetLevel(r.nExp) + "\n" + csText.get(csText.Type.FR_LOCATION).Split('/')[locLevel]));
 
 		// The photo is only requested when FID is non-empty; the callback stops the noise scroll
 		// before showing the picture.

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
-using dg = csDialog;
 
 //////////////////////////////////////////
 public class csRankLine : csSimpleButton {
@@ -129,10 +128,10 @@ public class csRankDetail : csMobileHelper {
 
 		info = r;
 		txtName.UpdateText(r.name);
-		txtRank.UpdateText(string.Format(csText.@get(csText.Type.RANK_RP_FORMAT), r.nRank, r.nRP));
+		txtRank.UpdateText(string.Format(csText.get(csText.Type.RANK_RP_FORMAT), r.nRank, r.nRP));
 		txtNation.UpdateText(Convert2ISOToLong(r.nation));
 
-		string result = "Lv." + (int)player.CalcLevel(r.nExp) + " ("+ string.Format(csText.@get(csText.Type.RANK_WL_FORMAT), r.nW+r.nL, r.nW, r.nL) + ")";
+		string result = "Lv." + (int)player.CalcLevel(r.nExp) + " ("+ string.Format(csText.get(csText.Type.RANK_WL_FORMAT), r.nW+r.nL, r.nW, r.nL) + ")";
 		txtRecord.UpdateText(result);
         txtGrade.text = r.Grade();
 
@@ -256,7 +255,7 @@ public class csRankingDialog : csDialog {
 		// The season label is the year plus the quarter; for May that is (5-1)/3+1 = 2.
 		msSeason.UpdateText(string.Format("{0:D}' {1:D}/4", DateTime.Now.Year, (DateTime.Now.Month-1)/3+1));
 		
-		ChangeMode((DisplayType)mode);
+		ChangeMode(mode);
 	}
 	public override void OnDestroy() {
 		base.OnDestroy();
@@ -366,16 +365,15 @@ public class csRankingDialog : csDialog {
 		if ( asp.readScene(11) ) {
 			// The header scene holds the player's own rank; the world result also updates the
 			// global player record.
-			Ranker my = MyRank(asp);
+			Ranker myRank = MyRank(asp);
 			if ( mode == DisplayType.World )
-				myWorldRank = my;
+				myWorldRank = myRank;
 			else
-				myGroupRank = my;
+				myGroupRank = myRank;
 
 			while( asp.readNextScene() )
 				rankings.Add( Read(asp) );
-			// This uses the field, since the local my shadows it.
-			this.my.UpdateInfo( my );
+			my.UpdateInfo( myRank );
 		}
 		if (rankings.Count > 0)
 			selected.UpdateInfo(rankings[0]);
@@ -550,9 +548,8 @@ public class csInAppCharge : csMobileHelper {
     {
         this.info = info;
         txtTitle.UpdateText(info.lsTitle.ToString());
-        // Items whose id divided by 100 is 72 get their info text passed through the skin
-        // formatter.
-        if( info.id/100 == 72 )
+        // Skins get their info text passed through the skin formatter.
+        if( info.group == csItemHelper.Group.SkinTexture )
             txtInfo.strText = csSkinDialog.MakeReadableString(info.lsInfo.ToString());
         else
             txtInfo.strText = info.lsInfo.ToString();
