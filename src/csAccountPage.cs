@@ -45,9 +45,10 @@ public class csAccountPage : csMobileHelper
 		csGame.theGame.RequestRedimBonus(strCode, (csTextFile asp)=>
 			{
 				csGame.theGame.ShowWait(false);
-				// Arg 1 of the reply picks text 170 when it is zero and 171 otherwise; the result
-				// must contain a '/' to split into title and body, or strMsgs[1] throws.
-				string[] strMsgs = string.Format(csText.get((csText.Type)(asp.getIntArg(1) == 0 ? 170:171)), csText.get(csText.Type.OPT_REDEEM), asp.readNextLine()).Split('/');
+				// Arg 1 of the reply picks the success text when it is zero and the failure text
+				// otherwise; the result must contain a '/' to split into title and body, or
+				// strMsgs[1] throws.
+				string[] strMsgs = string.Format(csText.get(asp.getIntArg(1) == 0 ? csText.Type.MISSION_SUCCESS : csText.Type.MISSION_FAILED), csText.get(csText.Type.OPT_REDEEM), asp.readNextLine()).Split('/');
 				csTopmostDialog.Create(this, Vector3.zero, strMsgs[0], strMsgs[1], csText.get(csText.Type.OK), 
 					(int cb)=>
 					{

@@ -192,7 +192,7 @@ public class csGarage : csMobileHelper
                 }
                 // The skill goes into the first empty slot only.
                 for(int n = 0; n < 2; n++) {
-                    if((int)unitFocused.typeAux[n] == (int)csUnitBase.Skill.None) {
+                    if(unitFocused.typeAux[n] == csUnitBase.Skill.None) {
                         unitFocused.typeAux[n] = (csUnitBase.Skill)newSkill;
                         break;
                     }
@@ -290,7 +290,7 @@ public class csGarage : csMobileHelper
 	private void CheckInitialMZ() {
 		int nMZ = 0;
 		foreach(csUnitBase mech in units) {
-			if(csItemHelper.GetItem((int) mech.unitTag) != null) { nMZ++; };
+			if(csItemHelper.GetItem((int) mech.unitTag) != null) { nMZ++; }
 		}
 		if(nMZ == 0) {
             csGame.theGame.ShowWait(true);
@@ -486,9 +486,9 @@ public class csGarage : csMobileHelper
             if(touch.phase == TouchPhase.Began) {
         		Ray		ray = unitCam.ScreenPointToRay(touch.position);
         		RaycastHit hit;
-        		// Only layers 11 and 12 are hit-tested. Touches over static UI are ignored, and
+        		// Only the team layers are hit-tested. Touches over static UI are ignored, and
         		// only the first valid hit is taken.
-        		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, (1<<11) | (1<<12)) && csMobileHelper.IsThereStaticUI(touch.position) == false) {
+        		if(Physics.Raycast(ray, out hit, float.PositiveInfinity, (1<<(int)csUnitBase.Layer.RedTeam) | (1<<(int)csUnitBase.Layer.BlueTeam)) && csMobileHelper.IsThereStaticUI(touch.position) == false) {
         			OnTargetChanged(hit.collider.attachedRigidbody.GetComponent<csUnitBase>());
         			break;
         		}

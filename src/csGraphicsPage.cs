@@ -165,7 +165,7 @@ public class csGraphicsPage : csMobileHelper
 			if(tmpSetting[2] != getValue(2))
 			{
 				Apply(false);
-				csDialog.Create(null, new Vector3(0, 0, 0), csText.get(csText.Type.GARAGE_WARN), csText.get(csText.Type.OPT_RESTART_INFO), csText.get(csText.Type.OK), 
+				csDialog.Create(null, Vector3.zero, csText.get(csText.Type.GARAGE_WARN), csText.get(csText.Type.OPT_RESTART_INFO), csText.get(csText.Type.OK), 
 					(int _result)=>
 				{
 					return false;

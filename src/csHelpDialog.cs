@@ -10,10 +10,10 @@ public class csHelpDialog : csDialog
 	new protected static string strDialogPrefab = "TestDrive/pfMCDialog_Help";
 	new public static csHelpDialog Create(MonoBehaviour root)
 	{
-		var gameObject = (GameObject) UnityEngine.Object.Instantiate(Resources.Load(strDialogPrefab));
-		csHelpDialog component = gameObject.GetComponent<csHelpDialog>();
-		component.root = root;
-		return component;
+		GameObject goDialog = (GameObject) UnityEngine.Object.Instantiate(Resources.Load(strDialogPrefab));
+		csHelpDialog dlg = goDialog.GetComponent<csHelpDialog>();
+		dlg.root = root;
+		return dlg;
 	}
 
 	public override void Start()

@@ -68,7 +68,7 @@ public class csHexaInfo : csMobileHelper
 			tri.Add ((i + 1) % 6);
 		}
 		vertices.Add (new Vector3 (0, 0, h));
-		uv.Add (new Vector3 (0.5f, 0.5f));
+		uv.Add (new Vector2 (0.5f, 0.5f));
 
         hexa.vertices = vertices.ToArray();
         hexa.uv = uv.ToArray();

@@ -20,18 +20,14 @@ public class csInAppShopDialog : csDialog
 
 	public AudioClip sndPurchased;
 
-	public csInAppShopDialog()
-	{
-	}
-
 	protected static string strDialogPrefab = "UI/pfMCDialog_InAppShop";
 
 	public static csDialog Create(MonoBehaviour root)
 	{
-		var gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(csInAppShopDialog.strDialogPrefab));
-		csDialog component = gameObject.GetComponent<csDialog>();
-		component.root = root;
-		return component;
+		GameObject goDialog = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(strDialogPrefab));
+		csDialog dlg = goDialog.GetComponent<csDialog>();
+		dlg.root = root;
+		return dlg;
 	}
 
 	protected List<csItemPick> items = new List<csItemPick>();
@@ -61,15 +57,15 @@ public class csInAppShopDialog : csDialog
 
 	private void AddGoldItems()
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 posItem = Vector3.zero;
 		foreach (ShopItem shopItem in csItemHelper.sellings)
 		{
 			if( csItemHelper.CanSell(shopItem) )
 			{
 				Transform t = this.CreateItem(this.pfItem, shopItem, GetImage(shopItem.id));
 				t.parent = this.view.document;
-				t.localPosition = zero;
-				zero.x += csGraphics.GetBounds(t).size.x * t.localScale.x;
+				t.localPosition = posItem;
+				posItem.x += csGraphics.GetBounds(t).size.x * t.localScale.x;
 				this.items.Add(t.GetComponent<csItemPick>());
 			}
 		}
@@ -94,11 +90,11 @@ public class csInAppShopDialog : csDialog
 		case csItemHelper.Group.XtraSkill:
 			// XtraSkill ids map to skill indices by offset, so 7103 uses texSkills[3]; the id must
 			// stay inside the texture array.
-			return (Texture)csControl.texSkills[id - 7100];
+			return (Texture)csControl.texSkills[id - (int)csItemHelper.Group.XtraSkill];
 		case csItemHelper.Group.SkinTexture:
 			// The first five skin ids reuse unit icons: 7203 gives (3 % 5) + 3 = icon 6.
 			if (id < 7205)
-				return csPlayerInfo.GetIcon((id - 7200) % 5 + 3);
+				return csPlayerInfo.GetIcon((id - (int)csItemHelper.Group.SkinTexture) % 5 + 3);
 			return (UnityEngine.Texture)Resources.Load("Shop/SkinThumb/" + id);
 		case csItemHelper.Group.InAppItem:
 			return (UnityEngine.Texture)Resources.Load("Shop/Icon/10");
@@ -118,8 +114,8 @@ public class csInAppShopDialog : csDialog
 
 	private void AddStoneItems()
 	{
-		int[] _TTSArray = new int[] { 5, 15, 25, 75, 225, 375, 1000 };
-		Vector3 zero = Vector3.zero;
+		int[] nBoosterBonus = new int[] { 5, 15, 25, 75, 225, 375, 1000 };
+		Vector3 posItem = Vector3.zero;
 		for (int i = 0; i < csGame.InAppParam.GetLength(0); i++)
 		{
 			float nPrice = csLocale.GetLocaleMoney(csGame.InAppParam[i, 0]);
@@ -132,9 +128,9 @@ public class csInAppShopDialog : csDialog
 			string strBonus = string.Empty;
 
 			if (csGame.nRevision >= 2 && csGame.nRevision <= 4) {
-				// _TTSArray has seven entries, so InAppParam must not have more rows than that
+				// nBoosterBonus has seven entries, so InAppParam must not have more rows than that
 				// while this revision branch applies.
-				strBonus = string.Format(csText.get(csText.Type.SHOP_BOOSTER_BONUS), _TTSArray[i]);
+				strBonus = string.Format(csText.get(csText.Type.SHOP_BOOSTER_BONUS), nBoosterBonus[i]);
 				if (csGameHelper.MARKET % 100 == 1) {
 					lsInfo = csLocaleString.Make("|" + strBonus);
 				} else {
@@ -147,22 +143,22 @@ public class csInAppShopDialog : csDialog
 
 			// Cash packs get ids 1000+i so their group is InAppItem and OnPurchaseClick can
 			// recover the row as id - 1000.
-			var info = new ShopItem(1000 + i, 0, 0, 1, true, lsTitle, lsInfo);
+			var info = new ShopItem((int)csItemHelper.Group.InAppItem + i, 0, 0, 1, true, lsTitle, lsInfo);
 			Transform t = this.CreateItem(this.pfInApp, info, this.GetImage(info.id));
 			t.parent = this.view.document;
-			t.localPosition = zero;
-			zero.x += csGraphics.GetBounds(t).size.x * t.localScale.x;
+			t.localPosition = posItem;
+			posItem.x += csGraphics.GetBounds(t).size.x * t.localScale.x;
 		}
 		this.view.SetDirty();
 	}
 
 	public Transform CreateItem(UnityEngine.Object pf, ShopItem info, UnityEngine.Texture img)
 	{
-		var gameObject = (GameObject)UnityEngine.Object.Instantiate(pf);
-		csInAppCharge component = gameObject.GetComponent<csInAppCharge>();
-		component.handler = this;
-		component.SetInfo(info, img);
-		return gameObject.transform;
+		GameObject goItem = (GameObject)UnityEngine.Object.Instantiate(pf);
+		csInAppCharge item = goItem.GetComponent<csInAppCharge>();
+		item.handler = this;
+		item.SetInfo(info, img);
+		return goItem.transform;
 	}
 
 	/// <summary>
@@ -192,7 +188,7 @@ public class csInAppShopDialog : csDialog
 	{
 		switch (info.group) {
 		case csItemHelper.Group.InAppItem:
-			csGame.theGame.MakeMoney(info.id - 1000);
+			csGame.theGame.MakeMoney(info.id - (int)csItemHelper.Group.InAppItem);
 			OnClick(999, null);
 			break;
 		default:
@@ -266,19 +262,19 @@ public class csInAppShopDialog : csDialog
 		if (!csItemHelper.IsValid((int) unitFocused.unitTag)) return false;
 		// Choosing the skill that is already installed removes it; the request then sends the bare
 		// group id 7100.
-		bool bRemove = (int) unitFocused.typeAux[2] == idItem - 7100;
+		bool bRemove = (int) unitFocused.typeAux[2] == idItem - (int)csItemHelper.Group.XtraSkill;
 		if (!bRemove && !csItemHelper.IsValid(idItem)) return false;
 
 		// Packs the unit tag into the top byte and typeAux[0..2] into bytes 0..2; each value must
 		// fit in 8 bits.
-		int nArg = ((int) unitFocused.unitTag << (3<<3))
+		int nArg = ((int) unitFocused.unitTag << 24)
 			| (int) unitFocused.typeAux[0]
-			| ((int) unitFocused.typeAux[1] << (1<<3))
-			| ((int) unitFocused.typeAux[2] << (2<<3));
+			| ((int) unitFocused.typeAux[1] << 8)
+			| ((int) unitFocused.typeAux[2] << 16);
 
 		base.enabled = false;
 		csGame.theGame.ShowWait(true);
-		csGame.theGame.RequestXtraUpdate(bRemove ? 7100 : idItem, nArg, new csGame.OnPurchseResult(XtraResultCallBack));
+		csGame.theGame.RequestXtraUpdate(bRemove ? (int)csItemHelper.Group.XtraSkill : idItem, nArg, new csGame.OnPurchseResult(XtraResultCallBack));
 		return true;
 	}
 
@@ -288,7 +284,7 @@ public class csInAppShopDialog : csDialog
 			csUnitBase unitFocused = csGarage.theGarage.unitFocused;
 			// The server result id is stored back as a skill index; 7100 becomes skill 0, which is
 			// the removed state.
-			unitFocused.typeAux[2] = (csUnitBase.Skill) (idItem - 7100);
+			unitFocused.typeAux[2] = (csUnitBase.Skill) (idItem - (int)csItemHelper.Group.XtraSkill);
 		}
 		UpdateGarage();
 	}

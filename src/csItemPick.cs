@@ -101,7 +101,7 @@ public class csItemPick : csInAppCharge
 		case csItemHelper.Group.XtraSkill:
 			txtCount.gameObject.SetActive(true);
 			txtCount.UpdateText(csItemHelper.GetStock(info.id).ToString());
-			bool bInstalled = (int) csGarage.theGarage.unitFocused.typeAux[2] == info.id - 7100;
+			bool bInstalled = (int) csGarage.theGarage.unitFocused.typeAux[2] == info.id - (int)csItemHelper.Group.XtraSkill;
 			// GARAGE_ITEM_ACTION is '/'-separated: 0 is install, 1 is remove, 2 is use.
 			txtApply.UpdateText(csText.get(csText.Type.GARAGE_ITEM_ACTION).Split('/')[bInstalled ? 1 : 0]);
 			txtInfo.UpdateText(bInstalled ? csText.get(csText.Type.GARAGE_INSTALLED) : string.Empty);

@@ -16,19 +16,19 @@ public class csItemShopDialog : csInAppShopDialog
 	/// </summary>
 	new public static csDialog Create(MonoBehaviour root)
 	{
-		var gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(strDialogPrefab));
-		csDialog component = gameObject.GetComponent<csDialog>();
-		component.root = root;
-		return component;
+		GameObject goDialog = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(strDialogPrefab));
+		csDialog dlg = goDialog.GetComponent<csDialog>();
+		dlg.root = root;
+		return dlg;
 	}
 
 	public override void Start()
 	{
 		base.Start();
 		theInstance = this;
-		string[] _ss = csText.get(csText.Type.INAPP_GROUPNAME).Split('/');
+		string[] strTabs = csText.get(csText.Type.INAPP_GROUPNAME).Split('/');
 		for (int i = 0; i < tabs.Length; ++i)
-			tabs[i].UpdateText(_ss[i]);
+			tabs[i].UpdateText(strTabs[i]);
 
 		idMech = (int) csGarage.theGarage.unitFocused.unitTag;
 		Tab2Group(defaultTap);
@@ -36,7 +36,7 @@ public class csItemShopDialog : csInAppShopDialog
 
 	public void Tab2Group(int nTab)
 	{
-		csItemHelper.Group[] _groups = new csItemHelper.Group[] {
+		csItemHelper.Group[] groups = new csItemHelper.Group[] {
 			csItemHelper.Group.Gold,
 			csItemHelper.Group.XtraSkill,
 			csItemHelper.Group.SkinTexture,
@@ -45,7 +45,7 @@ public class csItemShopDialog : csInAppShopDialog
 
 		bool visible;
 		foreach (csItemPick current in items) {
-			visible = current.info.group == _groups[nTab];
+			visible = current.info.group == groups[nTab];
 			// The skin tab shows only skins whose id % 5 matches the mech that was focused when
 			// the dialog opened.
 			if (nTab == 2 && visible) // skin group

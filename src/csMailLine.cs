@@ -94,7 +94,7 @@ public class csMailLine : csSimpleButton {
 		case 201:
 		case 202:
 			// Types 200, 201 and 202 map to consecutive text entries starting at MAIL_REQUEST_HELP.
-			return string.Format( csText.get((csText.Type)(csText.Type.MAIL_REQUEST_HELP + (info.nType - 200)) ),
+			return string.Format( csText.get(csText.Type.MAIL_REQUEST_HELP + (info.nType - 200)),
 			csText.get(csText.Type.GARAGE_UNITSKILL).Split('/')[(int)csGarage.AvailSkills[higher,lower]] );
 		}
 		return info.strParam;
@@ -120,13 +120,13 @@ public class csMailLine : csSimpleButton {
 		string[] strMsgType = csText.get(csText.Type.MAIL_CONFIRM_PROCEED).Split('/');
 
 		switch(info.nType) {
-		case 1: // Bonus_Golds
+		case (int)csGame.MailType.Bonus_Golds:
 			strParam = info.nParam + " G";
 			break;
-		case 2: // Bonus_Medalstar
+		case (int)csGame.MailType.Bonus_Medalstar:
 			strParam = info.nParam + " MS";
 			break;
-		case 3: // Bonus_Exps
+		case (int)csGame.MailType.Bonus_Exps:
 			strParam = info.nParam + " Exp";
 			break;
 		}

@@ -48,7 +48,7 @@ public class csMechChangeDialog : csDialog
 		xtraSkills = csItemHelper.GetGroupFromHaving(csItemHelper.Group.XtraSkill, false);
         // Id 7100 is the "no extra" entry (type 0) and always sits first, so xtraSkills is never
         // empty here.
-        xtraSkills.Insert(0, new ShopItem(7100,0,0,true));
+        xtraSkills.Insert(0, new ShopItem((int)csItemHelper.Group.XtraSkill,0,0,true));
 
 		// The top byte of the avatar is the unit id; select that mech if it is owned.
 		int unit = nOldAvatar >> 24;
@@ -77,7 +77,7 @@ public class csMechChangeDialog : csDialog
     private void ResetXtra()
     {
 		for(int i=0; i<xtraSkills.Count; i++)
-            if(xtraSkills[i].id -7100 == typeAux[2])
+            if(xtraSkills[i].id - (int)csItemHelper.Group.XtraSkill == typeAux[2])
 				nXtraOrder = i;
     }
 
@@ -96,7 +96,7 @@ public class csMechChangeDialog : csDialog
 		}
 		
 		ShopItem item = xtraSkills[nXtraOrder];
-		int type = item.id - 7100;
+		int type = item.id - (int)csItemHelper.Group.XtraSkill;
 		
 		iconXtra.renderer.material.mainTexture = (Texture)csControl.texSkills[type];
 		
@@ -191,9 +191,9 @@ public class csMechChangeDialog : csDialog
 
 	private void ClearSlot(int nSlot)
 	{
-		int newSkill = typeAux[nSlot];
+		int idClear = typeAux[nSlot];
 		for(int j=0; j<6; j++)
-            if(trigger[j].id == newSkill+1000)
+            if(trigger[j].id == idClear+1000)
                 trigger[j].bTrigger = false;
 		typeAux[nSlot] = 0;
     }
@@ -203,7 +203,7 @@ public class csMechChangeDialog : csDialog
     /// </summary>
     private void ResultCallBack(int idItem)
     {
-        if(idItem >= 0)	typeAux[2] = idItem - 7100;
+        if(idItem >= 0)	typeAux[2] = idItem - (int)csItemHelper.Group.XtraSkill;
         else			typeAux[2] = 0;
         bDirty = true;
 
@@ -229,8 +229,7 @@ public class csMechChangeDialog : csDialog
 
         if(item != null)
         {
-            int thisValue = item.nParam;
-            nAvatar = (unit << 24) | thisValue;
+            nAvatar = (unit << 24) | item.nParam;
 
             typeAux[0] = nAvatar & 0xff;
             typeAux[1] = (nAvatar>>8)&0xff;
@@ -281,7 +280,7 @@ public class csMechChangeDialog : csDialog
 			// changes the avatar.
 			if(xtraSkills != null && xtraSkills.Count > nXtraOrder)
 			if(xtraSkills[nXtraOrder].nParam > 0 ||
-			   xtraSkills[nXtraOrder].id == 7100)
+			   xtraSkills[nXtraOrder].id == (int)csItemHelper.Group.XtraSkill)
 			{
 				csGame.theGame.RequestXtraUpdate(xtraSkills[nXtraOrder].id,MakeParam(),ResultCallBack);
                 break;

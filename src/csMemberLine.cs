@@ -68,13 +68,13 @@ public class csMemberLine : MonoBehaviour
     public static csMemberLine Create(Transform parent, Vector3 localPosition, csUnitBase unit, bool bWinner)
     {
         GameObject newObj = Instantiate(Resources.Load("Arena/pfMemberLine")) as GameObject;
-        csMemberLine n = newObj.GetComponent<csMemberLine>();
-        n.unit = unit;
-        n.bWinner = bWinner;
+        csMemberLine line = newObj.GetComponent<csMemberLine>();
+        line.unit = unit;
+        line.bWinner = bWinner;
 
         newObj.transform.parent = parent;
         newObj.transform.localPosition = localPosition;
-        return n;
+        return line;
     }
 
 
@@ -84,11 +84,11 @@ public class csMemberLine : MonoBehaviour
         if (unit == null)
         {
             // The header text is split on '/' and must hold at least 8 parts, one per bar.
-            string[] cp = csText.get(csText.Type.ARENA_RESULT_TAP).Split(new char[] { '/' });
+            string[] strHeaders = csText.get(csText.Type.ARENA_RESULT_TAP).Split(new char[] { '/' });
             for (int i = 0; i < 8; i++)
             {
                 csMsText t = Bar[i].GetComponent<csMsText>();
-                t.UpdateText(cp[i]);
+                t.UpdateText(strHeaders[i]);
             }
             return;
         }

@@ -35,7 +35,7 @@ public class csMsText : MonoBehaviour
 
     void Start()
     {
-        if (sft) sft.SetRescaler(2.5E-3f * (Screen.height/csMobileHelper.DefaultScreenHeight)/(Screen.width/csMobileHelper.DefaultScreenWidth), 2.5E-3f);
+        if (sft) sft.SetRescaler(fontScale * (Screen.height/csMobileHelper.DefaultScreenHeight)/(Screen.width/csMobileHelper.DefaultScreenWidth), fontScale);
         
         if (idText != csText.Type.NONE) 
             strText = csText.get(idText);
@@ -82,7 +82,7 @@ public class csMsText : MonoBehaviour
 
         for (int i = 0; i < strNew.Length; i++) {
         	char key = strNew[i];
-           width +=  (int) key>256?coef:0.5f;
+           width +=  key>256?coef:0.5f;
 
             if (key == '\n'){ // 강제 개행.
             	width = 0f;
@@ -137,9 +137,9 @@ public class csMsText : MonoBehaviour
             if( fMaxPixelWidth > 0.0f ) {
                 fPixelWidth = fMaxPixelWidth;
             } else if( tLimitBox ) {
-				// Converts the limit box world width back to pixels with the same 0.0025 scale
-				// used in Start, undoing this object's own scale.
-				fPixelWidth = tLimitBox.renderer.bounds.size.x / 0.0025f * fRatio / transform.lossyScale.x;
+				// Converts the limit box world width back to pixels with the same fontScale used
+				// in Start, undoing this object's own scale.
+				fPixelWidth = tLimitBox.renderer.bounds.size.x / fontScale * fRatio / transform.lossyScale.x;
             }
 
             sft.SetMaxWidth( fPixelWidth );
@@ -163,22 +163,22 @@ public class csMsText : MonoBehaviour
 
                 float displayMsTest;
                 float msSize;
-                float fRatio = 1.0f;
+                float fOverflow = 1.0f;
 
                 displayMsTest = GetNormalArea(tmDebug.renderer).x;
 
                 if( fMaxPixelWidth == 0.0f ) {
-					msSize = GetNormalArea(tLimitBox.renderer).x * this.fRatio;
+					msSize = GetNormalArea(tLimitBox.renderer).x * fRatio;
                 }
                 else {
-                    msSize = fMaxPixelWidth * 2.5e-3f*this.transform.lossyScale.x;
+                    msSize = fMaxPixelWidth * fontScale*this.transform.lossyScale.x;
                 }
 
-                fRatio = Mathf.Abs(displayMsTest/msSize);
+                fOverflow = Mathf.Abs(displayMsTest/msSize);
 
 				// Only the x scale shrinks and only when the text is wider than the limit; a ratio
 				// below 1 leaves it unchanged.
-				tmDebug.transform.localScale = new Vector3(debugScale.x / Mathf.Max(1.0f, fRatio),debugScale.y, debugScale.z);
+				tmDebug.transform.localScale = new Vector3(debugScale.x / Mathf.Max(1.0f, fOverflow),debugScale.y, debugScale.z);
             }
         }
     }    

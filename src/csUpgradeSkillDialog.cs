@@ -64,7 +64,7 @@ public class csUpgradeSkillDialog : csDialog
     /// The last mech and skill that were shown, used to detect a change in Update and request fresh
     /// research status.
     /// </summary>
-    int oldim = -1;
+    int oldMech = -1;
     int oldorder = -1;
     public override void Start()
     {
@@ -88,9 +88,9 @@ public class csUpgradeSkillDialog : csDialog
     public bool bDirty = true;
     public void Update()
     {
-        if (oldim != idMech || oldorder != nOrder)
+        if (oldMech != idMech || oldorder != nOrder)
         {
-            oldim = idMech;
+            oldMech = idMech;
             oldorder = nOrder;
             bDirty = true;
             OnSkillChanged();
@@ -157,15 +157,15 @@ public class csUpgradeSkillDialog : csDialog
     public string GetSkillStat()
     {
         int skill = (int)csGarage.AvailSkills[idMech, nOrder];
-        int cooltime = csUnitBase.SkillAccCount[skill];
-        int totalcool;
+        int nCharges = csUnitBase.SkillAccCount[skill];
+        int nEffect;
 
-        float modCool = spec.GetTotal(UnitSpec.Spec.Power_0 + nOrder);
-        if (cooltime > 1)
+        float modPower = spec.GetTotal(UnitSpec.Spec.Power_0 + nOrder);
+        if (nCharges > 1)
         {
             // Each 0.1 of power above 1.0 adds one to the count. For example, a modifier of 1.2
             // adds 2.
-            cooltime += (int)((modCool - 1) * 10);
+            nCharges += (int)((modPower - 1) * 10);
         }
         float engaging;
         string msg = string.Empty;
@@ -173,15 +173,14 @@ public class csUpgradeSkillDialog : csDialog
 
         // Cooldown shrinks as the cooldown modifier grows. For example, 10 s divided by 1.25 gives
         // 8 s.
-        float coolmod = csUnitBase.SkillCoolTime[skill] / spec.GetTotal(UnitSpec.Spec.Cooldown_0 + nOrder);
+        float tCool = csUnitBase.SkillCoolTime[skill] / spec.GetTotal(UnitSpec.Spec.Cooldown_0 + nOrder);
 
-        msg = string.Format(format[0], coolmod);
-        engaging = csUnitBase.SkillEngaging[skill] * modCool;
+        msg = string.Format(format[0], tCool);
+        engaging = csUnitBase.SkillEngaging[skill] * modPower;
         if (engaging > 0) msg += "\n" + string.Format(format[1], engaging);
-        totalcool = cooltime;
-        if (totalcool > 1) msg += "\n" + string.Format(format[2], totalcool);
-        totalcool = (int)(modCool * SkillEffect[skill]);
-        if (totalcool > 0) msg += "\n" + string.Format(format[3], GetEffectRatio(skill, modCool));
+        if (nCharges > 1) msg += "\n" + string.Format(format[2], nCharges);
+        nEffect = (int)(modPower * SkillEffect[skill]);
+        if (nEffect > 0) msg += "\n" + string.Format(format[3], GetEffectRatio(skill, modPower));
         return msg;
     }
 
