@@ -69,10 +69,10 @@ public class csGeneralInfo : csMobileHelper
     public static csGeneralInfo Create(player info)
     {
 		GameObject go = (GameObject)Instantiate(Resources.Load("Garage/pfGeneralInfo"));
-        csGeneralInfo theDlg = go.GetComponent<csGeneralInfo>();
+        csGeneralInfo nametag = go.GetComponent<csGeneralInfo>();
 
-        theDlg.info = info;
-        return theDlg;
+        nametag.info = info;
+        return nametag;
     }
 
     public void Update()
