@@ -152,13 +152,13 @@ public class csUpgradeMechDialog : csDialog
     float _GetMaxRatio(UnitSpec.Spec type)
     {
         float max = 0;
-        float temp = 0;
+        float value = 0;
         foreach (csUnitBase unit in garage.units)
         {
-            temp = _GetValue(unit, type);
-            if (temp > max)
+            value = _GetValue(unit, type);
+            if (value > max)
             {
-                max = temp;
+                max = value;
             }
         }
         // If no unit has a positive value, max stays 0 and the division is by zero.

@@ -93,7 +93,7 @@ public class csWriteMail : csMobileHelper {
 					bDirty = true;
 					// GETSEND/ResultCode/RemainGold/RID,Name
 					string strMsg = string.Empty;
-					csText.Type errType = csText.Type.MISSION_FAILED;
+					csText.Type titleType = csText.Type.MISSION_FAILED;
 					csGame.theGame.ShowWait(false);
 					// Arg 3 holds the result: -1 and -2 clear the recipient, -3 means not enough
 					// gold, any other value is success.
@@ -106,7 +106,7 @@ public class csWriteMail : csMobileHelper {
 						
 						// Scene 11 holds the recipient name used in the success message.
 						src.readScene(11);
-						errType = csText.Type.MISSION_SUCCESS;
+						titleType = csText.Type.MISSION_SUCCESS;
 						strMsg = string.Format(csText.get(csText.Type.MAIL_SEND_OK), src.readNextLine());
 						root.ReloadSentList();
 						break;
@@ -119,7 +119,7 @@ public class csWriteMail : csMobileHelper {
 						strMsg = csText.get(csText.Type.GARAGE_NOT_ENOUGH_MONEY);
 						break;
 					}
-					string[] typeMsg = csText.get(errType).Split('/');
+					string[] typeMsg = csText.get(titleType).Split('/');
 					csTopmostDialog.Create(this, Vector3.zero, string.Format(typeMsg[0], string.Empty), strMsg, csText.get(csText.Type.OK), delegate(int react) { return false; });
 				}
 			);
@@ -176,11 +176,11 @@ public class csWriteMail : csMobileHelper {
 	/// limit of 5 becomes "héll".
 	/// </summary>
 	private string makeShort(string raw, int nBytes) {
-		char[] names = raw.ToCharArray();
-		for( int i = names.Length; i > 0; i-- ) {
-			if( char.IsHighSurrogate(names[i-1]) ) continue;
-			if( System.Text.Encoding.UTF8.GetBytes(names, 0, i).Length <= nBytes )
-				return new string(names, 0, i);
+		char[] chars = raw.ToCharArray();
+		for( int i = chars.Length; i > 0; i-- ) {
+			if( char.IsHighSurrogate(chars[i-1]) ) continue;
+			if( System.Text.Encoding.UTF8.GetBytes(chars, 0, i).Length <= nBytes )
+				return new string(chars, 0, i);
 		}
 		return string.Empty;
 	}
