@@ -177,10 +177,10 @@ public class csWaitingRoom : csMobileHelper
 	
 	public void OnEnterRoom(int nRoomID)
 	{
-		// Room ids at or above 1073741824 (2^30) mean the client is now inside a waiting room;
+		// Room ids at or above 0x40000000 (2^30) mean the client is now inside a waiting room;
 		// anything lower sends the view back to the garage. The change is only queued here and
 		// applied by Update on the main thread.
-		if(nRoomID >= 1073741824)
+		if(nRoomID >= 0x40000000)
 		{
 			nState = State_enum.Change2Waiting;
 			csGame.net.EnablePing(true);
