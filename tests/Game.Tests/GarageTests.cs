@@ -151,6 +151,10 @@ public class GarageTests
 			Assert.Equal(500, b.Account.Gold);
 			Assert.Equal(0x1000801, b.Account.Avatar);				// NK with Rush and Nuke
 			Assert.True(Toggle(csUnitBase.Skill.Nuke).bTrigger);
+
+			Tap(Toggle(csUnitBase.Skill.AreaAttackBoost));			// the fifth slot (locked), over MZ behind the wheel
+			EnginePlayer.Run(1.5f);
+			Assert.Equal(csUnitBase.Type.NK, g.unitFocused.unitTag);
 		}
 	}
 
