@@ -163,9 +163,9 @@ public class csUpgradeSkillDialog : csDialog
         float modPower = spec.GetTotal(UnitSpec.Spec.Power_0 + nOrder);
         if (nCharges > 1)
         {
-            // Each 0.1 of power above 1.0 adds one to the count. For example, a modifier of 1.2
-            // adds 2.
-            nCharges += (int)((modPower - 1) * 10);
+            // Each 0.1 of power above 1.0 adds one to the count, rounded as csUnitBase counts
+            // the mech's charges. For example, a modifier of 1.3 adds 3.
+            nCharges += Mathf.RoundToInt((modPower - 1) * 10);
         }
         float engaging;
         string msg = string.Empty;

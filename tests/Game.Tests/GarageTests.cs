@@ -308,6 +308,16 @@ public class GarageTests
 	}
 
 	[Fact]
+	public void SkillDialogCountsTheChargesTheMechGets()
+	{
+		UnitSpec s = new UnitSpec();
+		s.Parse(csUnitBase.Type.MZ, "000000" + "000000" + "060000", UnitSpec.Spec.AP, UnitSpec.Spec.SkinType);	// Mine's power 1.3
+		csUpgradeSkillDialog d = (csUpgradeSkillDialog)csUpgradeSkillDialog.Create(0, s);
+		d.SetSkill(csUnitBase.Skill.Mine);
+		Assert.Contains(string.Format(csText.get(csText.Type.GARAGE_UNITSKILLINFO).Split('/')[2], 6), d.GetSkillStat());	// 3 + 3, as csUnitBase gives
+	}
+
+	[Fact]
 	public void ShortGoldRefusesTheSpec()
 	{
 		using (Behind b = new Behind(delegate(Account a) { a.Exp = LEVEL3; a.RewardedLevel = 3; }, "udid-behind", new GameServer { Revision = 6 })) {
